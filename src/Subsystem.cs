@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Subsystem : SpaceShipModule
+{
+	/// <summary>
+	/// Base does nothing; subclasses apply effects in Init instead.
+	/// </summary>
+	public virtual void Activate()
+	{
+	}
+}

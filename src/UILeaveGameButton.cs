@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// The public parameterless handler lets a UI button's click event bind to it.
+/// </summary>
+public class UILeaveGameButton : MonoBehaviour
+{
+
+	public void OnButtonPressed()
+    {
+	}
+
+}

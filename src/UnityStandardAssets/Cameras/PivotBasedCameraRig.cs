@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace UnityStandardAssets.Cameras
+{
+    public abstract class PivotBasedCameraRig : AbstractTargetFollower
+    {
+        // This script is designed to be placed on the root object of a camera rig,
+        // comprising 3 gameobjects, each parented to the next:
+
+        //  Camera Rig
+        //      Pivot
+        //          Camera
+
+        protected Transform m_Cam;                  // the transform of the camera
+        protected Transform m_Pivot;                // the point at which the camera pivots around
+
+        protected virtual void Awake()
+        {
+            // GetComponentInChildren also checks this object. The pivot is the camera's direct
+            // parent, so the Rig > Pivot > Camera nesting must hold.
+            m_Cam = GetComponentInChildren<Camera>().transform;
+            m_Pivot = m_Cam.parent;
+        }
+    }
+}

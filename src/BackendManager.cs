@@ -521,7 +521,7 @@ public class BackendManager : BackendWrapper
         return new HttpSightingSystem();
     }
 
-    public static void BlockBattle(Action callback)
+    public static void BlockBattle(Action callback = null)
     {
         // The battle being blocked is identified by this server's network port.
         instance.BlockBattleRequest(NetworkManager.singleton.networkPort, callback);

@@ -363,7 +363,7 @@ public class HttpRadar : HttpBaseResponse
     public HttpRadar()
     { }
 
-    public void ConfigureRadar(Radar input, Action callback)
+    public void ConfigureRadar(Radar input, Action callback = null)
     {
         input.lockingField = (float)lockingField;
         input.lockingRange = (float)lockingRange;
@@ -387,7 +387,7 @@ public class HttpSightingSystem : HttpBaseResponse
     public HttpSightingSystem()
     { }
 
-    public void Configure(SightingSystem input, Action callback)
+    public void Configure(SightingSystem input, Action callback = null)
     {
         input.mass = (float)mass;
         input.accuracy = (float)accuracy;
@@ -408,7 +408,7 @@ public class HttpAfterburnerInjector : HttpBaseResponse
     public HttpAfterburnerInjector()
     { }
 
-    public void Configure(AfterburnerInjector input, Action callback)
+    public void Configure(AfterburnerInjector input, Action callback = null)
     {
         input.mass = (float)mass;
         input.boostFactor = (float)boostFactor;
@@ -429,7 +429,7 @@ public class HttpEngineInjector : HttpBaseResponse
     public HttpEngineInjector()
     { }
 
-    public void Configure(EngineInjector input, Action callback)
+    public void Configure(EngineInjector input, Action callback = null)
     {
         input.mass = (float)mass;
         input.boostFactor = (float)boostFactor;
@@ -450,7 +450,7 @@ public class HttpHullOptimization : HttpBaseResponse
     public HttpHullOptimization()
     { }
 
-    public void Configure(HullOptimization input, Action callback)
+    public void Configure(HullOptimization input, Action callback = null)
     {
         input.mass = (float)mass;
         input.massFactor = (float)massFactor;
@@ -471,7 +471,7 @@ public class HttpThrustersInjector : HttpBaseResponse
     public HttpThrustersInjector()
     { }
 
-    public void Configure(ThrustersInjector input, Action callback)
+    public void Configure(ThrustersInjector input, Action callback = null)
     {
         input.mass = (float)mass;
         input.boostFactor = (float)boostFactor;
@@ -492,7 +492,7 @@ public class HttpShieldExtender : HttpBaseResponse
     public HttpShieldExtender()
     { }
 
-    public void Configure(ShieldExtender input, Action callback)
+    public void Configure(ShieldExtender input, Action callback = null)
     {
         input.mass = (float)mass;
         input.shield = (float)shield;
@@ -513,7 +513,7 @@ public class HttpShieldRecharger : HttpBaseResponse
     public HttpShieldRecharger()
     { }
 
-    public void Configure(ShieldRecharger input, Action callback)
+    public void Configure(ShieldRecharger input, Action callback = null)
     {
         input.mass = (float)mass;
         input.boostFactor = (float)boostFactor;

@@ -96,6 +96,11 @@ public class BattlesClient : MonoBehaviour
     }
   }
 
+  public void Connect()
+  {
+    Connect(Host, Port, null);
+  }
+
   public void Connect(Action<bool> callback)
   {
     Connect(Host, Port, callback);   

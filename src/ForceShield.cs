@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using Platform.Library.ClientDataStorage.Utilities;
 using UnityEngine;
 using UnityEngine.Rendering;
 using FXV;

@@ -1,9 +1,7 @@
 using System.Linq;
 using UnityEngine;
 
-using Radar = SpaceObjectRegistry.Radar;
 using UnityEngine.UI;
-using DefaultNamespace;
 using I2.Loc;
 
 /// <summary>
@@ -98,7 +96,7 @@ public class HUDController : MonoBehaviour {
         }
         HUDCanvasGroup.alpha = PlayerPrefs.GetFloat("hud-light-intensity", 1);
 
-        if (!tps_and_fps_game_kit.GameNetworking.Instance.selfServer)
+        if (!GameNetworking.Instance.selfServer)
         {
             Corousync.Waterfall(
                 (callback) => { UIGlobalLoadingScreen.HideScreen(0.1f, callback); },

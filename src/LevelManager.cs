@@ -385,8 +385,8 @@ public class LevelManager : NetworkBehaviour
 			// Points are added before the ship's expMod is applied, so only experience and credits
 			// carry the ship bonus.
 			info.points += (int)pointPerKill;
-			pointPerKill *= (1f + shipset.expMod);
-			crPerKill *= (1f + shipset.crMod);
+			pointPerKill *= (float)(1 + shipset.expMod);
+			crPerKill *= (float)(1 + shipset.crMod);
 			info.exp += (int)pointPerKill;
 			info.credits += (int)crPerKill;
 			clientsInfo[attackerAssId] = info;
@@ -494,4 +494,52 @@ public class LevelManager : NetworkBehaviour
 		battleIsComplete = true;
 		if (!isServer && CompleteBattleEvent != null) CompleteBattleEvent();
 	}
+	#region Weaver calls
+	// UNet's weaver generated these. Server and clients share this process, so an RPC runs directly
+	// on the object and a SyncVar setter only stores the value (none of these has a hook).
+	public int NetworkfirstTeamKills
+	{
+		set { firstTeamKills = value; }
+	}
+
+	public int NetworksecondTeamKills
+	{
+		set { secondTeamKills = value; }
+	}
+
+	public int Networktimer
+	{
+		set { timer = value; }
+	}
+
+	public void CallRpcCompleteBattle()
+	{
+		RpcCompleteBattle();
+	}
+
+	public void CallRpcAddClientInfo(ClientInfo clientInfo)
+	{
+		RpcAddClientInfo(clientInfo);
+	}
+
+	public void CallRpcRemoveClientInfo(int connectionId)
+	{
+		RpcRemoveClientInfo(connectionId);
+	}
+
+	public void CallRpcOnKill(AttackArgs args, int exp, int cr)
+	{
+		RpcOnKill(args, exp, cr);
+	}
+
+	public void CallRpcOnAssistKill(AttackArgs args, int exp, int cr)
+	{
+		RpcOnAssistKill(args, exp, cr);
+	}
+
+	public void CallRpcOnClientsChange(ClientInfo[] updatedData)
+	{
+		RpcOnClientsChange(updatedData);
+	}
+	#endregion
 }

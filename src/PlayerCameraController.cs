@@ -1,8 +1,6 @@
-using Stores;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 public partial class PlayerCameraController : MonoBehaviour {
 

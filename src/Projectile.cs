@@ -33,6 +33,9 @@ public class Projectile : Charge
     private bool dangerMarker;
     private float spiralRandomValue = 1;
     private HUDDangerMarkerElement dangerMarkerElement = null;
+    // Target position on the previous guidance step, for the predictive lead.
+    private Vector3 targetLastPosition;
+    private Quaternion targetRotation;
 
     public void Awake()
     {

@@ -85,7 +85,7 @@ public class Radar : Subsystem
 		{
 			SpaceShip spaceShip = null;
 			float bestScore = 0f;
-			foreach (var entry in SpaceObject.spaceObjects)
+			foreach (DictionaryEntry entry in SpaceObject.spaceObjects)
 			{
 				// The scan stops entirely, not just skipping, at the first object that is not
 				// exactly a SpaceShipFighter.
@@ -334,7 +334,7 @@ public class Radar : Subsystem
 			// If any weapon wants prediction, weapons marked DontCalculatePredictive are skipped;
 			// otherwise all are used.
 			bool hasPredictiveWeapon = false;
-			Weapon[] weapons = fighter.weapons;
+			var weapons = fighter.weapons;
 			foreach (Weapon weapon in weapons)
 			{
 				if (!(weapon == null) && !weapon.DontCalculatePredictive)
@@ -343,7 +343,7 @@ public class Radar : Subsystem
 					break;
 				}
 			}
-			Weapon[] weapons2 = fighter.weapons;
+			var weapons2 = fighter.weapons;
 			foreach (Weapon weapon in weapons2)
 			{
 				if (!(weapon == null) && (!weapon.DontCalculatePredictive || !hasPredictiveWeapon))

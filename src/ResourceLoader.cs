@@ -246,7 +246,7 @@ public class ResourceLoader : MonoBehaviour, IStorageProvider<GameObject>
 
 		if (m_loadedObject == null)
 		{
-			throw new Exception(path + "Resource does not exist");
+			throw new Exception("Resource does not exist");
 		}
 
 		// On first load the asset is instantiated once as the template, so later requests skip

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using Platform.Library.ClientDataStorage.Utilities;
 
 /// <summary>
 /// Plays a charge-up sound while a weapon prepares and a two-part reload sound, wired to the

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using Platform.Library.ClientDataStorage.Utilities;
 
 /// <summary>
 /// Three-part weapon preparing sound: a start clip plus a loop while charging, then a finish clip

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Platform.Library.ClientDataStorage.Utilities;
 
 /// <summary>
 /// Hides listed objects when the weapon shoots and shows them again once the recharge time has

@@ -1,7 +1,4 @@
 using UnityEngine;
-using GameDevWare.Serialization;
-using GameDevWare.Serialization.MessagePack;
-using PokerSdk2;
 
 public class SettingsManager : MonoBehaviour {
     private void Start() {

@@ -28,7 +28,7 @@ public class SightingSystem : Subsystem
 		SpaceShipFighter fighter = (SpaceShipFighter)(object)owner;
 		if (!((Object)fighter == (Object)null) && fighter.weapons != null)
 		{
-			Weapon[] weapons = fighter.weapons;
+			var weapons = fighter.weapons;
 			foreach (Weapon weapon in weapons)
 			{
 				if (!((Object)weapon == (Object)null))
@@ -53,7 +53,7 @@ public class SightingSystem : Subsystem
 			// lead point each frame.
 			if ((Object)target != (Object)null && (Object)radar != (Object)null)
 			{
-				Weapon[] weapons = fighter.weapons;
+				var weapons = fighter.weapons;
 				foreach (Weapon weapon in weapons)
 				{
 					if (!((Object)weapon == (Object)null))
@@ -64,7 +64,7 @@ public class SightingSystem : Subsystem
 				}
 				return;
 			}
-			Weapon[] weapons2 = fighter.weapons;
+			var weapons2 = fighter.weapons;
 			foreach (Weapon weapon in weapons2)
 			{
 				if (!((Object)weapon == (Object)null))

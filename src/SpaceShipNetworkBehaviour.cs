@@ -379,4 +379,32 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
 		owner.DestroyShip();
 	}
 	#endregion
+	#region Weaver calls
+	// UNet's weaver generated these senders. Server and clients share this process, so a command
+	// runs directly on the object.
+	public void CallCmdHit(NetworkInstanceId target, Vector3 position, Quaternion rotation, string collideMaterial, int prefabId)
+	{
+		CmdHit(target, position, rotation, collideMaterial, prefabId);
+	}
+
+	public void CallCmdDamage(AttackArgs attackArgs)
+	{
+		CmdDamage(attackArgs);
+	}
+
+	public void CallCmdFireDamage(float shieldDamage, float structureDamage, AttackArgs attackArgs)
+	{
+		CmdFireDamage(shieldDamage, structureDamage, attackArgs);
+	}
+
+	public void CallCmdLocking(bool inputLocking, NetworkInstanceId targetInstanceId)
+	{
+		CmdLocking(inputLocking, targetInstanceId);
+	}
+
+	public void CallCmdUseConsumable(int type)
+	{
+		CmdUseConsumable(type);
+	}
+	#endregion
 }

@@ -4,7 +4,6 @@ using UnityEngine.Networking;
 using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;
 using I2.Loc;
-using PRINETRATools;
 
 public class StartingManager : MonoBehaviour {
 

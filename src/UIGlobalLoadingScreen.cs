@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using MITEVIO.Unity;
 
 /// <summary>
 /// Loading overlay used through static calls. Only the first instance to wake becomes the shared

@@ -34,6 +34,11 @@ public class UIGlobalOverlayProcessing : UIObject {
         }
     }
     //----------------------------------------------------------------------------------------------------
+    // Hides the overlay, as Show(0f, null) does.
+    public static new void Show() {
+        Show(0f, null);
+    }
+
     public static void Show(float alpha, Action callback) {
         // Empty text keeps whatever the label currently shows, because Show only changes text when
         // it is non-empty.

@@ -168,20 +168,20 @@ public class UIModuleInfoOLD : UIWidget {
                     // The detail record is found through the module fetched again by _id, not
                     // through moduleInfo itself.
                     HttpProjectile projectileInfo = BackendManager.GetProjectile(BackendManager.GetModule(moduleInfo._id).moduleDetailId);
-                    SetMass(projectileInfo.mass);
-                    SetTracking(projectileInfo.trackingSpeed);
+                    SetMass((float)projectileInfo.mass);
+                    SetTracking((float)projectileInfo.trackingSpeed);
                     SetCharges(projectileInfo.chargeCount);
-                    SetReload(projectileInfo.rechargeTime);
+                    SetReload((float)projectileInfo.rechargeTime);
                     SetDps(moduleInfo.GetDPS());
                     SetAlphaStrike(moduleInfo.GetAlphaStrike());
-                    SetDispersion(projectileInfo.dispersion);
-                    SetTempOfFire(projectileInfo.tempOfFire);
+                    SetDispersion((float)projectileInfo.dispersion);
+                    SetTempOfFire((float)projectileInfo.tempOfFire);
                     break;
                 case "launcher":
                     break;
                 case "afterburnerinjector":
                     HttpAfterburnerInjector afterburnerInfo = BackendManager.GetAfterburnerInjector(BackendManager.GetModule(moduleInfo._id).moduleDetailId);
-                    SetForsagePercentBonus(afterburnerInfo.boostFactor);
+                    SetForsagePercentBonus((float)afterburnerInfo.boostFactor);
                     break;
                 case "engineinjector":
                     // These subsystem stats come from a dummy build of the module rather than from
@@ -207,14 +207,14 @@ public class UIModuleInfoOLD : UIWidget {
                     break;
                 case "radar":
                     HttpRadar radarInfo = BackendManager.GetRadar(BackendManager.GetModule(moduleInfo._id).moduleDetailId);
-                    SetMass(radarInfo.mass);
-                    SetLocking(radarInfo.lockingSpeed);
-                    SetRange(radarInfo.lockingRange);
-                    SetAngle(radarInfo.lockingField);
+                    SetMass((float)radarInfo.mass);
+                    SetLocking((float)radarInfo.lockingSpeed);
+                    SetRange((float)radarInfo.lockingRange);
+                    SetAngle((float)radarInfo.lockingField);
                     break;
                 case "sightingSystem":
                     HttpSightingSystem sightingInfo = BackendManager.GetSightingSystem(BackendManager.GetModule(moduleInfo._id).moduleDetailId);
-                    SetMass(sightingInfo.mass);
+                    SetMass((float)sightingInfo.mass);
                     break;
             }
 

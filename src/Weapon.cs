@@ -40,6 +40,9 @@ public class Weapon : SpaceShipModule
     public System.Collections.Generic.List<Transform> firePoint; //Point of fire
 
     public float dispersion;
+    // Rotation of the last charge fired, muzzle plus dispersion; clients fire along it.
+    public Vector3 chargeRotation;
+    protected Vector3 randomDispersionVector;
 
     private float reloadTimer;
     private float faultFactor;

@@ -75,20 +75,20 @@ public class WeaponAutomaticTurret : MonoBehaviour
                         // aiming below.
                         if (!targetObject.Value.GetType().Equals(typeof(SpaceShipFighter)))
                             return;
-                        SpaceShip target = (SpaceShip)targetObject.Value;
+                        SpaceShip ship = (SpaceShip)targetObject.Value;
 
-                        if (!target.enabled)
+                        if (!ship.enabled)
                             continue;
-                        if (target.objectGroup == weapon.owner.objectGroup)
+                        if (ship.objectGroup == weapon.owner.objectGroup)
                             continue;
 
-                        float distance = Vector3.Distance(transform.position, target.transform.position);
+                        float distance = Vector3.Distance(transform.position, ship.transform.position);
                         if (distance > serachingDistance)
                             continue;
 
                         if (distance <= minDistance)
                         {
-                            currentTarget = target;
+                            currentTarget = ship;
                             minDistance = distance;
                         }
                     }

@@ -2,7 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIPushNotificationSettings : MonoBehaviour {
+/// <summary>
+/// Push-notification settings panel: the tag toggles and an accept button. It serves both the
+/// start screen and the settings window.
+/// </summary>
+public class UINotificationSettings : MonoBehaviour {
 
     public UIToggleGroup toggle;
 
@@ -40,5 +44,27 @@ public class UIPushNotificationSettings : MonoBehaviour {
         button.SetPlayAnimation(playAnimation);
         button.SetParams(inputParams);
         button.SetCallback(actionCallback);
+    }
+
+    /// <summary>
+    /// Shows the panel with the toggles as they are; accepting hides it, then calls back.
+    /// </summary>
+    public void Show(System.Action callback) {
+        ConfigureAcceptButton(I2.Loc.LocalizationManager.GetTermTranslation("ok"), true, string.Empty, (buttonParams) => {
+            Hide(0f, callback);
+        });
+        Show(0f);
+    }
+
+    public void Configure(Dictionary<string, string> tags) {
+        Dictionary<string, object> toggleTags = new Dictionary<string, object>();
+        foreach (KeyValuePair<string, string> tag in tags) {
+            toggleTags.Add(tag.Key, tag.Value);
+        }
+        ConfigureToggles(toggleTags);
+    }
+
+    public Dictionary<string, string> GetConfiguration() {
+        return toggle.GetConfiguration();
     }
 }

@@ -20,6 +20,8 @@ public class ResourceLoader_PlayModeTest
 	public void SetUp()
 	{
 		m_resourceManager = new GameObject("ResourceManager").AddComponent<ResourceLoader>();
+		// The tests count on Start having run, as after the frame a scene object gets before a test.
+		EngineLoop.RunFrame();
 	}
 
 	[TearDown]
@@ -309,7 +311,7 @@ public class ResourceLoader_PlayModeTest
 		{
 			// A reusable load of a path whose cached object was destroyed throws instead of
 			// reloading it.
-			m_resourceManager.Load("test/test-object", reusable: true);
+			m_resourceManager.Load("test/test-object", isReusable: true);
 		});
 		Assert.That(ex.Message, Is.EqualTo("Cached object is null"));
 	}
@@ -326,13 +328,13 @@ public class ResourceLoader_PlayModeTest
 	[Test]
 	public void Load_Pass_Reusable()
 	{
-		var go1 = m_resourceManager.Load("test/test-object", reusable: true);
-		var go2 = m_resourceManager.Load("test/test-object", reusable: true);
+		var go1 = m_resourceManager.Load("test/test-object", isReusable: true);
+		var go2 = m_resourceManager.Load("test/test-object", isReusable: true);
 		// Reusable loads hand out distinct instances until one is returned to the pool, then that
 		// instance is reused.
 		Assert.That(go1, Is.Not.EqualTo(go2));
 		m_resourceManager.PutReusableInPool(go1);
-		var go3 = m_resourceManager.Load("test/test-object", reusable: true);
+		var go3 = m_resourceManager.Load("test/test-object", isReusable: true);
 		Assert.That(go1, Is.EqualTo(go3));
 	}
 }

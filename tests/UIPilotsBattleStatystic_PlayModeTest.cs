@@ -16,6 +16,8 @@ public class UIPilotsBattleStatystic_PlayModeTest
     {
         // Display needs a resource loader to instantiate the row template, given through Init.
         m_resourceLoader = new GameObject().AddComponent<ResourceLoader>();
+        // Load needs the tables that the loader's Start creates.
+        EngineLoop.RunFrame();
 
         m_uiPilotsBattleStatystics = new GameObject("UIBattleStatisticTopEntity").AddComponent<UIPilotsBattleStatystics>();
         m_uiPilotsBattleStatystics.container = m_uiPilotsBattleStatystics.transform;

@@ -1,0 +1,5 @@
+public enum GuidanceType
+{
+	Simple = 0,
+	Predictive = 1
+}

@@ -1,0 +1,4 @@
+public interface IDisplayable<T>
+{
+	void Display(T data);
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public partial class NetworkTransformSync
+{
+	// Distance travelled at the synced velocity since the last position update.
+	Vector3 tmp;
+}

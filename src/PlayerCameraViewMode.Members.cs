@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public partial class PlayerCameraViewMode
+{
+	// Offset from the ship: y up and z forward.
+	[SerializeField] Vector3 cameraPosition;
+}

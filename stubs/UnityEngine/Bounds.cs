@@ -1,0 +1,33 @@
+// Stand-in for the Unity engine: Bounds (an axis-aligned box).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public partial struct Bounds
+	{
+		Vector3 m_Center;
+		Vector3 m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			m_Center = center;
+			m_Extents = size * 0.5f;
+		}
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+		public Vector3 min { get { return m_Center - m_Extents; } }
+		public Vector3 max { get { return m_Center + m_Extents; } }
+
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 lo = min, hi = max;
+			lo = new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z));
+			hi = new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z));
+			m_Center = (lo + hi) * 0.5f;
+			m_Extents = (hi - lo) * 0.5f;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine: Image (sprite and fill values held; fillAmount clamped to 0..1).
+namespace UnityEngine.UI
+{
+	public partial class Image : Graphic
+	{
+		[SerializeField] Sprite m_Sprite;
+		[SerializeField] float m_FillAmount = 1f;
+		[SerializeField] bool m_FillClockwise = true;
+
+		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+		public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; } }
+	}
+}

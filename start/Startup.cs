@@ -9,6 +9,7 @@ public static partial class Startup
 {
 	public static string firstScene = "boot";
 	public static ServerSettings serverSettings;
+	public static string[] arguments = new string[0];
 
 	private static bool registered;
 
@@ -19,6 +20,7 @@ public static partial class Startup
 			return;
 		}
 		registered = true;
+		arguments = args;
 
 		// The project's physics settings: space has no gravity.
 		Physics.gravity = Vector3.zero;
@@ -39,6 +41,8 @@ public static partial class Startup
 	static partial void RegisterHangar();
 	static partial void RegisterBattle(string[] args);
 	static partial void RegisterTutorial();
+	// The init scene's builder calls it once ApplicationManager and GameNetworking are made, before their Awake.
+	static partial void ConfigureHost(ApplicationManager applicationManager, GameNetworking gameNetworking);
 
 	private static void RegisterTestPrefabs()
 	{

@@ -48,6 +48,8 @@ public class AsyncTCPConnection
     ipEndPoint = new IPEndPoint(IPAddress.Parse(host), port);
 
     m_connectionAsyncArgs.RemoteEndPoint = ipEndPoint;
+    // Args that still carry the last connection's receive buffer would send it on connect.
+    m_connectionAsyncArgs.SetBuffer(null, 0, 0);
     Debug.LogFormat("{0} - AsyncTCPClient: trying connect to {1}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), ipEndPoint.Address);
 
     // ConnectAsync returns false when it finished synchronously, in which case Completed is not

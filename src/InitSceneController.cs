@@ -120,6 +120,8 @@ public class InitSceneController : MonoBehaviour
 			}
 			else if ((bool)Resources.Load(cOBBCheckFileName))
 			{
+				// Update stops here: a fade asked for again every frame would restart and never end.
+				mIsReady = false;
 				LoadNextScene();
 			}
 		}

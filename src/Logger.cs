@@ -16,9 +16,12 @@ public class Logger : MonoBehaviour {
     /// </summary>
     public void Awake() {
         m_logPath = Application.dataPath;
+        Application.logMessageReceived += HandleLog;
     }
 
-    public void OnDestroy() {}
+    public void OnDestroy() {
+        Application.logMessageReceived -= HandleLog;
+    }
 
     public void HandleLog(string logString, string stackTrace, LogType type) {
         if (string.IsNullOrEmpty(m_logPath)) return;

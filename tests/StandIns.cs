@@ -24,6 +24,7 @@ public static class StandIns
 		blockPort = FreePort();
 		var info = new ProcessStartInfo("dotnet")
 		{
+			RedirectStandardInput = true,
 			RedirectStandardOutput = true,
 			RedirectStandardError = true,
 			UseShellExecute = false,
@@ -33,6 +34,7 @@ public static class StandIns
 		{
 			info.ArgumentList.Add(arg.ToString());
 		}
+		info.Environment["STANDIN_EXIT_ON_EOF"] = "1";
 		process = Process.Start(info);
 		// The stand-in prints one line once it listens.
 		string line = process.StandardOutput.ReadLine();

@@ -4,7 +4,8 @@
 // - the battle-block port the dedicated battle host posts to near the end of a round.
 // Usage: Servers [backend port] [matchmaking port] [battle host] [battle port] [block port] [map]
 // Environment: GAME_REPO (repository root), STANDIN_DATA (folder holding game.json and descriptions.json),
-// STANDIN_VERSION (when set, a client sending another version gets "Wrong version").
+// STANDIN_VERSION (when set, a client sending another version gets "Wrong version"), STANDIN_EXIT_ON_EOF (ends when
+// standard input closes).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,6 +43,12 @@ static class Program
 		Matchmaking.Listen(matchPort);
 		Console.WriteLine("Server stand-ins listening: backend http://127.0.0.1:{0}, matchmaking 127.0.0.1:{1}, battle host {2}:{3} map {4}, block port {5}, data {6}",
 			backendPort, matchPort, Matchmaking.battleHost, Matchmaking.battlePort, Matchmaking.map, blockPort, Backend.dataDir);
+		// A test that starts it sets STANDIN_EXIT_ON_EOF, so that it ends with the test process, even one that crashed.
+		if (Environment.GetEnvironmentVariable("STANDIN_EXIT_ON_EOF") != null)
+		{
+			Console.In.ReadToEnd();
+			return;
+		}
 		Thread.Sleep(Timeout.Infinite);
 	}
 }

@@ -37,10 +37,11 @@ namespace UnityEngine
 
 		internal static bool hasLogListeners { get { return logMessageReceived != null; } }
 
+		// As in Unity, logMessageReceived hears the main thread only: the thread that runs the frames.
 		internal static void CallLogCallback(string condition, string stackTrace, LogType type)
 		{
 			LogCallback callback = logMessageReceived;
-			if (callback != null)
+			if (callback != null && (EngineLoop.s_mainThread == null || EngineLoop.s_mainThread == System.Threading.Thread.CurrentThread))
 				callback(condition, stackTrace, type);
 		}
 	}

@@ -44,8 +44,11 @@ namespace UnityEngine
 			}
 		}
 
+		internal static Thread s_mainThread;
+
 		public static void RunFrame()
 		{
+			s_mainThread = Thread.CurrentThread;
 			EndSession();
 			float dt = 1f / 60f;
 			if (s_clock.IsRunning)

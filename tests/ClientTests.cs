@@ -1,0 +1,209 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using GooglePlayGames;
+using LitJson;
+using NUnit.Framework;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The client's startup chain (boot, init, start-screen, up to the load of the hangar) against the server
+/// stand-ins, and the rules it rests on: the guest path after a failed sign-in, the cached catalogue kept on a
+/// 304 answer, and ApplicationManager.OnError's retry, update and exit branches.
+/// </summary>
+public class ClientTests
+{
+	const string SHIP_ID = "57c2b796555c3588345afd95";
+
+	[SetUp]
+	public void CleanWorld()
+	{
+		Clean();
+		PlayerPrefs.DeleteAll();
+		PlayerPrefs.SetString("tutorial", "true");
+	}
+
+	/// <summary>
+	/// Ends an earlier client run: what it left alive across scene loads (the services with their matchmaking
+	/// socket, the overlay canvas) is destroyed, so that the next load of boot or init starts afresh.
+	/// </summary>
+	public static void Clean()
+	{
+		// The dispatcher stays: a closing socket's thread still hands its events to it, and throws without one.
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+			if (go.transform.parent == null && go.GetComponent<UnityMainThreadDispatcher>() == null)
+				UnityEngine.Object.Destroy(go);
+		// The second frame delivers the closed socket's events while no one listens.
+		EngineLoop.RunFrame();
+		EngineLoop.RunFrame();
+	}
+
+	[TearDown]
+	public void RestoreSettings()
+	{
+		PlayGamesPlatform.signInFails = false;
+		Startup.SetField(Startup.serverSettings, "backendHost", StandIns.backend);
+		// No socket of this fixture outlives it.
+		Clean();
+	}
+
+	[Test]
+	public void ClientGoesFromBootToTheHangar()
+	{
+		int logged = Logger.log.Length;
+		SceneManager.LoadScene("boot");
+		Press("UIPrivacyPolicyWindow");
+		RunUntil(() => SceneManager.GetActiveScene().name == "hangar");
+
+		Assert.IsTrue(PlayerPrefs.HasKey("PrivacyPolicy"));
+		Assert.IsTrue(PlayerPrefs.HasKey(StandIns.backend + "/data/game"));
+		Assert.IsTrue(BattlesClient.Instance.Connected);
+		JsonNode state = StandIns.State();
+		Assert.IsTrue(state["characters"].AsArray().Any(c => (string)c["accessToken"] == BackendManager.auth.accessToken));
+		Assert.GreaterOrEqual((int)state["matchmaking"]["playersOnline"], 1);
+		// The log is kept for the support form (J8).
+		StringAssert.Contains("Loading hangar process", Logger.log.ToString(logged, Logger.log.Length - logged));
+	}
+
+	[Test]
+	public void FailedSignInGoesOnAsGuest()
+	{
+		PlayerPrefs.SetInt("PrivacyPolicy", 1);
+		PlayGamesPlatform.signInFails = true;
+		HttpAuth before = BackendManager.auth;
+		SceneManager.LoadScene("init");
+		Assert.AreEqual(Term("sign-in-as-guest"), Press("UIGlobalDialogWindow"));
+		Press("UIGlobalDialogWindow");
+		RunUntil(() => BackendManager.auth != before);
+
+		Assert.IsTrue(ApplicationManager.Instance.isGuest);
+		JsonNode character = StandIns.State()["characters"].AsArray().First(c => (string)c["accessToken"] == BackendManager.auth.accessToken);
+		StringAssert.StartsWith("Guest-", (string)character["character"]["name"]);
+	}
+
+	[Test]
+	public void NotModifiedCatalogueIsTakenFromTheCache()
+	{
+		Services();
+		string key = StandIns.backend + "/data/game";
+		HttpFullGameData fetched = null;
+		BackendManager.FetchFullGameData(e => Assert.Fail(e.Message), data => fetched = data);
+		RunUntil(() => fetched != null);
+		Assert.IsNotEmpty(JsonMapper.ToObject<HttpFullGameData>(PlayerPrefs.GetString(key)).etag);
+
+		// Same etag, other contents: only a cached copy can carry the new name.
+		string cached = PlayerPrefs.GetString(key).Replace("\"_id\":\"" + SHIP_ID + "\"", "\"_id\":\"" + SHIP_ID + "\",\"name\":\"cached-ship\"");
+		PlayerPrefs.SetString(key, cached);
+		fetched = null;
+		BackendManager.FetchFullGameData(e => Assert.Fail(e.Message), data => fetched = data);
+		RunUntil(() => fetched != null);
+
+		Assert.AreEqual("cached-ship", BackendManager.GetShip(SHIP_ID).name);
+		Assert.AreEqual(cached, PlayerPrefs.GetString(key));
+	}
+
+	[Test]
+	public void BackendDownShowsRetryThatCarriesTheChainOn()
+	{
+		PlayerPrefs.SetInt("PrivacyPolicy", 1);
+		Startup.SetField(Startup.serverSettings, "backendHost", "http://127.0.0.1:" + FreePort());
+		SceneManager.LoadScene("init");
+		RunUntil(() => Shown("UIGlobalDialogWindow"));
+		Assert.AreEqual(Term("retry"), Dialog("UIGlobalDialogWindow").actionButtonText.text);
+
+		Startup.SetField(Startup.serverSettings, "backendHost", StandIns.backend);
+		Press("UIGlobalDialogWindow");
+		RunUntil(() => SceneManager.GetActiveScene().name == "hangar");
+	}
+
+	[Test]
+	public void OnErrorRetriesOrExitsByMessage()
+	{
+		Services();
+		UIDialogWindow dialog = Dialog("UIGlobalDialogWindow");
+		int retries = 0;
+
+		ApplicationManager.OnError(new Exception("InternalError"), () => retries++);
+		Assert.AreEqual(Term("retry"), Press("UIGlobalDialogWindow"));
+		RunUntil(() => retries == 1);
+
+		// A message with no term shows the generic text with the message itself.
+		ApplicationManager.OnError(new Exception("no-such-term"), () => retries++);
+		Press("UIGlobalDialogWindow");
+		StringAssert.EndsWith("(no-such-term)", dialog.contentText.text);
+		RunUntil(() => retries == 2);
+		RunUntil(() => !dialog.isOpen);
+
+		// Without a retry the dialog offers only the exit, and the caller gets the exception back.
+		Assert.Throws<Exception>(() => ApplicationManager.OnError(new Exception("unknown")));
+		Assert.AreEqual(Term("exit"), dialog.actionButtonText.text);
+	}
+
+	[Test]
+	public void WrongVersionOpensTheStorePage()
+	{
+		Services();
+
+		ApplicationManager.OnError(new Exception("Wrong version"), () => Assert.Fail("no retry on a wrong version"));
+		Assert.AreEqual(Term("update"), Press("UIGlobalDialogWindow"));
+
+		RunUntil(() => AppMetrica.reports.Contains("event Open Google Play Link"));
+	}
+
+	// The persistent services of init with no start-screen chain running.
+	static void Services()
+	{
+		SceneManager.LoadScene("init");
+		EngineLoop.RunFrame();
+		SceneManager.LoadScene("test-scene");
+	}
+
+	static string Term(string term)
+	{
+		return I2.Loc.LocalizationManager.GetTermTranslation(term).ToUpper();
+	}
+
+	static UIDialogWindow Dialog(string name)
+	{
+		return GameObject.Find(name).GetComponent<UIDialogWindow>();
+	}
+
+	static bool Shown(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go != null && go.GetComponent<UIDialogWindow>().isOpen && go.GetComponent<CanvasGroup>().alpha == 1f;
+	}
+
+	// Waits for the dialog to be fully open (a window ignores its buttons while it fades), types its action
+	// button on the console and waits for the close to begin. Gives the button's text.
+	static string Press(string name)
+	{
+		RunUntil(() => Shown(name));
+		string button = Dialog(name).actionButtonText.text;
+		ConsoleDevice.Enqueue(name + " OnActionButton");
+		RunUntil(() => !Shown(name));
+		return button;
+	}
+
+	// Frames are paced a little so that the stand-ins' real sockets keep up with game time.
+	static void RunUntil(Func<bool> condition)
+	{
+		for (int frame = 0; !condition(); frame++)
+		{
+			Assert.Less(frame, 3000, "timed out");
+			EngineLoop.RunFrame();
+			Thread.Sleep(2);
+		}
+	}
+
+	static int FreePort()
+	{
+		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}

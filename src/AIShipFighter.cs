@@ -43,8 +43,12 @@ public class AIShipFighter : MonoBehaviour
 
 	// Largest angle off the nose, in degrees, at which the guns are fired.
 	const float FIRE_ANGLE = 10f;
+	// How hard the pilot steers into the error, and how much of its rate of change it takes off.
+	const float STEER_GAIN = 6f;
+	const float STEER_DAMPING = 2.5f;
 
 	private SpaceShipFighter m_ship;
+	private Vector3 m_lastError;
 	private AIAutoTargetExtension m_autoTarget;
 	private Vector3 m_point;
 	private float m_range;
@@ -159,8 +163,27 @@ public class AIShipFighter : MonoBehaviour
 		{
 			m_waypoint = NextWaypoint();
 		}
-		m_ship.SetDirection(m_waypoint - transform.position);
+		Steer(m_waypoint - transform.position);
 		m_ship.SetThrottle(0.5f);
+	}
+
+	// The flight model turns by the sideways part of the wanted direction. The pilot leads the
+	// turn: the sideways error is amplified and the rate at which it is closing is taken off, so
+	// the nose settles on the aim without swinging past it. A direction behind is flown as a loop
+	// over the nose's side, since its sideways part vanishes.
+	void Steer(Vector3 direction)
+	{
+		Vector3 local = transform.InverseTransformDirection(direction.normalized);
+		if (local.z < 0f)
+		{
+			local = new Vector3(local.x, local.y, 0f);
+			local = local.sqrMagnitude > 0.0001f ? local.normalized : Vector3.up;
+		}
+		Vector3 closing = (local - m_lastError) / Time.deltaTime;
+		m_lastError = local;
+		local.x = local.x * STEER_GAIN + closing.x * STEER_DAMPING;
+		local.y = local.y * STEER_GAIN + closing.y * STEER_DAMPING;
+		m_ship.SetDirection(transform.TransformDirection(local));
 	}
 
 	Vector3 NextWaypoint()
@@ -184,23 +207,24 @@ public class AIShipFighter : MonoBehaviour
 		}
 		if (m_breakOff)
 		{
-			m_ship.SetDirection(-toTarget + transform.right * distance);
+			Steer(-toTarget + transform.right * distance);
 			m_ship.SetThrottle(1f);
 			return;
 		}
 
-		// Aims where the target will be when a shot reaches it.
+		// Aims where the target will be when a shot reaches it. A charge does not take on the
+		// ship's velocity, so the lead is the target's own motion.
 		Vector3 aimPoint = target.transform.position;
 		foreach (Weapon weapon in m_ship.weapons)
 		{
 			if (weapon != null)
 			{
-				aimPoint = Radar.FirstOrderIntercept(transform.position, m_ship.velocity, weapon.charge.chargeSpeed, target.transform.position, target.velocity);
+				aimPoint = Radar.FirstOrderIntercept(transform.position, Vector3.zero, weapon.charge.chargeSpeed, target.transform.position, target.velocity);
 				break;
 			}
 		}
 		Vector3 aim = aimPoint - transform.position;
-		m_ship.SetDirection(aim);
+		Steer(aim);
 
 		if (distance > maxFireRange)
 		{

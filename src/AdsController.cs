@@ -162,8 +162,8 @@ public class AdsController : MonoBehaviour
     #region UAdsShowCallBack
 
     /// <summary>
-    /// The handler is called only on Finished, with true. Skipped and Failed only log and report to
-    /// AppMetrica.
+    /// The handler is called with true on Finished, and with false on Skipped and Failed, so a
+    /// waiting caller can hide its overlay.
     /// </summary>
     public void HandleUAdsShowResult(ShowResult result)
     {
@@ -179,15 +179,14 @@ public class AdsController : MonoBehaviour
                     break;
                 }
             case ShowResult.Skipped:
-                {
-                    Debug.Log("Reason " + result);
-                    AppMetrica.Instance.ReportEvent("Advertisement Failed: " + result.ToString());
-                    break;
-                }
             case ShowResult.Failed:
                 {
                     Debug.Log("Reason " + result);
                     AppMetrica.Instance.ReportEvent("Advertisement Failed: " + result.ToString());
+                    if (m_AdsShowHandler != null)
+                    {
+                        m_AdsShowHandler(false);
+                    }
                     break;
                 }
         }

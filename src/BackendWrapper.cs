@@ -65,7 +65,7 @@ public class BackendWrapper : HttpTransport
 	{
 		// This goes to a port on localhost taken from ApplicationManager, not to Host. The
 		// battlePort argument travels as the form field named by BATTLE.
-		string requestPath = "localhost:" + ApplicationManager.Instance.blockBattlePort;
+		string requestPath = "http://localhost:" + ApplicationManager.Instance.blockBattlePort;
 
 		WWWForm form = new WWWForm();
 		form.AddField(BATTLE, battlePort);

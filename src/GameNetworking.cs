@@ -474,7 +474,7 @@ public class GameNetworking : NetworkManager
 		{
 			ClientInfo clientInfo = LevelManager.Instance.GetClientInfo( networkIdtentity.assetId );
 
-			if ( (clientInfo.userName[0] == 'b') || (clientInfo.userName[1] == 'o') || (clientInfo.userName[2] == 't') || (clientInfo.userName[3] == '-') )
+			if ( (clientInfo.userId[0] == 'b') && (clientInfo.userId[1] == 'o') && (clientInfo.userId[2] == 't') && (clientInfo.userId[3] == '-') )
 			{
 				Debug.LogFormat("{0} {1} - {2}: player respawn, JSONMessage {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, clientInfo.userName, clientInfo.shipConfig );
 
@@ -803,6 +803,11 @@ public class GameNetworking : NetworkManager
                                                  	LeaveGame();
                                                  }
                                                );
+			}
+			else
+			{
+				// The host ends the round by quitting; the player goes back to the hangar.
+				LeaveGame();
 			}
 		}
 

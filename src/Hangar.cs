@@ -417,6 +417,25 @@ public class Hangar : MonoBehaviour
 
                 next();
             });
+        },
+        (next) =>
+        {
+            BackendManager.FetchTransactions((ex) =>
+            {
+                ApplicationManager.OnError(ex, () =>
+                {
+                    GetFullCharacterData(callback);
+                });
+            },
+            (transactions) =>
+            {
+                if (onTransactionsDataEvent != null)
+                {
+                    onTransactionsDataEvent(transactions);
+                }
+
+                next();
+            });
         });
     }
 

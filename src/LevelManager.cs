@@ -444,12 +444,12 @@ public class LevelManager : NetworkBehaviour
 				clientsInfo[infos[i].assetId] = infos[i];
 			}
 
-		    // The round ends two seconds later. Until m_blockTimer is set, more deaths can still
-		    // run this method and pay the end bonus again.
+		    // The round ends two seconds later; m_blockTimer is set now so that deaths in between
+		    // are not scored and cannot end the round again.
+		    m_blockTimer = true;
 		    Corousync.Wait(2f, () => { 
 				CallRpcCompleteBattle();
 				GameNetworking.Instance.StopMatch();
-				m_blockTimer = true;
 			});
 		}
 
@@ -496,7 +496,8 @@ public class LevelManager : NetworkBehaviour
 	}
 	#region Weaver calls
 	// UNet's weaver generated these. Server and clients share this process, so an RPC runs directly
-	// on the object and a SyncVar setter only stores the value (none of these has a hook).
+	// on the object and a SyncVar setter only stores the value (none of these has a hook). As UNet,
+	// an RPC goes out only from the server's spawned object: before SpawnObjects it is dropped.
 	public int NetworkfirstTeamKills
 	{
 		set { firstTeamKills = value; }
@@ -514,31 +515,37 @@ public class LevelManager : NetworkBehaviour
 
 	public void CallRpcCompleteBattle()
 	{
+		if (!isServer) return;
 		RpcCompleteBattle();
 	}
 
 	public void CallRpcAddClientInfo(ClientInfo clientInfo)
 	{
+		if (!isServer) return;
 		RpcAddClientInfo(clientInfo);
 	}
 
 	public void CallRpcRemoveClientInfo(int connectionId)
 	{
+		if (!isServer) return;
 		RpcRemoveClientInfo(connectionId);
 	}
 
 	public void CallRpcOnKill(AttackArgs args, int exp, int cr)
 	{
+		if (!isServer) return;
 		RpcOnKill(args, exp, cr);
 	}
 
 	public void CallRpcOnAssistKill(AttackArgs args, int exp, int cr)
 	{
+		if (!isServer) return;
 		RpcOnAssistKill(args, exp, cr);
 	}
 
 	public void CallRpcOnClientsChange(ClientInfo[] updatedData)
 	{
+		if (!isServer) return;
 		RpcOnClientsChange(updatedData);
 	}
 	#endregion

@@ -87,11 +87,10 @@ public class Radar : Subsystem
 			float bestScore = 0f;
 			foreach (DictionaryEntry entry in SpaceObject.spaceObjects)
 			{
-				// The scan stops entirely, not just skipping, at the first object that is not
-				// exactly a SpaceShipFighter.
+				// Only fighters are candidates; other space objects (training targets) are skipped.
 				if (!entry.Value.GetType().Equals(typeof(SpaceShipFighter)))
 				{
-					return;
+					continue;
 				}
 				SpaceShip candidate = (SpaceShip)entry.Value;
 				if (!candidate.enabled || candidate.objectGroup == owner.objectGroup)

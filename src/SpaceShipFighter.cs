@@ -164,14 +164,13 @@ public class SpaceShipFighter : SpaceShip
 			// Must follow the physics setup above, because the AI steers a non-kinematic
 			// rigidbody.
 			gameObject.GetComponent<AIShipFighter>().Init(Vector3.zero, 2000.0f);
-			gameObject.AddComponent<ConsumablesManager>().Init(this);
 		}
+		// Every copy gets one, so a kit also acts on the host's copy, which decides damage.
+		gameObject.AddComponent<ConsumablesManager>().Init(this);
 	}
 
 	public void OnStartLocalPlayer()
 	{
-		spaceShipPhysicalBasedModel.Init();
-		
 		for (int i = 0; i < weapons.Count; ++i)
 		{
 			if (weapons[i] == null)
@@ -187,6 +186,8 @@ public class SpaceShipFighter : SpaceShip
 			subsystems[i].Init(this, i);
 			subsystems[i].gameObject.SetActive(true);
 		}
+		// After the subsystems, so the mass includes Hull Optimization.
+		spaceShipPhysicalBasedModel.Init();
 
         currentShieldCapacity = shieldCapacity;
         currentHullArmor = hullArmor;
@@ -196,7 +197,8 @@ public class SpaceShipFighter : SpaceShip
 		gameObject.GetComponent<MeshCollider>().convex = true;
 		gameObject.GetComponent<SpaceShipPhysicalBasedModel>().enabled = true;
 		gameObject.AddComponent<PlayerInput>().Init();
-		gameObject.AddComponent<ConsumablesManager>().Init(this);
+		if (GetComponent<ConsumablesManager>() == null)
+			gameObject.AddComponent<ConsumablesManager>().Init(this);
 
 		transform.GetComponentInChildren<SphereCollider>().enabled = true;
 

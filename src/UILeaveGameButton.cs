@@ -8,6 +8,7 @@ public class UILeaveGameButton : MonoBehaviour
 
 	public void OnButtonPressed()
     {
+		GameNetworking.Instance.LeaveGame();
 	}
 
 }

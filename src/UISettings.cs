@@ -549,7 +549,7 @@ public class UISettings : UIWindow
 
     public void ReadSFXLevel()
     {
-        sfxSlider.value = PlayerPrefs.GetFloat("SFX", 1);
+        sfxSlider.value = PlayerPrefs.GetFloat("sfx", 1);
     }
 
     public void ApplySFXLevel(float level)

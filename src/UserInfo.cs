@@ -6,8 +6,10 @@ using System.Collections.Generic;
 /// </summary>
 public class UserInfo
 {
-	public string userId;
-	public string name;
+	// Empty, not null, before sign-in (as a serialized field of UserManager starts): the tutorial's host keys its
+	// players by these.
+	public string userId = "";
+	public string name = "";
 	public HttpShipset[] shipSets = new HttpShipset[0];
 	public string currentShipSetId;
 	public int credits;

@@ -35,9 +35,13 @@ public class ClientTests
 		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 			if (go.transform.parent == null && go.GetComponent<UnityMainThreadDispatcher>() == null)
 				UnityEngine.Object.Destroy(go);
-		// The second frame delivers the closed socket's events while no one listens.
-		EngineLoop.RunFrame();
-		EngineLoop.RunFrame();
+		// The closed socket's thread hands its last events over a moment later: they are delivered while no one
+		// listens, not to the next test's GameNetworking.
+		for (int frame = 0; frame < 10; frame++)
+		{
+			EngineLoop.RunFrame();
+			System.Threading.Thread.Sleep(10);
+		}
 	}
 
 	[TearDown]

@@ -4,6 +4,7 @@ using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
+using static Frames;
 
 /// <summary>
 /// The dedicated battle host through the start's scenes against the server stand-ins: a round of bots from the
@@ -56,17 +57,6 @@ public class BattleHostTests
 				bot.GetComponent<AIShipFighter>().enabled = false;
 			}
 		}
-	}
-
-	static void RunUntil(Func<bool> done, int maxFrames)
-	{
-		for (int frame = 0; frame < maxFrames && !done(); frame++)
-		{
-			EngineLoop.RunFrame();
-			// Requests to the stand-ins time out after 30 s of game time: frames must not outrun them.
-			System.Threading.Thread.Sleep(1);
-		}
-		Assert.IsTrue(done(), "not reached in " + maxFrames + " frames");
 	}
 
 	static void RunFor(float seconds)

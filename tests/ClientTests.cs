@@ -7,6 +7,7 @@ using LitJson;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using static Frames;
 
 /// <summary>
 /// The client's startup chain (boot, init, start-screen, up to the load of the hangar) against the server
@@ -112,7 +113,7 @@ public class ClientTests
 	public void BackendDownShowsRetryThatCarriesTheChainOn()
 	{
 		PlayerPrefs.SetInt("PrivacyPolicy", 1);
-		Startup.SetField(Startup.serverSettings, "backendHost", "http://127.0.0.1:" + FreePort());
+		Startup.SetField(Startup.serverSettings, "backendHost", "http://127.0.0.1:" + StandIns.FreePort());
 		SceneManager.LoadScene("init");
 		RunUntil(() => Shown("UIGlobalDialogWindow"));
 		Assert.AreEqual(Term("retry"), Dialog("UIGlobalDialogWindow").actionButtonText.text);
@@ -189,25 +190,5 @@ public class ClientTests
 		ConsoleDevice.Enqueue(name + " OnActionButton");
 		RunUntil(() => !Shown(name));
 		return button;
-	}
-
-	// Frames are paced a little so that the stand-ins' real sockets keep up with game time.
-	static void RunUntil(Func<bool> condition)
-	{
-		for (int frame = 0; !condition(); frame++)
-		{
-			Assert.Less(frame, 3000, "timed out");
-			EngineLoop.RunFrame();
-			Thread.Sleep(2);
-		}
-	}
-
-	static int FreePort()
-	{
-		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }

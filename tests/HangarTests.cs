@@ -12,6 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static Frames;
 
 /// <summary>
 /// The hangar's jobs, each from the public method its button calls (typed on the console device), by one signed-in
@@ -46,7 +47,7 @@ public class HangarTests
 		ClientTests.Clean();
 		typeof(Hangar).GetField("isFirstLaunch", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, true);
 		SceneManager.LoadScene("boot");
-		RunUntil(() => processed && SceneManager.GetActiveScene().name == "hangar" && Overlay() == 0f, "the hangar with its data", 6000);
+		RunUntil(() => processed && SceneManager.GetActiveScene().name == "hangar" && Overlay() == 0f, 6000, "the hangar with its data");
 		Hangar.onDataProcessComplete -= onProcessed;
 		Application.logMessageReceived += OnLog;
 	}
@@ -121,7 +122,7 @@ public class HangarTests
 		int count = UserManager.Instance.userInfo.shipSets.Length;
 		Type("outfitting BuyNewShipset");
 		StringAssert.Contains(count < 2 ? "100 000 CR" : "500 CRY", Answer("OnActionButton"));
-		RunUntil(() => UserManager.Instance.userInfo.shipSets.Length == count + 1 && Overlay() == 0f, "the new slot");
+		RunUntil(() => UserManager.Instance.userInfo.shipSets.Length == count + 1 && Overlay() == 0f, what: "the new slot");
 		Assert.That(Character()["shipsets"].AsArray().Count, Is.EqualTo(count + 1));
 
 		HttpShipset slot = UserManager.Instance.userInfo.shipSets[count];
@@ -133,10 +134,10 @@ public class HangarTests
 		Type("outfitting BuyNewShipset");
 		Answer("OnActionButton");
 		StringAssert.StartsWith(Term("not-enough").ToUpper() + " CRY", Answer("OnActionButton"));
-		RunUntil(() => UIStore.Instance.isOpen && Alpha("cry") == 1f, "the store's CRY tab");
+		RunUntil(() => UIStore.Instance.isOpen && Alpha("cry") == 1f, what: "the store's CRY tab");
 		Assert.That(Character()["shipsets"].AsArray().Count, Is.EqualTo(count + 1));
 		Type("store Hide");
-		Frames(30);
+		RunFrames(30);
 
 		SelectShipset(0);
 		CloseOutfitting();
@@ -153,25 +154,25 @@ public class HangarTests
 		int slot = EmptySlot();
 		SelectShipset(slot);
 		Type("outfitting ConfigureShipset");
-		Frames(20);
+		RunFrames(20);
 		Type("empty-ship OnButtonPressed");
-		Frames(30);
+		RunFrames(30);
 		Type("item-viper OnButtonPressed");
-		Frames(5);
+		RunFrames(5);
 		Assert.That(HangarShipBuilder.loadedShip.name, Does.Contain("viper"));
 		int credits = (int)Character()["character"]["credits"];
 		Type("items-list BuySelected");
 		StringAssert.Contains("-" + Money(60000) + " CR", Answer("OnActionButton"));
 		HttpShip viper = BackendManager.GetAllShips().First(s => s.name == "viper");
-		RunUntil(() => UserManager.Instance.GetCurrentShipSet().shipId == viper._id && Overlay() == 0f, "the viper bought");
+		RunUntil(() => UserManager.Instance.GetCurrentShipSet().shipId == viper._id && Overlay() == 0f, what: "the viper bought");
 		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits - 60000));
 
 		// Two real ships now: the viper sells at its price less the sell tax.
-		Frames(30);
+		RunFrames(30);
 		Type("outfitting SellShip");
 		int local = UserManager.Instance.userInfo.credits;
 		StringAssert.Contains("+" + Money(42000) + " CR", Answer("OnActionButton"));
-		RunUntil(() => BackendManager.GetShip(UserManager.Instance.GetCurrentShipSet().shipId).name == "empty-ship" && Overlay() == 0f, "the viper sold");
+		RunUntil(() => BackendManager.GetShip(UserManager.Instance.GetCurrentShipSet().shipId).name == "empty-ship" && Overlay() == 0f, what: "the viper sold");
 		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits - 60000 + 42000));
 		// The local copy adds the refund cut to an int, as a float product (a fraction of a credit may go).
 		Assert.That(UserManager.Instance.userInfo.credits, Is.EqualTo(local + (int)(60000 * (1f - UserManager.Instance.userInfo.sellTax))));
@@ -188,39 +189,39 @@ public class HangarTests
 		string radar = BackendManager.GetSubsystemModules().First(m => m.name == "radar")._id;
 		OpenSlot("weapon-label-0");
 		Type("item-laser-cannon OnButtonPressed");
-		Frames(5);
+		RunFrames(5);
 		Assert.That(HangarShipBuilder.loadedShip.GetComponentsInChildren<Gun>().Length, Is.GreaterThan(0), "the previewed weapon on the mount");
 		Type("items-list BuySelected");
 		StringAssert.Contains("-" + Money(2000) + " CR", Answer("OnActionButton"));
-		RunUntil(() => UserManager.Instance.GetCurrentShipSet().weapons[0] == laser && Overlay() == 0f, "the laser fitted");
+		RunUntil(() => UserManager.Instance.GetCurrentShipSet().weapons[0] == laser && Overlay() == 0f, what: "the laser fitted");
 		Assert.That((string)Character()["shipsets"][0]["weapons"][0], Is.EqualTo(laser));
-		Frames(30);
+		RunFrames(30);
 
 		if (UserManager.Instance.GetCurrentShipSet().subsystems[0] != radar)
 		{
 			Type("outfitting OnBack");
-			Frames(30);
+			RunFrames(30);
 			OpenSlot("subsystems-label");
 			Type("item-radar OnButtonPressed");
 			Type("items-list BuySelected");
 			Answer("OnActionButton");
-			RunUntil(() => UserManager.Instance.GetCurrentShipSet().subsystems[0] == radar && Overlay() == 0f, "the radar fitted");
-			Frames(30);
+			RunUntil(() => UserManager.Instance.GetCurrentShipSet().subsystems[0] == radar && Overlay() == 0f, what: "the radar fitted");
+			RunFrames(30);
 		}
 		Type("outfitting OnBack");
-		Frames(30);
+		RunFrames(30);
 
 		// The only radar stays; the weapon sells at its price less the sell tax.
 		OpenSlot("subsystems-label");
 		Type("outfitting SellModule");
 		StringAssert.Contains(Term("cantSellOneRadar"), Answer("OnActionButton"));
 		Type("outfitting OnBack");
-		Frames(30);
+		RunFrames(30);
 		int credits = (int)Character()["character"]["credits"];
 		OpenSlot("weapon-label-0");
 		Type("outfitting SellModule");
 		StringAssert.Contains("+" + Money(1400) + " CR", Answer("OnActionButton"));
-		RunUntil(() => UserManager.Instance.GetCurrentShipSet().weapons[0] != laser && Overlay() == 0f, "the laser sold");
+		RunUntil(() => UserManager.Instance.GetCurrentShipSet().weapons[0] != laser && Overlay() == 0f, what: "the laser sold");
 		Assert.That(UserManager.Instance.userInfo.credits, Is.EqualTo(credits + (int)(2000 * (1f - UserManager.Instance.userInfo.sellTax))));
 		Assert.That((string)Character()["shipsets"][0]["subsystems"][0], Is.EqualTo(radar));
 		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits + 1400));
@@ -233,15 +234,15 @@ public class HangarTests
 		HangarCamera camera = Find<HangarCamera>("hangar-camera");
 		OpenOutfitting();
 		Type("outfitting Viewer");
-		Frames(60);
+		RunFrames(60);
 		Quaternion before = camera.cameraContainer.transform.localRotation;
 		Find<UICameraControlField>("camera-control").OnDrag(new PointerEventData { delta = new Vector2(200f, 100f) });
-		Frames(60);
+		RunFrames(60);
 		Assert.That(Quaternion.Angle(before, camera.cameraContainer.transform.localRotation), Is.GreaterThan(1f));
 
 		// Back (Escape) leaves the viewer: the orbit eases back to rest.
 		Type("key Escape");
-		Frames(120);
+		RunFrames(120);
 		Assert.That(Quaternion.Angle(Quaternion.identity, camera.cameraContainer.transform.localRotation), Is.LessThan(1f));
 		CloseOutfitting();
 	}
@@ -250,7 +251,7 @@ public class HangarTests
 	public void C06_AStorePurchaseIsCreditedOnlyOncePaid()
 	{
 		Type("store ShowFromHangar");
-		RunUntil(() => UIStore.Instance.isOpen && Alpha("cry") == 1f, "the CRY tab");
+		RunUntil(() => UIStore.Instance.isOpen && Alpha("cry") == 1f, what: "the CRY tab");
 		int cry = (int)Character()["character"]["crystallit"];
 
 		// The store answers unpaid: the purchase fails and nothing is credited.
@@ -265,7 +266,7 @@ public class HangarTests
 		Assert.That(UserManager.Instance.userInfo.crystallit, Is.EqualTo(cry + 540));
 		Assert.That(Utilities.AdsIsEnabled(), Is.False, "ads are off after a purchase");
 		Type("store Hide");
-		Frames(30);
+		RunFrames(30);
 	}
 
 	[Test, Order(7)]
@@ -274,25 +275,25 @@ public class HangarTests
 		Give(-UserManager.Instance.userInfo.crystallit, 0);
 		Type("store PurchaseCR 100000cr");
 		StringAssert.StartsWith(Term("not-enough").ToUpper() + " CRY", Answer("OnActionButton"));
-		RunUntil(() => UIStore.Instance.isOpen && Alpha("cry") == 1f, "the CRY tab");
+		RunUntil(() => UIStore.Instance.isOpen && Alpha("cry") == 1f, what: "the CRY tab");
 
 		Give(265, 0);
 		JsonNode before = Character()["character"];
 		Type("store PurchaseCR 100000cr");
 		StringAssert.Contains("250 CRY", Answer("OnActionButton"));
-		RunUntil(() => UserManager.Instance.userInfo.crystallit == 15 && Overlay() == 0f, "the CR pack");
+		RunUntil(() => UserManager.Instance.userInfo.crystallit == 15 && Overlay() == 0f, what: "the CR pack");
 		Type("store PurchaseConsumable shieldkit");
-		RunUntil(() => UserManager.Instance.userInfo.shieldkit == (int)before["shieldkit"] + 1 && Overlay() == 0f, "the shield kit");
+		RunUntil(() => UserManager.Instance.userInfo.shieldkit == (int)before["shieldkit"] + 1 && Overlay() == 0f, what: "the shield kit");
 		JsonNode after = Character()["character"];
 		Assert.That((int)after["credits"], Is.EqualTo((int)before["credits"] + 100000));
 		Assert.That((int)after["crystallit"], Is.EqualTo(0));
 		Assert.That((int)after["shieldkit"], Is.EqualTo((int)before["shieldkit"] + 1));
 
 		Type("store ShowConsumables");
-		Frames(30);
+		RunFrames(30);
 		StringAssert.Contains((after["shieldkit"]).ToString(), Find<Text>("shieldkit-count").text);
 		Type("store Hide");
-		Frames(30);
+		RunFrames(30);
 	}
 
 	[Test, Order(8)]
@@ -301,7 +302,7 @@ public class HangarTests
 		Give(250, 0);
 		Type("store License 1day");
 		Answer("OnActionButton");
-		RunUntil(() => UserManager.Instance.userInfo.premium && Overlay() == 0f, "the licence");
+		RunUntil(() => UserManager.Instance.userInfo.premium && Overlay() == 0f, what: "the licence");
 		JsonNode character = Character()["character"];
 		Assert.That((bool)character["premium"], Is.True);
 		UIPilotLicense badge = Find<UIPilotLicense>("pilot-license");
@@ -316,21 +317,21 @@ public class HangarTests
 	public void C09_ProfileWindowAndHeader()
 	{
 		Refresh(false);
-		Frames(40);
+		RunFrames(40);
 		UICharacterPanel panel = Find<UICharacterPanel>("character-panel");
 		Assert.That(panel.crLabel.currentText.text, Is.EqualTo(UserManager.Instance.userInfo.credits.ToString("N0", ru.NumberFormat)));
 		Assert.That(panel.cryLabel.currentText.text, Is.EqualTo(UserManager.Instance.userInfo.crystallit.ToString("N0", ru.NumberFormat)));
 		Assert.That(panel.rankLabel.text, Is.EqualTo(BackendManager.GetRank(UserManager.Instance.userInfo.exp).name));
 
 		Type("character ShowCharacterFormHangar");
-		Frames(30);
+		RunFrames(30);
 		Type("character ShowStatistics");
-		Frames(30);
+		RunFrames(30);
 		Assert.That(Find<UICharacter>("character").isOpen, Is.True);
 		Assert.That(Alpha("statistics"), Is.EqualTo(1f));
 		Assert.That(Alpha("main"), Is.EqualTo(0f));
 		Type("character Hide");
-		Frames(30);
+		RunFrames(30);
 
 		Type("character-panel BuyCRAndCRY");
 		StringAssert.StartsWith(Term("alpha-not-available").ToUpper(), Answer("OnActionButton"));
@@ -342,15 +343,15 @@ public class HangarTests
 		PushBattle(true, 4, 1);
 		Refresh(true);
 		Type("pilots-community ShowPilotsCommunityFromHangar");
-		Frames(30);
+		RunFrames(30);
 		string name = UserManager.Instance.userInfo.name;
 		Assert.That(Rows("pilots"), Does.Contain(name));
 		Type("pilots-community ShowWeeklyTop");
-		Frames(30);
+		RunFrames(30);
 		Assert.That(Alpha("weekly-top"), Is.EqualTo(1f));
 		Assert.That(Rows("weekly-top"), Does.Contain(name));
 		Type("pilots-community Hide");
-		Frames(30);
+		RunFrames(30);
 	}
 
 	[Test, Order(11)]
@@ -358,12 +359,12 @@ public class HangarTests
 	{
 		PlayerPrefs.DeleteKey("transactions-log");
 		Refresh(true);
-		Frames(2);
+		RunFrames(2);
 		Transform rows = GameObject.Find("transactions-log").transform.GetChild(0);
 		Assert.That(rows.childCount, Is.EqualTo(Character()["transactions"].AsArray().Count).And.GreaterThan(0));
 		Assert.That(UITransactionsLog.unreaded, Is.True);
 		Type("transactions-log Show");
-		Frames(20);
+		RunFrames(20);
 		Assert.That(UITransactionsLog.unreaded, Is.False);
 		Type("transactions-log Show 0");
 	}
@@ -374,7 +375,7 @@ public class HangarTests
 		// A volume saved earlier opens as saved (J7), and opening does not reset it.
 		PlayerPrefs.SetFloat("sfx", 0.3f);
 		Type("settings ShowSettingsFromHangar");
-		Frames(30);
+		RunFrames(30);
 		UISettings settings = Find<UISettings>("settings");
 		Assert.That(settings.sfxSlider.value, Is.EqualTo(0.3f));
 		Assert.That(PlayerPrefs.GetFloat("sfx"), Is.EqualTo(0.3f));
@@ -382,20 +383,20 @@ public class HangarTests
 		Type("settings ApplySFXLevel 0.6");
 		Type("settings ApplyAutoHorizon False");
 		Type("settings ShowAudio");
-		Frames(30);
+		RunFrames(30);
 		Assert.That(Alpha("audio"), Is.EqualTo(1f));
 		Type("settings Hide");
-		Frames(30);
+		RunFrames(30);
 		Assert.That(PlayerPrefs.GetFloat("sfx"), Is.EqualTo(0.6f));
 		Assert.That(PlayerPrefs.GetInt("auto-horizon"), Is.EqualTo(0));
 		Assert.That(OneSignal.tags.ContainsKey("events"), Is.True, "the push tags sent on Hide");
 		Type("settings ShowSettingsFromHangar");
-		Frames(30);
+		RunFrames(30);
 		Assert.That(settings.sfxSlider.value, Is.EqualTo(0.6f));
 		Assert.That(settings.autoHorizon.isOn, Is.False);
 		Type("settings ApplyAutoHorizon True");
 		Type("settings Hide");
-		Frames(30);
+		RunFrames(30);
 	}
 
 	[Test, Order(13)]
@@ -403,7 +404,7 @@ public class HangarTests
 	{
 		string battleId = PushBattle(true, 5, 2);
 		OneSignal.Push(new Dictionary<string, object> { { "battleId", battleId } }, false);
-		RunUntil(() => UIDetailedBattleResult.Instance.isOpen && Overlay() == 0f, "the battle result");
+		RunUntil(() => UIDetailedBattleResult.Instance.isOpen && Overlay() == 0f, what: "the battle result");
 		UIDetailedBattleResult result = UIDetailedBattleResult.Instance;
 		Assert.That(result.shipsDestroyedLabel.text, Is.EqualTo("5"));
 		Assert.That(result.shipsLostLabel.text, Is.EqualTo("2"));
@@ -417,10 +418,10 @@ public class HangarTests
 		string battleId = PushBattle(false, 1, 3);
 		Refresh(true);
 		UIDetailedBattleResult.Instance.Open(UserManager.Instance.userInfo.GetBattle(battleId));
-		Frames(20);
+		RunFrames(20);
 		int credits = (int)Character()["character"]["credits"];
 		Type("battle-result GetBonus");
-		RunUntil(() => UIDetailedBattleResult.Instance.standardBonusButton.interactable == false && Overlay() == 0f, "the bonus", 600);
+		RunUntil(() => UIDetailedBattleResult.Instance.standardBonusButton.interactable == false && Overlay() == 0f, 600, "the bonus");
 		JsonNode battle = Character()["battles"].AsArray().First(b => (string)b["_id"] == battleId);
 		Assert.That((bool)battle["bonus"], Is.True);
 		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits + (int)((int)battle["credits"] * 0.3)));
@@ -430,14 +431,14 @@ public class HangarTests
 		battleId = PushBattle(false, 0, 1);
 		Refresh(true);
 		UIDetailedBattleResult.Instance.Open(UserManager.Instance.userInfo.GetBattle(battleId));
-		Frames(20);
+		RunFrames(20);
 		UnityEngine.Advertisements.Advertisement.Show("video", new UnityEngine.Advertisements.ShowOptions());
 		Type("battle-result GetBonus");
 		StringAssert.Contains(Term("ads-error"), Answer("OnActionButton"));
-		RunUntil(() => Overlay() == 0f, "the overlay closed", 300);
+		RunUntil(() => Overlay() == 0f, 300, "the overlay closed");
 		// The bonus is asked for all the same (O70).
-		RunUntil(() => (bool)Character()["battles"][0]["bonus"] && Overlay() == 0f, "the second bonus", 300);
-		Frames(70);
+		RunUntil(() => (bool)Character()["battles"][0]["bonus"] && Overlay() == 0f, 300, "the second bonus");
+		RunFrames(70);
 		Type("battle-result Show 0");
 	}
 
@@ -452,7 +453,7 @@ public class HangarTests
 		{
 			ReloadHangar();
 		}
-		RunUntil(() => Reports("event Advertisement Succes!") > shown, "the interstitial", 120);
+		RunUntil(() => Reports("event Advertisement Succes!") > shown, 120, "the interstitial");
 		Assert.That(PlayerPrefs.GetInt(AdsController.MENU_LAUNCH_COUNT), Is.EqualTo(12));
 	}
 
@@ -461,12 +462,12 @@ public class HangarTests
 	{
 		int mails = StandIns.State()["supportMails"].AsArray().Count;
 		Type("report-error-button Click");
-		Frames(20);
+		RunFrames(20);
 		UIReportAnErrorForm form = Find<UIReportAnErrorForm>("report-error");
 		form.emailText.text = "pilot@example.org";
 		form.messageText.text = "the hangar test's report";
 		Type("report-error Send");
-		RunUntil(() => form.resultText.text == Term("sended"), "the report sent");
+		RunUntil(() => form.resultText.text == Term("sended"), what: "the report sent");
 		JsonArray sent = StandIns.State()["supportMails"].AsArray();
 		Assert.That(sent.Count, Is.EqualTo(mails + 1));
 		Assert.That((string)sent[mails]["email"], Is.EqualTo("pilot@example.org"));
@@ -497,7 +498,7 @@ public class HangarTests
 		PlayerPrefs.SetInt("hangarShowsCount", 2);
 		PlayerPrefs.SetInt("socialBannerShows", 0);
 		Type("social-banner Open");
-		Frames(20);
+		RunFrames(20);
 		Assert.That(Find<UISocialBanner>("social-banner").isOpen, Is.True);
 		Assert.That(PlayerPrefs.GetInt("socialBannerShows"), Is.EqualTo(1));
 		Type("social-banner Show 0");
@@ -519,9 +520,9 @@ public class HangarTests
 			StringAssert.Contains(cost + " CRY", Answer("OnCloseButton"), id);
 		}
 		Type("store PurchaseConsumable repairkit");
-		Frames(5);
+		RunFrames(5);
 		Assert.That(Overlay(), Is.GreaterThan(0f), "10 CRY are enough for a repair kit");
-		RunUntil(() => Overlay() == 0f, "the kit");
+		RunUntil(() => Overlay() == 0f, what: "the kit");
 	}
 
 	[Test, Order(21)]
@@ -542,16 +543,16 @@ public class HangarTests
 		if (Array.IndexOf(UserManager.Instance.GetCurrentShipSet().subsystems, sight) < 0)
 		{
 			Type("outfitting OnBack");
-			Frames(30);
+			RunFrames(30);
 			OpenSlot("subsystems-label", 1);
 			Type("item-sight OnButtonPressed");
 			Type("items-list BuySelected");
 			Answer("OnActionButton");
-			RunUntil(() => UserManager.Instance.GetCurrentShipSet().subsystems[1] == sight && Overlay() == 0f, "the sight fitted");
-			Frames(30);
+			RunUntil(() => UserManager.Instance.GetCurrentShipSet().subsystems[1] == sight && Overlay() == 0f, what: "the sight fitted");
+			RunFrames(30);
 		}
 		Type("outfitting OnBack");
-		Frames(30);
+		RunFrames(30);
 		OpenSlot("subsystems-label", Array.IndexOf(UserManager.Instance.GetCurrentShipSet().subsystems, sight));
 		Type("item-afterburner OnButtonPressed");
 		Type("items-list BuySelected");
@@ -626,7 +627,7 @@ public class HangarTests
 		settings.ApplyVsync();
 
 		Type("settings ShowSettingsFromHangar");
-		Frames(30);
+		RunFrames(30);
 		Assert.That(settings.controlSensivitySlider.value, Is.EqualTo(0.2f));
 		Assert.That(settings.hudLightIntensitySlider.value, Is.EqualTo(0.4f));
 		Assert.That(settings.markersLightIntensitySlider.value, Is.EqualTo(0.7f));
@@ -636,7 +637,7 @@ public class HangarTests
 		Assert.That(settings.sfxSlider.value, Is.EqualTo(0.45f));
 		Assert.That(settings.invertVertical.isOn && !settings.autoShooting.isOn && settings.verticalSync.isOn, Is.True);
 		Type("settings Hide");
-		Frames(30);
+		RunFrames(30);
 		PlayerPrefs.DeleteKey("invert-vertical");
 		PlayerPrefs.DeleteKey("auto-shooting");
 		PlayerPrefs.DeleteKey("verticalSync");
@@ -644,23 +645,12 @@ public class HangarTests
 
 	// ------------------------------------------------------------------------------------------------ helpers
 
-	static void Frames(int count)
+	static void RunFrames(int count)
 	{
 		for (int i = 0; i < count; i++)
 		{
 			EngineLoop.RunFrame();
 		}
-	}
-
-	// Backend answers come in real time, so the frames are paced.
-	static void RunUntil(Func<bool> done, string what, int maxFrames = 1800)
-	{
-		for (int i = 0; i < maxFrames && !done(); i++)
-		{
-			EngineLoop.RunFrame();
-			Thread.Sleep(1);
-		}
-		Assert.That(done(), Is.True, "waited for " + what);
 	}
 
 	// A console line, applied at the start of the next frame.
@@ -700,10 +690,10 @@ public class HangarTests
 	static string Answer(string button)
 	{
 		UIGlobalDialogWindow dialog = Find<UIGlobalDialogWindow>("UIGlobalDialogWindow");
-		RunUntil(() => dialog.isOpen && dialog.GetComponent<CanvasGroup>().alpha == 1f, "a dialog");
+		RunUntil(() => dialog.isOpen && dialog.GetComponent<CanvasGroup>().alpha == 1f, what: "a dialog");
 		string shown = dialog.labelText.text + " | " + dialog.contentText.text;
 		Type("UIGlobalDialogWindow " + button);
-		Frames(14);
+		RunFrames(14);
 		return shown;
 	}
 
@@ -728,14 +718,14 @@ public class HangarTests
 	{
 		bool done = false;
 		Hangar.UpdateHangarInfo(() => done = true, 0f, full);
-		RunUntil(() => done && Overlay() == 0f, "the hangar refresh");
+		RunUntil(() => done && Overlay() == 0f, what: "the hangar refresh");
 	}
 
 	static HttpCharacter Fetch()
 	{
 		HttpCharacter answer = null;
 		BackendManager.FetchCharacter(ex => Assert.Fail(ex.Message), c => answer = c);
-		RunUntil(() => answer != null, "the character");
+		RunUntil(() => answer != null, what: "the character");
 		return answer;
 	}
 
@@ -774,14 +764,14 @@ public class HangarTests
 	/// <summary>Picks a ship set in the outfitting list and makes it current.</summary>
 	static void SelectShipset(int index)
 	{
-		Frames(30);
+		RunFrames(30);
 		Type("outfitting ShowShipsets");
-		RunUntil(() => GameObject.Find("item-shipset-" + index) != null, "the ship set list");
+		RunUntil(() => GameObject.Find("item-shipset-" + index) != null, what: "the ship set list");
 		Type("item-shipset-" + index + " OnButtonPressed");
 		Type("items-list BuySelected");
 		string id = UserManager.Instance.userInfo.shipSets[index]._id;
-		RunUntil(() => UserManager.Instance.userInfo.currentShipSetId == id && Overlay() == 0f, "ship set " + index);
-		Frames(30);
+		RunUntil(() => UserManager.Instance.userInfo.currentShipSetId == id && Overlay() == 0f, what: "ship set " + index);
+		RunFrames(30);
 	}
 
 	/// <summary>The index of a ship set with no ship, bought (with the money given for it) when there is none.</summary>
@@ -795,7 +785,7 @@ public class HangarTests
 		Give(500, 100000);
 		Type("outfitting BuyNewShipset");
 		Answer("OnActionButton");
-		RunUntil(() => UserManager.Instance.userInfo.shipSets.Any(s => BackendManager.GetShip(s.shipId).name == "empty-ship") && Overlay() == 0f, "a new slot");
+		RunUntil(() => UserManager.Instance.userInfo.shipSets.Any(s => BackendManager.GetShip(s.shipId).name == "empty-ship") && Overlay() == 0f, what: "a new slot");
 		return EmptySlot();
 	}
 
@@ -804,24 +794,24 @@ public class HangarTests
 	{
 		OpenOutfitting();
 		Type("outfitting ConfigureShipset");
-		Frames(20);
+		RunFrames(20);
 		Find<UIScreenModuleLabel>(label).container.GetChild(button).GetComponent<UIBaseButton>().OnButtonPressed();
-		Frames(30);
+		RunFrames(30);
 	}
 
 	/// <summary>Opens the outfitting (when closed) on its ship set list.</summary>
 	static void OpenOutfitting()
 	{
-		Frames(40);
+		RunFrames(40);
 		if (!Find<UIOutfitting>("outfitting").isOpen)
 		{
 			Type("outfitting Open");
-			Frames(40);
+			RunFrames(40);
 		}
 		while (Depth() > 0)
 		{
 			Type("outfitting OnBack");
-			Frames(40);
+			RunFrames(40);
 		}
 	}
 
@@ -836,12 +826,12 @@ public class HangarTests
 	static void CloseOutfitting()
 	{
 		// The last step's window fades end first.
-		Frames(40);
+		RunFrames(40);
 		UIOutfitting outfitting = Find<UIOutfitting>("outfitting");
 		for (int i = 0; i < 6 && outfitting.isOpen; i++)
 		{
 			Type("outfitting OnBack");
-			Frames(40);
+			RunFrames(40);
 		}
 		Assert.That(outfitting.isOpen, Is.False);
 		Assert.That(UserManager.Instance.GetCurrentShipSet()._id, Is.EqualTo(UserManager.Instance.userInfo.shipSets[0]._id));
@@ -853,7 +843,7 @@ public class HangarTests
 		Action onProcessed = () => processed = true;
 		Hangar.onDataProcessComplete += onProcessed;
 		SceneManager.LoadScene("hangar");
-		RunUntil(() => processed && Overlay() == 0f, "the hangar reloaded", 900);
+		RunUntil(() => processed && Overlay() == 0f, 900, "the hangar reloaded");
 		Hangar.onDataProcessComplete -= onProcessed;
 	}
 }

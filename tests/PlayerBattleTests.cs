@@ -3,6 +3,7 @@ using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
+using static Frames;
 
 /// <summary>
 /// The player's side of a host-mode battle (the game hosting its own battle, as on the first run's training map):
@@ -43,19 +44,6 @@ public class PlayerBattleTests
 		ClientTests.Clean();
 	}
 
-	static void RunUntil(Func<bool> done, int maxFrames, Action each = null)
-	{
-		for (int frame = 0; frame < maxFrames && !done(); frame++)
-		{
-			if (each != null)
-			{
-				each();
-			}
-			EngineLoop.RunFrame();
-		}
-		Assert.IsTrue(done(), "not reached in " + maxFrames + " frames");
-	}
-
 	/// <summary>An enemy fighter held still at the given point, as a target.</summary>
 	static SpaceShipFighter Enemy(Vector3 position)
 	{
@@ -93,8 +81,8 @@ public class PlayerBattleTests
 		SpaceShipFighter enemy = Enemy(new Vector3(0f, 0f, 400f));
 		float armor = enemy.currentHullArmor;
 		float shield = enemy.currentShieldCapacity;
-		RunUntil(() => enemy.currentShieldCapacity < shield, 300, () => ConsoleDevice.Enqueue("key Space"));
-		RunUntil(() => !enemy.enabled, 3000, () => ConsoleDevice.Enqueue("key Space"));
+		RunUntil(() => enemy.currentShieldCapacity < shield, 300, each: () => ConsoleDevice.Enqueue("key Space"));
+		RunUntil(() => !enemy.enabled, 3000, each: () => ConsoleDevice.Enqueue("key Space"));
 		Assert.LessOrEqual(enemy.currentHullArmor, 0f);
 		// The host scores the kill for the player.
 		ClientInfo info = LevelManager.Instance.GetClientInfo(NetworkHash128.Parse("player-ship 1"));
@@ -214,16 +202,6 @@ public class BattleSearchTests
 	public void Leave()
 	{
 		PlayerBattleTests.Clean();
-	}
-
-	static void RunUntil(Func<bool> done, int maxFrames)
-	{
-		for (int frame = 0; frame < maxFrames && !done(); frame++)
-		{
-			EngineLoop.RunFrame();
-			System.Threading.Thread.Sleep(1);
-		}
-		Assert.IsTrue(done(), "not reached in " + maxFrames + " frames");
 	}
 
 	static int Matchmaking(string count)

@@ -68,7 +68,7 @@ public static class StandIns
 		http.PostAsync(url, new StringContent("")).Result.EnsureSuccessStatusCode();
 	}
 
-	private static int FreePort()
+	public static int FreePort()
 	{
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();

@@ -310,7 +310,7 @@ public class TutorialConsoleScreen : MonoBehaviour
 		Transform marked = Marked(mission);
 		if (marked != null && Time.time >= m_nextMarker)
 		{
-			m_nextMarker = Time.time + 3f;
+			m_nextMarker = Time.time + (m_state == TutorialMission.TutorialState.attackingTheTarget ? 1f : 3f);
 			Debug.LogFormat("[screen] marker {0}, {1:F0} m: type \"hud-cursor Drag {2}\"", marked.name,
 				Vector3.Distance(marked.position, PlayerInput.Instance.spaceShip.transform.position), DragTo(AimPoint(marked)));
 		}

@@ -73,24 +73,18 @@ public class TutorialTests
 				ConsoleDevice.Enqueue("key LeftShift");
 				break;
 			case State.attackingTheTarget:
-				// A scripted aim cannot win a dogfight in bounded time, so the training bot is held still (its pilot
-				// off); the player closes in and fires while its marker is under the cursor.
-				if (marked != null && marked.GetComponent<AIShipFighter>().enabled)
-				{
-					marked.GetComponent<AIShipFighter>().enabled = false;
-					marked.GetComponent<SpaceShip>().SetThrottle(0f);
-					// Heavy drag stops it, and the hits' knockback, at once.
-					marked.GetComponent<Rigidbody>().drag = 100f;
-				}
-				float distance = marked == null ? 0f : Vector3.Distance(marked.position, PlayerInput.Instance.spaceShip.transform.position);
-				bool far = distance > 250f;
-				if (far != s_extending)
-				{
-					s_extending = far;
-					ConsoleDevice.Enqueue(far ? "hud-throttle Drag 0 65" : "hud-throttle Drag 0 -216");
-				}
+				// The training bot engages a ship that comes into its area: the player flies in at full throttle, then
+				// stops and lets it come head on, and fires while the aim point is under the nose.
 				Transform ship = PlayerInput.Instance.spaceShip.transform;
-				if (marked != null && Vector3.Angle(ship.forward, TutorialConsoleScreen.AimPoint(marked) - ship.position) < 1f && distance < 400f)
+				float distance = marked == null ? 0f : Vector3.Distance(marked.position, ship.position);
+				bool far = distance > 450f;
+				if (s_throttleState != mission.currentState || far != s_extending)
+				{
+					s_throttleState = mission.currentState;
+					s_extending = far;
+					ConsoleDevice.Enqueue(far ? "hud-throttle Drag 0 216" : "hud-throttle Drag 0 -216");
+				}
+				if (marked != null && Vector3.Angle(ship.forward, TutorialConsoleScreen.AimPoint(marked) - ship.position) < 1.5f && distance < 500f)
 					ConsoleDevice.Enqueue("key Space");
 				break;
 			case State.weaponsReloadingProcess:
@@ -106,8 +100,27 @@ public class TutorialTests
 		}
 		if (marked != null && frame % 10 == 0)
 		{
-			ConsoleDevice.Enqueue("hud-cursor Drag " + TutorialConsoleScreen.DragTo(TutorialConsoleScreen.AimPoint(marked)));
+			Vector3 aim = TutorialConsoleScreen.AimPoint(marked);
+			ConsoleDevice.Enqueue("hud-cursor Drag " + TutorialConsoleScreen.DragTo(mission.currentState == State.attackingTheTarget ? Eased(aim) : aim));
 		}
+	}
+
+	// Where the aim point was off the nose at the last drag (ship axes).
+	static Vector3 s_lastOffset;
+
+	/// <summary>
+	/// Where to put the cursor to bring the nose onto a moving aim point: the ship swings past a heading it is
+	/// turned to, so the player drags beyond the aim point while it is off the nose and eases back as it closes.
+	/// </summary>
+	static Vector3 Eased(Vector3 aimPoint)
+	{
+		Transform ship = PlayerInput.Instance.spaceShip.transform;
+		Vector3 offset = ship.InverseTransformDirection((aimPoint - ship.position).normalized);
+		Vector3 closing = offset - s_lastOffset;
+		s_lastOffset = offset;
+		offset.x = offset.x * 3f + closing.x * 3f;
+		offset.y = offset.y * 3f + closing.y * 3f;
+		return ship.position + ship.TransformDirection(offset);
 	}
 
 	[Test]
@@ -116,6 +129,7 @@ public class TutorialTests
 		TutorialMission mission = StartTutorial();
 		s_throttleState = State.welcome;
 		s_extending = false;
+		s_lastOffset = Vector3.zero;
 		Play(mission, State.finish, 20000);
 		ConsoleDevice.Enqueue("action-button OnButtonPressed");
 		for (int frame = 0; frame < 600 && SceneManager.GetActiveScene().name != "start-screen"; frame++)

@@ -236,6 +236,8 @@ public static partial class Startup
 		Gun gun = prefab.AddComponent<Gun>();
 		gun.charge = ((GameObject)Resources.Load(chargePath)).GetComponent<Charge>();
 		gun.turretGun = Child(prefab, "turret", Vector3.zero).transform;
+		// A turret that turns to the sight's attack point: only such weapons count as on target for auto-fire.
+		gun.trackingType = WeaponTurretTrackingType.ROTATION_XY;
 		gun.firePoint = new List<Transform> { Child(gun.turretGun.gameObject, "fire-point", new Vector3(0f, 0f, 3f)).transform };
 		Child(prefab, "VFXs", Vector3.zero);
 		prefab.AddComponent<FXWeaponAnimationHandler>().weapon = gun;

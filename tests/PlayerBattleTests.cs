@@ -90,6 +90,17 @@ public class PlayerBattleTests
 	}
 
 	[Test]
+	public void WithAutoShootingTheShipFiresOnALockedEnemyUnderTheCrosshair()
+	{
+		// The game's default, which the tutorial's test turns off; Init reads it again.
+		PlayerPrefs.SetInt("auto-shooting", 1);
+		PlayerInput.Instance.Init();
+		SpaceShipFighter enemy = Enemy(new Vector3(0f, 0f, 400f));
+		float shield = enemy.currentShieldCapacity;
+		RunUntil(() => enemy.currentShieldCapacity < shield, 600);
+	}
+
+	[Test]
 	public void TheRadarLocksAnEnemyAheadPastTheTrainingTargets()
 	{
 		// The scene's training targets are registered space objects that are not fighters (J10).

@@ -123,8 +123,9 @@ public static class Utilities
 		}
 	}
 
+	// Rating happens on the game's store page.
 	public static void OpenRateUs()
 	{
-		Application.OpenURL("https://play.google.com/store/apps/details?id=com.lorrafen.starcombat");
+		ApplicationManager.Instance.OpenGooglePlayURL();
 	}
 }

@@ -144,40 +144,39 @@ public class HangarTests
 	}
 
 	[Test, Order(3)]
-	public void C03_ShipsBrowseCompareBuySellAndTheOnlyShipIsKept()
+	public void C03_ShipsBrowseCompareBuyReplaceSellAndTheOnlyShipIsKept()
 	{
 		OpenOutfitting();
 		Type("outfitting SellShip");
 		StringAssert.Contains(Term("cantSellOneShip"), Answer("OnActionButton"));
 
-		// Into an empty slot: browse the ships from the ship label, preview and buy the viper.
-		int slot = EmptySlot();
-		SelectShipset(slot);
-		Type("outfitting ConfigureShipset");
-		RunFrames(20);
-		Type("empty-ship OnButtonPressed");
-		RunFrames(30);
-		Type("item-viper OnButtonPressed");
-		RunFrames(5);
-		Assert.That(HangarShipBuilder.loadedShip.name, Does.Contain("viper"));
+		// The only ship replaced from its hull label: the scout is sold at its price less the sell tax, then the viper is
+		// bought into the same set.
 		int credits = (int)Character()["character"]["credits"];
-		Type("items-list BuySelected");
-		StringAssert.Contains("-" + Money(60000) + " CR", Answer("OnActionButton"));
-		HttpShip viper = BackendManager.GetAllShips().First(s => s.name == "viper");
-		RunUntil(() => UserManager.Instance.GetCurrentShipSet().shipId == viper._id && Overlay() == 0f, what: "the viper bought");
-		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits - 60000));
+		string dialog = BuyShip("scout", "viper");
+		StringAssert.Contains("+" + Money(7000) + " CR", dialog);
+		StringAssert.Contains("-" + Money(60000) + " CR", dialog);
+		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits + 7000 - 60000));
+		Assert.That((string)Character()["shipsets"][0]["shipId"], Is.EqualTo(UserManager.Instance.GetCurrentShipSet().shipId));
 
-		// Two real ships now: the viper sells at its price less the sell tax.
-		RunFrames(30);
+		// Into an empty slot: browse the ships from the ship label and buy the scout.
+		credits -= 53000;
+		SelectShipset(EmptySlot());
+		StringAssert.Contains("-" + Money(10000) + " CR", BuyShip("empty-ship", "scout"));
+		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits - 10000));
+
+		// Two real ships now: the scout sells at its price less the sell tax.
+		OpenOutfitting();
 		Type("outfitting SellShip");
 		int local = UserManager.Instance.userInfo.credits;
-		StringAssert.Contains("+" + Money(42000) + " CR", Answer("OnActionButton"));
-		RunUntil(() => BackendManager.GetShip(UserManager.Instance.GetCurrentShipSet().shipId).name == "empty-ship" && Overlay() == 0f, what: "the viper sold");
-		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits - 60000 + 42000));
+		StringAssert.Contains("+" + Money(7000) + " CR", Answer("OnActionButton"));
+		RunUntil(() => BackendManager.GetShip(UserManager.Instance.GetCurrentShipSet().shipId).name == "empty-ship" && Overlay() == 0f, what: "the scout sold");
+		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits - 10000 + 7000));
 		// The local copy adds the refund cut to an int, as a float product (a fraction of a credit may go).
-		Assert.That(UserManager.Instance.userInfo.credits, Is.EqualTo(local + (int)(60000 * (1f - UserManager.Instance.userInfo.sellTax))));
+		Assert.That(UserManager.Instance.userInfo.credits, Is.EqualTo(local + (int)(10000 * (1f - UserManager.Instance.userInfo.sellTax))));
 
 		SelectShipset(0);
+		BuyShip("viper", "scout");
 		CloseOutfitting();
 	}
 
@@ -787,6 +786,25 @@ public class HangarTests
 		Answer("OnActionButton");
 		RunUntil(() => UserManager.Instance.userInfo.shipSets.Any(s => BackendManager.GetShip(s.shipId).name == "empty-ship") && Overlay() == 0f, what: "a new slot");
 		return EmptySlot();
+	}
+
+	/// <summary>Presses the current ship set's hull label, previews a ship from the list and buys it; gives the dialog.</summary>
+	static string BuyShip(string hull, string ship)
+	{
+		OpenOutfitting();
+		Type("outfitting ConfigureShipset");
+		RunFrames(20);
+		Type(hull + " OnButtonPressed");
+		RunFrames(30);
+		Type("item-" + ship + " OnButtonPressed");
+		RunFrames(5);
+		Assert.That(HangarShipBuilder.loadedShip.name, Does.Contain(ship));
+		Type("items-list BuySelected");
+		string dialog = Answer("OnActionButton");
+		string id = BackendManager.GetAllShips().First(s => s.name == ship)._id;
+		RunUntil(() => UserManager.Instance.GetCurrentShipSet().shipId == id && Overlay() == 0f, what: ship + " bought");
+		RunFrames(30);
+		return dialog;
 	}
 
 	/// <summary>Opens the outfitting's slot configuration and presses a module button of a label over the ship.</summary>

@@ -530,12 +530,12 @@ static class Backend
 		return ShipsetJson(c, s);
 	}
 
-	// Selling the current ship sells its modules with it and leaves the slot empty; the last ship is kept.
+	// Selling the current ship sells its modules with it and leaves the slot empty. Keeping one ship is the client's own
+	// check on its SELL button: its replace order sells the only ship before the new one is bought.
 	static JsonObject SellShip(Character c)
 	{
 		Shipset s = Current(c);
 		if (IsEmptyShip(s.shipId)) throw new Fail(400, "selected_slot_is_empty");
-		if (c.shipsets.Count(x => !IsEmptyShip(x.shipId)) <= 1) throw new Fail(400, "cantSellOneShip");
 		Refund(c, Find("ships", s.shipId), "ship");
 		foreach (string m in s.weapons.Concat(s.subsystems).Where(m => m != EMPTY_WEAPON && m != EMPTY_SUBSYSTEM))
 			Refund(c, Find("modules", m), "module");

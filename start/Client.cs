@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -55,6 +56,10 @@ public static partial class Startup
 		services.AddComponent<Logger>();
 		services.AddComponent<SettingsManager>();
 		services.AddComponent<VoiceController>();
+		// The push service's console input, for the whole run.
+		GameObject push = new GameObject("push");
+		push.AddComponent<ConsolePush>();
+		Object.DontDestroyOnLoad(push);
 
 		Transform overlay = new GameObject("OverlayCanvas").transform;
 		overlay.gameObject.AddComponent<UIOverlayManager>();
@@ -109,24 +114,49 @@ public static partial class Startup
 }
 
 /// <summary>
-/// The screen of the console device: writes a dialog's texts when it opens, with the lines that press its buttons.
+/// The screen of the console device: writes a dialog's texts when it opens, with the lines that press its buttons. A
+/// dialog that closes and opens again with other texts in one frame (a notice after a choice) is written again.
 /// </summary>
 public class ConsoleScreen : MonoBehaviour
 {
-	private bool m_shown;
+	private string m_shown;
 
 	private void LateUpdate()
 	{
 		UIDialogWindow dialog = GetComponent<UIDialogWindow>();
-		if (dialog.isOpen == m_shown)
+		string shown = !dialog.isOpen ? null : string.Format("[screen] {0}: {1} | {2} | type \"{3} OnActionButton\" ({4}){5}", name, dialog.labelText.text, dialog.contentText.text, name,
+			dialog.actionButtonText.text, dialog.closeButton.activeSelf && dialog.closeButtonText.text.Length > 0 ? string.Format(" or \"{0} OnCloseButton\" ({1})", name, dialog.closeButtonText.text) : "");
+		if (shown == m_shown)
 		{
 			return;
 		}
-		m_shown = dialog.isOpen;
-		if (m_shown)
+		m_shown = shown;
+		if (shown != null)
 		{
-			Debug.LogFormat("[screen] {0}: {1} | {2} | type \"{3} OnActionButton\" ({4}){5}", name, dialog.labelText.text, dialog.contentText.text, name, dialog.actionButtonText.text,
-				dialog.closeButton.activeSelf && dialog.closeButtonText.text.Length > 0 ? string.Format(" or \"{0} OnCloseButton\" ({1})", name, dialog.closeButtonText.text) : "");
+			Debug.Log(shown);
 		}
+	}
+}
+
+/// <summary>
+/// The push service on the console device: `push Received <key> <value>` delivers a push that arrives while the game
+/// runs, `push Opened <key> <value>` one that the player taps, to the handlers the game gave OneSignal.
+/// </summary>
+public class ConsolePush : MonoBehaviour
+{
+	public void Received(string data)
+	{
+		Push(data, false);
+	}
+
+	public void Opened(string data)
+	{
+		Push(data, true);
+	}
+
+	private static void Push(string data, bool opened)
+	{
+		string[] pair = data.Split(new[] { ' ' }, 2);
+		OneSignal.Push(new Dictionary<string, object> { { pair[0], pair.Length > 1 ? pair[1] : "" } }, opened);
 	}
 }

@@ -540,7 +540,7 @@ public class HangarConsoleScreen : MonoBehaviour
 				open.Add(window.name + Visible(window.transform));
 			}
 		}
-		Show("open", string.Join("; ", open.ToArray()));
+		Show("open", open.Count == 0 ? "no window (the main hangar)" : string.Join("; ", open.ToArray()));
 		Show("list", Find("items-list") ? Children(Find("items-list").GetComponent<UIItemsList>().container, "item-") : "");
 		Show("slots", Find("screen-modules") ? Slots() : "");
 		Show("result", Find("battle-result") ? Result() : "");

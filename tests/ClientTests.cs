@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
-using GooglePlayGames;
 using LitJson;
 using NUnit.Framework;
 using UnityEngine;
@@ -48,7 +47,7 @@ public class ClientTests
 	[TearDown]
 	public void RestoreSettings()
 	{
-		PlayGamesPlatform.signInFails = false;
+		Environment.SetEnvironmentVariable("STANDIN_SIGNIN_FAILS", null);
 		Startup.SetField(Startup.serverSettings, "backendHost", StandIns.backend);
 		// No socket of this fixture outlives it.
 		Clean();
@@ -73,10 +72,10 @@ public class ClientTests
 	}
 
 	[Test]
-	public void FailedSignInGoesOnAsGuest()
+	public void FailedSignInGoesOnAsGuestWhoCannotPurchase()
 	{
 		PlayerPrefs.SetInt("PrivacyPolicy", 1);
-		PlayGamesPlatform.signInFails = true;
+		Environment.SetEnvironmentVariable("STANDIN_SIGNIN_FAILS", "1");
 		HttpAuth before = BackendManager.auth;
 		SceneManager.LoadScene("init");
 		Assert.AreEqual(Term("sign-in-as-guest"), Press("UIGlobalDialogWindow"));
@@ -86,6 +85,14 @@ public class ClientTests
 		Assert.IsTrue(ApplicationManager.Instance.isGuest);
 		JsonNode character = StandIns.State()["characters"].AsArray().First(c => (string)c["accessToken"] == BackendManager.auth.accessToken);
 		StringAssert.StartsWith("Guest-", (string)character["character"]["name"]);
+
+		// A guest's real-money purchase is refused before the store is asked.
+		RunUntil(() => SceneManager.GetActiveScene().name == "hangar" && UIStore.Instance != null);
+		ConsoleDevice.Enqueue("store ShowFromHangar");
+		RunUntil(() => GameObject.Find("offer-540cry") != null);
+		ConsoleDevice.Enqueue("offer-540cry Purchase");
+		RunUntil(() => Shown("UIGlobalDialogWindow"));
+		Assert.AreEqual(I2.Loc.LocalizationManager.GetTermTranslation("not-auth-purchase"), Dialog("UIGlobalDialogWindow").contentText.text);
 	}
 
 	[Test]

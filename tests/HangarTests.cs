@@ -402,7 +402,7 @@ public class HangarTests
 	public void C13_ABattlePushOpensThatBattlesResult()
 	{
 		string battleId = PushBattle(true, 5, 2);
-		OneSignal.Push(new Dictionary<string, object> { { "battleId", battleId } }, false);
+		Type("push Received battleId " + battleId);
 		RunUntil(() => UIDetailedBattleResult.Instance.isOpen && Overlay() == 0f, what: "the battle result");
 		UIDetailedBattleResult result = UIDetailedBattleResult.Instance;
 		Assert.That(result.shipsDestroyedLabel.text, Is.EqualTo("5"));
@@ -419,11 +419,15 @@ public class HangarTests
 		UIDetailedBattleResult.Instance.Open(UserManager.Instance.userInfo.GetBattle(battleId));
 		RunFrames(20);
 		int credits = (int)Character()["character"]["credits"];
+		// A tapped push is kept for the hangar's next refresh, here the bonus's: the weekly tournament's opens the weekly top.
+		Type("push Opened weeklyTournament 1");
 		Type("battle-result GetBonus");
 		RunUntil(() => UIDetailedBattleResult.Instance.standardBonusButton.interactable == false && Overlay() == 0f, 600, "the bonus");
 		JsonNode battle = Character()["battles"].AsArray().First(b => (string)b["_id"] == battleId);
 		Assert.That((bool)battle["bonus"], Is.True);
 		Assert.That((int)Character()["character"]["credits"], Is.EqualTo(credits + (int)((int)battle["credits"] * 0.3)));
+		RunUntil(() => Find<UIPilotsCommunity>("pilots-community").isOpen && Alpha("weekly-top") == 1f, what: "the weekly top");
+		Type("pilots-community Hide");
 
 		// An ad that cannot show (another one still playing) calls back with a failure: the error notice closes the
 		// overlay (J6).

@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games SDK (GooglePlayGames, GooglePlayGames.BasicApi): signs in the machine's user;
-// a test sets PlayGamesPlatform.signInFails to make sign-in fail.
+// with STANDIN_SIGNIN_FAILS=1 in the environment every sign-in fails.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -46,9 +46,6 @@ namespace GooglePlayGames
 
 	public class PlayGamesPlatform : ISocialPlatform
 	{
-		// When set, every sign-in fails, as with no account or no network.
-		public static bool signInFails;
-
 		public static bool DebugLogEnabled { get; set; }
 
 		private static PlayGamesPlatform instance;
@@ -90,7 +87,8 @@ namespace GooglePlayGames
 
 		public void Authenticate(Action<bool> callback)
 		{
-			if (signInFails)
+			// As with no account or no network.
+			if (Environment.GetEnvironmentVariable("STANDIN_SIGNIN_FAILS") == "1")
 			{
 				Log("sign-in failed");
 				callback(false);

@@ -249,15 +249,36 @@ public class TrainingTarget : MonoBehaviour
 /// <summary>
 /// Stand-in for the touch screen: the console drags or taps the HUD control it sits on, as a finger would.
 /// `hud-cursor Drag "dx dy"` steers (screen pixels), `hud-throttle Drag "0 dy"` moves the throttle, and
-/// `hud-throttle Click` taps the throttle button.
+/// `hud-throttle Click` taps the throttle button. `hud-cursor Follow` is a finger held on the cursor: every frame it
+/// drags the cursor onto the tutorial's marked point or target, leading a moving one, until a drag replaces it.
 /// </summary>
 public class TouchScreen : MonoBehaviour
 {
+	// How far beyond the aim point the finger goes, and how much of its rate of closing (per second) it takes off.
+	const float FOLLOW_GAIN = 3f;
+	const float FOLLOW_DAMPING = 0.5f;
+
+	private bool m_following;
+	// Where the aim point was off the nose in the last frame (ship axes).
+	private Vector3 m_lastOffset;
+
 	public void Drag(string delta)
 	{
+		m_following = false;
 		string[] parts = delta.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+		Drag(new Vector2(float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	public void Follow()
+	{
+		m_following = true;
+		m_lastOffset = Vector3.zero;
+	}
+
+	private void Drag(Vector2 delta)
+	{
 		PointerEventData data = new PointerEventData();
-		data.delta = new Vector2(float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+		data.delta = delta;
 		foreach (IDragHandler handler in GetComponents<IDragHandler>())
 		{
 			handler.OnDrag(data);
@@ -266,6 +287,29 @@ public class TouchScreen : MonoBehaviour
 		{
 			handler.OnEndDrag(data);
 		}
+	}
+
+	private void Update()
+	{
+		if (!m_following || PlayerInput.Instance == null || Time.deltaTime <= 0f)
+		{
+			return;
+		}
+		TutorialMission[] missions = FindObjectsOfType<TutorialMission>();
+		Transform marked = missions.Length == 0 ? null : TutorialConsoleScreen.Marked(missions[0]);
+		if (marked == null)
+		{
+			return;
+		}
+		// The ship swings past a heading it is turned to: the finger goes beyond the aim point while it is off the
+		// nose and eases back as it closes.
+		Transform ship = PlayerInput.Instance.spaceShip.transform;
+		Vector3 offset = ship.InverseTransformDirection((TutorialConsoleScreen.AimPoint(marked) - ship.position).normalized);
+		Vector3 closing = (offset - m_lastOffset) / Time.deltaTime;
+		m_lastOffset = offset;
+		offset.x = offset.x * FOLLOW_GAIN + closing.x * FOLLOW_DAMPING;
+		offset.y = offset.y * FOLLOW_GAIN + closing.y * FOLLOW_DAMPING;
+		Drag(TutorialConsoleScreen.DragTo(ship.position + ship.TransformDirection(offset)));
 	}
 
 	public void Click()
@@ -311,8 +355,9 @@ public class TutorialConsoleScreen : MonoBehaviour
 		if (marked != null && Time.time >= m_nextMarker)
 		{
 			m_nextMarker = Time.time + (m_state == TutorialMission.TutorialState.attackingTheTarget ? 1f : 3f);
-			Debug.LogFormat("[screen] marker {0}, {1:F0} m: type \"hud-cursor Drag {2}\"", marked.name,
-				Vector3.Distance(marked.position, PlayerInput.Instance.spaceShip.transform.position), DragTo(AimPoint(marked)));
+			Vector2 drag = DragTo(AimPoint(marked));
+			Debug.LogFormat("[screen] marker {0}, {1:F0} m: type \"hud-cursor Drag {2}\" or \"hud-cursor Follow\"", marked.name,
+				Vector3.Distance(marked.position, PlayerInput.Instance.spaceShip.transform.position), string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F0} {1:F0}", drag.x, drag.y));
 		}
 	}
 
@@ -321,18 +366,19 @@ public class TutorialConsoleScreen : MonoBehaviour
 		switch (state)
 		{
 			case TutorialMission.TutorialState.changingDirection:
-				return "aim at the marked points: \"hud-cursor Drag <dx> <dy>\"";
+				return "aim at the marked points: \"hud-cursor Drag <dx> <dy>\", or hold the cursor on them: \"hud-cursor Follow\"";
 			case TutorialMission.TutorialState.changingThrottle:
 				return "full throttle: \"hud-throttle Drag 0 216\" (or hold \"key W\")";
 			case TutorialMission.TutorialState.changingForsage:
 				return "afterburner: \"key LeftShift\" (or \"hud-throttle Click\")";
 			case TutorialMission.TutorialState.navigationProcess:
 			case TutorialMission.TutorialState.toFiringRangeProcess:
-				return "fly to the marked point: \"hud-throttle Drag 0 216\", steer with \"hud-cursor Drag <dx> <dy>\"";
+				return "fly to the marked point: \"hud-throttle Drag 0 216\", steer with \"hud-cursor Drag <dx> <dy>\" or \"hud-cursor Follow\"";
 			case TutorialMission.TutorialState.attackTheTarget:
-				return "steer the target under the cursor and hold it there until it is locked; \"key E\" retargets";
+				return "steer the target under the cursor and hold it there until it is locked (\"hud-cursor Follow\"); \"key E\" retargets";
 			case TutorialMission.TutorialState.attackingTheTarget:
-				return "destroy the target: keep it under the cursor, \"key Space\" fires (auto-fire on lock)";
+				return "destroy the target: \"hud-cursor Follow\" keeps it under the cursor; close in at full throttle (\"hud-throttle Drag 0 216\"), "
+					+ "stop (\"hud-throttle Drag 0 -216\") once the marker shows it within 450 m and let it come; auto-fire shoots on lock, \"key Space\" by hand";
 			case TutorialMission.TutorialState.weaponsReloadingProcess:
 				return "reload: type \"weapon-marker(Clone) Reload\" (the weapon marker's button)";
 			case TutorialMission.TutorialState.finish:
@@ -388,7 +434,7 @@ public class TutorialConsoleScreen : MonoBehaviour
 	}
 
 	/// <summary>The drag (in screen pixels, as HUDControlCursor scales it) that turns the ship's heading to a point.</summary>
-	public static string DragTo(Vector3 position)
+	public static Vector2 DragTo(Vector3 position)
 	{
 		HUDControlCursor cursor = HUDController.Instance.controlCursor;
 		// The cursor stands for a heading (from the ship), as HUDControlCursor projects it.
@@ -401,6 +447,6 @@ public class TutorialConsoleScreen : MonoBehaviour
 			offset = -offset.normalized * Screen.height;
 		}
 		float scale = Screen.height * 0.01f * PlayerPrefs.GetFloat("control-sensivity", 0.5f) * (PlayerPrefs.GetInt("invert-vertical") == 1 ? -1 : 1);
-		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F0} {1:F0}", offset.x / Mathf.Abs(scale), offset.y / scale);
+		return new Vector2(offset.x / Mathf.Abs(scale), offset.y / scale);
 	}
 }

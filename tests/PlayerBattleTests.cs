@@ -92,7 +92,7 @@ public class PlayerBattleTests
 	[Test]
 	public void WithAutoShootingTheShipFiresOnALockedEnemyUnderTheCrosshair()
 	{
-		// The game's default, which the tutorial's test turns off; Init reads it again.
+		// The game's default, which these tests turn off; Init reads it again.
 		PlayerPrefs.SetInt("auto-shooting", 1);
 		PlayerInput.Instance.Init();
 		SpaceShipFighter enemy = Enemy(new Vector3(0f, 0f, 400f));

@@ -119,10 +119,9 @@ public class ConsumablesManager : MonoBehaviour
             // wait for response from backend before sending another request
             waitingForResponse = true;
 
-            // The flag is set before the request and cleared only in the success callback; the
-            // error argument is null, so a failed request leaves it set and blocks all further
-            // spending.
-            BackendManager.SpendConsumables(ConsumableTypeMethods.GetDBName(consumableType),null,delegate(HttpCharacter character)
+            // The flag is set before the request and cleared when it answers, success or error, so
+            // a failed request does not block all further spending.
+            BackendManager.SpendConsumables(ConsumableTypeMethods.GetDBName(consumableType),delegate { waitingForResponse = false; },delegate(HttpCharacter character)
             {
                 BackendManager.UpdateProfileData(character, true);
                 // Cleared after the profile update so a check made in between still sees the old

@@ -72,10 +72,11 @@ public class UIGlobalLoadingScreen : UIObject {
     }
 
     public static void HideScreen(float speed, Action callback) {
-        // With no splash the callback runs here immediately and again when the parallel fades
-        // complete, so callers can see it twice.
+        // With no splash the callback runs here immediately, and only here: the parallel fades
+        // then complete with nothing left to call.
         if (m_instance.m_currentSplash == null && callback != null) {
             callback();
+            callback = null;
         }
 
         Corousync.WaitForComplete(() => {

@@ -49,13 +49,14 @@ public class UIPilotsBattleStatystics : MonoBehaviour, IDisplayable<UIBattleStat
         }
 
         // This instance of the prefab is checked for the display interface, and every line is then
-        // cloned from it.
+        // cloned from it; it is destroyed once the lines are made.
         GameObject prefabTemplate = Instantiate(m_resourceLoader.Load(templatePath, false));
 
         IDisplayable<UIBattleStatisticTopData> template = prefabTemplate.GetComponent<IDisplayable<UIBattleStatisticTopData>>();
 
         if (template == null)
         {
+            Destroy(prefabTemplate);
             throw new System.Exception("Loaded object is not IDisplayable<UIBattleStatisticTopData>");
         }
 
@@ -73,6 +74,8 @@ public class UIPilotsBattleStatystics : MonoBehaviour, IDisplayable<UIBattleStat
             currentLine.GetComponent<IDisplayable<UIBattleStatisticTopData>>().Display(data[i]);
             pilotLines.Add(currentLine);
         }
+
+        Destroy(prefabTemplate);
     }
 
     public void Clean()

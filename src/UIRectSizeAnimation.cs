@@ -50,10 +50,11 @@ public class UIRectSizeAnimation : MonoBehaviour
             return;
         }
 
-        // already moving
+        // already moving: the new height replaces the old one, and every queued callback runs when
+        // it is reached
         if (resizeProcess != null)
         {
-            return;
+            StopCoroutine(resizeProcess);
         }
 
         resizeProcess = StartCoroutine(ShowProcess(height, time, () =>

@@ -421,7 +421,9 @@ public class UIStore : UIWindow {
 						() =>
 						{
 							// Retry starts over from the top, so the balance is checked again and
-							// the confirmation dialog reopens.
+							// the confirmation dialog reopens. The overlay is hidden first, since
+							// cancelling that dialog leaves it as it is.
+							UIGlobalOverlayProcessing.Show(0f, null);
 							PurchaseCR(productId);
 						});
 					}, _character =>
@@ -581,7 +583,9 @@ public class UIStore : UIWindow {
 						() =>
 						{
 							// Retry re-runs the whole flow, including the balance check and the
-							// confirmation.
+							// confirmation. The overlay is hidden first, since cancelling that
+							// dialog leaves it as it is.
+							UIGlobalOverlayProcessing.Show(0f, null);
 							License(licenseId);
 						});
 					}, _character =>

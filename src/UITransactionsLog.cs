@@ -38,7 +38,18 @@ public class UITransactionsLog : UIObject
             UITransactionsLogButton item = Instantiate(template);
             item.transform.SetParent(transform.GetChild(0));
             item.transform.localScale = new Vector3(1f, 1f, 1f);
-            item.Init(transaction);
+            try
+            {
+                item.Init(transaction);
+            }
+            catch (Exception exc)
+            {
+                // Init parses the date too: an entry whose date cannot be read is logged and dropped
+                // here, so the rest of the list and the unread marker still go on.
+                Debug.LogWarningFormat("{0} {1} - {2}: {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, exc.Message);
+                Destroy(item.gameObject);
+                continue;
+            }
 
             // Only while closed do new entries raise the unread marker; an open log is being read
             // already.

@@ -164,6 +164,18 @@ public class ClientTests
 		RunUntil(() => AppMetrica.reports.Contains("event Open Google Play Link"));
 	}
 
+	[Test]
+	public void HidingTheLoadingScreenWithNoSplashCallsBackOnce()
+	{
+		Services();
+		int calls = 0;
+		UIGlobalLoadingScreen.HideScreen(0.1f, () => calls++);
+		RunUntil(() => calls > 0);
+		for (int frame = 0; frame < 60; frame++)
+			EngineLoop.RunFrame();
+		Assert.AreEqual(1, calls);
+	}
+
 	// The persistent services of init with no start-screen chain running.
 	static void Services()
 	{

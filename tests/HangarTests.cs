@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading;
 using I2.Loc;
 using NUnit.Framework;
@@ -351,6 +352,8 @@ public class HangarTests
 		Assert.That(Rows("weekly-top"), Does.Contain(name));
 		Type("pilots-community Hide");
 		RunFrames(30);
+		// Each refresh's lists leave no row copy of their own behind in the scene.
+		Assert.That(UnityEngine.Object.FindObjectsOfType<UIBattleStatisticTopEntity>().Count(r => r.transform.parent == null), Is.Zero);
 	}
 
 	[Test, Order(11)]
@@ -644,6 +647,39 @@ public class HangarTests
 		PlayerPrefs.DeleteKey("invert-vertical");
 		PlayerPrefs.DeleteKey("auto-shooting");
 		PlayerPrefs.DeleteKey("verticalSync");
+	}
+
+	[Test, Order(26)]
+	public void AStoredTransactionWithAnUnreadableDateIsSkippedAndTheRestListed()
+	{
+		// The stored copy, which a 304 answers with, gets one entry whose date cannot be read.
+		string key = BackendManager.instance.Host + "/transaction";
+		Refresh(true);
+		int count = Character()["transactions"].AsArray().Count;
+		PlayerPrefs.SetString(key, new Regex("\"date\":\"[^\"]*\"").Replace(PlayerPrefs.GetString(key), "\"date\":\"no date\"", 1));
+		PlayerPrefs.DeleteKey("transactions-log");
+		Refresh(true);
+		RunFrames(2);
+		PlayerPrefs.DeleteKey(key);
+		Assert.That(GameObject.Find("transactions-log").transform.GetChild(0).childCount, Is.EqualTo(count - 1));
+		Assert.That(UITransactionsLog.unreaded, Is.True);
+	}
+
+	[Test, Order(27)]
+	public void ARefusedPurchaseRetriedThenCancelledClosesTheOverlay()
+	{
+		foreach (string line in new[] { "store PurchaseCR 100000cr", "store License 1day" })
+		{
+			// The hangar's copy holds the CRY, the backend none: the backend refuses.
+			Give(250 - (int)Character()["character"]["crystallit"], 0);
+			StandIns.Give(Token(), -250, 0);
+			Type(line);
+			Answer("OnActionButton");
+			StringAssert.StartsWith(Term("error").ToUpper(), Answer("OnActionButton"));
+			Answer("OnCloseButton");
+			RunUntil(() => Overlay() == 0f, 120, "the overlay closed after " + line);
+		}
+		Refresh(false);
 	}
 
 	// ------------------------------------------------------------------------------------------------ helpers

@@ -142,6 +142,11 @@ public class PlayerBattleTests
 		EngineLoop.RunFrame();
 		other.networkBehaviour.RpcConsumable((int)ConsumableType.Repair);
 		RunUntil(() => other.currentHullArmor > hull + 100f, 600);
+
+		// The backend refused the pilot's spend: the refusal frees the kits, and a shield kit can be used.
+		UserManager.Instance.userInfo.shieldkit = 1;
+		ConsumablesManager kits = player.GetComponent<ConsumablesManager>();
+		RunUntil(() => kits.GetConsumableEffect(ConsumableType.ShieldCharge) != null, 600, "a shield kit used", () => ConsoleDevice.Enqueue("hud-shield-kit Use"));
 	}
 
 	[Test]

@@ -35,12 +35,15 @@ public class ApplicationManager : MonoBehaviour
 
     public void Awake()
     {
-        // The first instance wins. Destroy is deferred to the end of the frame, so the rest of
-        // Awake still runs on a duplicate.
+        // The first instance wins. Destroy is deferred to the end of the frame, so a duplicate
+        // returns here and leaves the push handlers with the first.
         if (Instance == null)
             Instance = this;
         else
+        {
             Destroy(gameObject);
+            return;
+        }
         
         // Start runs InitAsClient or InitAsServer, and any StartHost or client connection they
         // lead to uses these connection settings.
@@ -288,7 +291,7 @@ public class ApplicationManager : MonoBehaviour
         // sets allowSceneActivation on the operation it receives.
         asyncOperation.allowSceneActivation = allowSceneActivation;
 
-        while (asyncOperation.progress != 0.9f)
+        while (asyncOperation.progress < 0.9f)
         {
             if (progress != null)
                 progress(asyncOperation.progress);

@@ -112,7 +112,7 @@ public class UICharacterPanel : MonoBehaviour {
         var expLabelText = m_maxExp > 0 ? string.Format("{0} / {1}", curExp, maxExp) : curExp.ToString();
 
         expLabel.SetValue("<b><color=#00B5FFFF>" + LocalizationManager.GetTermTranslation("experience").ToUpper() + ": </color></b>" + expLabelText);
-        expRadialLabel.fillAmount = Mathf.Lerp(0, (float)m_curExp / (float)m_maxExp, progress);
+        expRadialLabel.fillAmount = Mathf.Lerp(0, m_maxExp > 0 ? (float)m_curExp / (float)m_maxExp : 1f, progress);
 
         var cr = Mathf.Lerp(0, m_cr, progress).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat);
         crLabel.SetValue(cr);

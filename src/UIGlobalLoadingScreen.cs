@@ -47,10 +47,13 @@ public class UIGlobalLoadingScreen : UIObject {
     }
 
     /// <summary>
-    /// Each call instantiates a fresh splash and overwrites the stored reference, so calling it
-    /// twice without HideScreen leaves the earlier splash object alive.
+    /// Each call instantiates a fresh splash; one still shown from an earlier call without
+    /// HideScreen is destroyed first.
     /// </summary>
     public static void ShowScreen(int id, float speed, Action callback) {
+        if (m_instance.m_currentSplash != null) {
+            GameObject.Destroy(m_instance.m_currentSplash.gameObject);
+        }
         m_instance.m_splahsId = id;
         m_instance.m_currentSplash = GameObject.Instantiate(m_instance.splash[m_instance.m_splahsId]).GetComponent<UISplash>();
         m_instance.m_currentSplash.transform.SetParent(m_instance.transform);

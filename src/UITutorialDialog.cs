@@ -32,13 +32,13 @@ public class UITutorialDialog : UIDialogWindow
 
     public static void GlobalNotify(string tutorialKey, string label, string content, string buttonLabel, Action callback)
     {
-        m_instance.toggle.isOn = false;
         // A key still at the default "false" means the tip has not been turned off; any stored
         // value, even an empty string, hides it for good.
         if (PlayerPrefs.GetString(tutorialKey, "false") == "false")
         {
             if (m_instance == null)
                 throw new Exception("Instance is null");
+            m_instance.toggle.isOn = false;
             m_instance.Notify(label, content, buttonLabel, () =>
             {
                 // The toggle is read when the dialog completes, so the player's choice made while
@@ -54,9 +54,9 @@ public class UITutorialDialog : UIDialogWindow
     public static void GlobalDialog(string tutorialKey, string label, string content, string closeButtonLabel, string actionButtonLabel, Action close, Action complete)
     {
         // The toggle is reset on every call, even when the dialog is not shown.
-        m_instance.toggle.isOn = false;
         if (m_instance == null)
             throw new Exception("Instance is null");
+        m_instance.toggle.isOn = false;
         if (PlayerPrefs.GetString(tutorialKey, "false") == "false")
         {
             if (m_instance == null)

@@ -98,13 +98,14 @@ public class HUDCombatStatistics : MonoBehaviour {
 			// A plus sign is prefixed only to positive rewards; zero or negative values are shown
 			// bare.
 			var expString = exp > 0 ? "+" : string.Empty;
+			var crString = cr > 0 ? "+" : string.Empty;
 			// Premium users get 1.5x, truncated; for example, 25 EXP becomes 37.
 			var currentExp = (int)(exp * (UserManager.Instance.userInfo.premium ? 1.5f : 1f));
 			var currentCr = (int)(cr * (UserManager.Instance.userInfo.premium ? 1.5f : 1f));
 
 			combatMessage.ShowMessageOnce(
 				LocalizationManager.GetTermTranslation("target-destroyed"),
-				$"{expString}{ currentExp }EXP {expString}{ currentCr}CR"				
+				$"{expString}{ currentExp }EXP {crString}{ currentCr}CR"				
 			);
 
 			VoiceController.PlayVoice("target_destroyed", PlayerInput.Instance.spaceShip.faction);
@@ -122,12 +123,13 @@ public class HUDCombatStatistics : MonoBehaviour {
 		
 		if (SpaceShipNetworkBehaviour.Local.netId == attackArgs.attacker) {
 			var expString = exp > 0 ? "+" : string.Empty;
+			var crString = cr > 0 ? "+" : string.Empty;
 			var currentExp = (int)(exp * (UserManager.Instance.userInfo.premium ? 1.5f : 1f));
 			var currentCr = (int)(cr * (UserManager.Instance.userInfo.premium ? 1.5f : 1f));
 
 			combatMessage.ShowMessageOnce(
 				LocalizationManager.GetTermTranslation("target-assist"),
-				$"{expString}{ currentExp }EXP {expString}{ currentCr}CR"
+				$"{expString}{ currentExp }EXP {crString}{ currentCr}CR"
 			);
 
 			// report to app metrika

@@ -266,8 +266,8 @@ public class HUDController : MonoBehaviour {
         speed.text = ((int)spaceShipFighter.spaceShipPhysicalBasedModel.GetLocalVelocity().z).ToString();
         shipOrientation.localRotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, spaceShipFighter.transform.rotation.eulerAngles.z));
 
-        // Lock, scan and fire-range flags are shared across weapons, so with several weapons the
-        // last one checked in a frame sets the state.
+        // Lock and scan flags are shared across weapons, so with several weapons the last one
+        // checked in a frame sets the state; fire range holds while any predictive weapon is on target.
         for (int i = 0; i < weaponMarkers.Length; i++) {
             HUDWeaponMarker weaponMarker = weaponMarkers[i];
             if (weaponMarker == null)
@@ -317,7 +317,7 @@ public class HUDController : MonoBehaviour {
                     Vector2 anglesMarkerPosition = hudCamera.WorldToScreenPoint(spaceShipFighter.weapons[i].GetTurretDirection);
                     weaponAim.rectTransform.position = anglesMarkerPosition;
                     
-                    var legacyFireRange = spaceShipFighter.weapons[i].GetTargetIsUnderCrosshair();
+                    var legacyFireRange = spaceShipFighter.CheckWeaponOnTarget();
                     if (legacyFireRange != this.fireRange)
                     {
                         this.fireRange = legacyFireRange;

@@ -137,7 +137,7 @@ public partial class HUDCounterElement : MonoBehaviour {
         
         Vector3 worldPosition = Camera.WorldToScreenPoint(attachObject.position);
         // Text sits 25 px above the object's screen point plus the accumulated rise.
-        currentPosition.Set(worldPosition.x, worldPosition.y + DEFAULT_POSITION.y + currentGravity, 0.0f);
+        currentPosition.Set(worldPosition.x, worldPosition.y + DEFAULT_POSITION.y + currentGravity, worldPosition.z);
         textRectTranform.position = currentPosition;
     }
 

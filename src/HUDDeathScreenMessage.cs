@@ -135,9 +135,9 @@ public class HUDDeathScreenMessage : HUDCombatMessage
         float currentTimer = Time.time;
         while (currentTimer + 7f > Time.time)
         {
-            // Adding 1 makes "F0" round the shown number from 8 down to 1 instead of ending at 0.
-            // For example, 2.6 s into the loop it computes 7 + 1 − 2.6 = 5.4, which shows as "5".
-            seconMessage.text = LocalizationManager.GetTermTranslation("to-battle-through") + " " + (7f + 1.0f - (Time.time - currentTimer)).ToString("F0");
+            // Rounding the seconds left up shows 7 down to 1 instead of ending at 0.
+            // For example, 2.6 s into the loop 7 − 2.6 = 4.4 s are left, which shows as "5".
+            seconMessage.text = LocalizationManager.GetTermTranslation("to-battle-through") + " " + Mathf.Ceil(7f - (Time.time - currentTimer)).ToString("F0");
             yield return null;
         }
     }

@@ -186,7 +186,7 @@ public class HUDMarkersController : MonoBehaviour
 
     public void DestroyMarker()
     {
-        DestroyMarker();
+        DestroyAllMarkers();
     }
 
     public void DestroyMarker(SpaceObject owner)

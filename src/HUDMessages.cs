@@ -60,6 +60,7 @@ public class HUDMessages : MonoBehaviour
     {
         lockedAudio.Stop();
         inFireRangeAudio.Stop();
+        m_target = null;
 
         if (targetIsLostRemoveCallbak != null)
         {

@@ -35,7 +35,7 @@ public class HUDObjectsMarker : MonoBehaviour
     public void Init(SpaceObject inputOwner, Transform inputArrow)
     {
         bodyAnimation = body.GetComponent<Animation>();
-        arrowAnimation = arrow.GetComponent<Animation>();
+        arrowAnimation = inputArrow.GetComponent<Animation>();
         progressAnimation = progress.GetComponent<Animation>();
 
         owner = inputOwner;

@@ -247,6 +247,9 @@ public class HUDTargetMarker : MonoBehaviour
 
     public void LateUpdate()
     {
+        if (target == null || HUDMarkersController.Instance == null || HUDMarkersController.Instance.gameCamera == null)
+            return;
+
         RaycastHit hit;
         // The raycast skips layer 10. Only a first hit on layer 9 or 11 counts as line of sight.
         Physics.Raycast(HUDMarkersController.Instance.gameCamera.transform.position, target.transform.position - HUDMarkersController.Instance.gameCamera.transform.position, out hit, 50000, ~(1 << 10));

@@ -30,9 +30,9 @@ public class HUDWeaponMissilesMarker : HUDWeaponMarker
 
         chargeCountValue = count;
 
-        // Rebuilds the images only when the list is missing or shorter than maxCount. A shorter
-        // maxCount keeps the old, longer list.
-        if (missilesList == null || missilesList.Count < maxCount)
+        // Rebuilds the images only when the list is missing or shorter than maxCount (at most
+        // ELEMENT_MAX). A shorter maxCount keeps the old, longer list.
+        if (missilesList == null || missilesList.Count < Mathf.Min(maxCount, ELEMENT_MAX))
         {
             if(missilesList == null)
             {
@@ -49,19 +49,19 @@ public class HUDWeaponMissilesMarker : HUDWeaponMarker
                 missilesList.Clear();
             }
 
-            // The check comes after Add, so at most ELEMENT_MAX + 1 images are made; maxCount 10
-            // gives 7.
+            // The check comes after Add, so at most ELEMENT_MAX images are made; maxCount 10
+            // gives 6.
             for (int i = 0; i < maxCount; i++)
             {
                 Image newItem = Instantiate(missileReference.gameObject, container).GetComponent<Image>();
                 RectTransform rect = newItem.GetComponent<RectTransform>();
-                rect.SetParent(newItem.transform);
+                rect.SetParent(container);
 
                 newItem.gameObject.SetActive(true);
                 missilesList.Add(newItem);
 
                 //HUD balance temporaly:
-                if (i >= ELEMENT_MAX)
+                if (i + 1 >= ELEMENT_MAX)
                 {
                     break;
                 }

@@ -115,6 +115,26 @@ public class PlayerBattleTests
 	}
 
 	[Test]
+	public void TheHudShowsTheFireRangeWhileEitherGunIsOnTheEnemyAndATapClearsTheMarkers()
+	{
+		// The two fixed guns sit 1.5 m either side of the axis: an enemy 6 m to the left is under the left one's crosshair alone.
+		Enemy(new Vector3(-6f, 0f, 400f));
+		RunUntil(() => player.weapons[0].GetTargetIsUnderCrosshair(), 300);
+		Assert.IsFalse(player.weapons[1].GetTargetIsUnderCrosshair());
+		EngineLoop.RunFrame();
+		Assert.IsTrue(HUDController.Instance.weaponAnimAnimator.GetBool("Locked"));
+
+		// The markers' parameterless DestroyMarker, as a button would call it.
+		Assert.Greater(HUDMarkersController.markers.Count, 0);
+		ConsoleDevice.Enqueue("hud-markers DestroyMarker");
+		EngineLoop.RunFrame();
+		foreach (System.Collections.DictionaryEntry marker in HUDMarkersController.markers)
+		{
+			Assert.IsTrue((HUDTargetMarker)marker.Value == null);
+		}
+	}
+
+	[Test]
 	public void ARepairKitRestoresTheHullOnTheHostsCopy()
 	{
 		// A signed-in pilot with a kit (the stand-in backend does not know this one: the kit is used all the same).

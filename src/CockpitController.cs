@@ -99,7 +99,7 @@ public partial class CockpitController : MonoBehaviour {
 	}
 
 	private void FixedUpdate() {
-		if (PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody == null)
+		if (PlayerInput.Instance.spaceShip == null || PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody == null)
 			return;
 
 		Vector3 localAngularVelocity = PlayerInput.Instance.spaceShip.transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.angularVelocity) + randomVector;

@@ -10,7 +10,7 @@ public class FXGateHalo : MonoBehaviour
 	// Use this for initialization
 	public void Start () 
 	{
-		m_renderer.GetComponent<MeshRenderer>();
+		if (m_renderer == null) m_renderer = GetComponent<MeshRenderer>();
 		// .material gives this renderer its own copy, so scrolling leaves shared materials alone.
 		m_offset = m_renderer.material.GetTextureOffset("_MainTex");
 	}

@@ -202,9 +202,10 @@ public class ForceShield : MonoBehaviour{
 	
 	void OnDestroy(){
 		if(inside){
-			// Also destroys the inside mesh cached in the shared dictionary, which then keeps the
-			// destroyed entry.
-			Destroy(inside.GetComponent<MeshFilter>().mesh);
+			// The inside mesh cached in the shared dictionary stays for the other shields; only a
+			// copy of this shield's own is destroyed.
+			Mesh insideMesh = inside.GetComponent<MeshFilter>().mesh;
+			if(!insideMeshes.ContainsValue(insideMesh)) Destroy(insideMesh);
 		}
 		if(baseMaterial){
 			Destroy(baseMaterial);

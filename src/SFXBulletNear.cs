@@ -10,7 +10,7 @@ public class SFXBulletNear : SFXPlayer
 	/// </summary>
 	public void OnTriggerEnter(Collider collider)
 	{
-		if ((collider.gameObject.layer == 15) && (projectile.owner.networkBehaviour.netId != SpaceShipNetworkBehaviour.Local.netId) && (Random.Range(0, 4) > 2))
+		if ((collider.gameObject.layer == 15) && SpaceShipNetworkBehaviour.Local != null && (projectile.owner.networkBehaviour.netId != SpaceShipNetworkBehaviour.Local.netId) && (Random.Range(0, 4) > 2))
 		{
 			Play();
 		}

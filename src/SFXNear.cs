@@ -25,9 +25,8 @@ public class SFXNear : MonoBehaviour
                 {
                     return;
                 }
-				// This ship branch reads the local ship without a null check, unlike the charge
-				// branch.
-				if( ( ship.velocity - SpaceShipNetworkBehaviour.Local.owner.velocity ).magnitude < 30f )
+				// With no local ship (a server, or before the spawn) there is no one to hear it.
+				if( SpaceShipNetworkBehaviour.Local == null || ( ship.velocity - SpaceShipNetworkBehaviour.Local.owner.velocity ).magnitude < 30f )
                 {
                     return;
                 }

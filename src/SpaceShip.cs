@@ -110,6 +110,11 @@ public class SpaceShip : SpaceObject
             ForsageModeEvent(forsage);
         }
         SetThrottle(1f);
+        // A burn started again replaces the running one, so only the newest can be cancelled.
+        if (m_forsageProcess != null)
+        {
+            StopCoroutine(m_forsageProcess);
+        }
         m_forsageProcess = StartCoroutine(ForsageProcess(Time.time));
         
     }

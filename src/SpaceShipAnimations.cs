@@ -21,7 +21,7 @@ public class SpaceShipAnimations : MonoBehaviour
 
     void Start ()
     {
-        fighterShip = (SpaceShipFighter)shpaceShip;
+        fighterShip = shpaceShip as SpaceShipFighter;
         SetSpeed(0);
 
         // The weapon effects are wired before the main-menu check, so this also happens in the
@@ -48,7 +48,7 @@ public class SpaceShipAnimations : MonoBehaviour
         while(SpaceShipNetworkBehaviour.Local == null || SpaceShipNetworkBehaviour.Local.owner == null)
             yield return null;
             
-        if (SpaceShipNetworkBehaviour.Local.owner != (SpaceShipFighter)shpaceShip || Utilities.IsMainMenu())
+        if (SpaceShipNetworkBehaviour.Local.owner != fighterShip || Utilities.IsMainMenu())
         {
             Destroy(this);
         }    

@@ -68,13 +68,14 @@ public class WeaponAutomaticTurret : MonoBehaviour
                         serachingDistance = radar.lockingRange;
 
                     float minDistance = float.MaxValue;
+                    // The target is picked afresh each scan, so one gone out of range or disabled is dropped.
+                    currentTarget = null;
 
                     foreach (System.Collections.DictionaryEntry targetObject in SpaceObject.spaceObjects)
                     {
-                        // Any non-fighter entry ends the whole Update for this frame, including
-                        // aiming below.
+                        // Only fighters are candidates; other space objects are skipped.
                         if (!targetObject.Value.GetType().Equals(typeof(SpaceShipFighter)))
-                            return;
+                            continue;
                         SpaceShip ship = (SpaceShip)targetObject.Value;
 
                         if (!ship.enabled)
@@ -95,7 +96,7 @@ public class WeaponAutomaticTurret : MonoBehaviour
 
                     if (checkObstacle && currentTarget != null)
                     {
-                        searchObstacleTime += Time.deltaTime;
+                        searchObstacleTime += searchingTime;
 
                         // The line-of-sight ray is cast at most every 0.5 s; the previous result
                         // holds between casts.

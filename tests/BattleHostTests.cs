@@ -130,6 +130,24 @@ public class BattleHostTests
 	}
 
 	[Test]
+	public void FlyBySoundsOnTheHostWhereNoPlayerListens()
+	{
+		StartHost(600, true);
+		Bot(7).spaceShipPhysicalBasedModel.rigidBody.velocity = new Vector3(0f, 0f, 100f);
+		EngineLoop.RunFrame();
+		// A fast ship passes another's trigger, and a pilot's projectile a dynamic object: the host has no local player.
+		Bot(6).GetComponentInChildren<SFXNear>(true).OnTriggerEnter(Bot(7).GetComponent<Collider>());
+		GameObject sound = new GameObject("projectile-sound");
+		sound.SetActive(false);
+		SFXBulletNear near = sound.AddComponent<SFXBulletNear>();
+		near.projectile = new GameObject("projectile").AddComponent<Projectile>();
+		near.projectile.owner = Bot(7);
+		GameObject dynamic = new GameObject("dynamic");
+		dynamic.layer = 15;
+		near.OnTriggerEnter(dynamic.AddComponent<SphereCollider>());
+	}
+
+	[Test]
 	public void KillAndAssistAreScoredByDamageShare()
 	{
 		StartHost(600, true);

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -112,6 +113,90 @@ public class PlayerBattleTests
 		ConsoleDevice.Enqueue("key E");
 		EngineLoop.RunFrame();
 		RunUntil(() => player.currentTarget == enemy, 300);
+	}
+
+	[Test]
+	public void AnAfterburnerPressedAgainIsCancelledWhole()
+	{
+		ConsoleDevice.Enqueue("key LeftShift");
+		RunUntil(() => player.forsage, 60);
+		float fuel = player.currentFuel;
+		ConsoleDevice.Enqueue("key LeftShift");
+		RunUntil(() => player.currentFuel < fuel - 10f, 60);
+		// A tutorial step stops the ship at once, the burn or not.
+		PlayerInput.Instance.SetThrottleForce(0f);
+		float end = Time.time + player.spaceShipPhysicalBasedModel.forsageTime + 0.5f;
+		RunUntil(() => Time.time > end, 600);
+		Assert.IsFalse(player.forsage);
+		Assert.AreEqual(0f, player.throttle);
+	}
+
+	[Test]
+	public void AnAutomaticTurretTakesTheNearestEnemyPastTheTrainingTargetsAndDropsItWhenItIsOut()
+	{
+		SpaceShipFighter enemy = Enemy(new Vector3(0f, 0f, 600f));
+		// The turret aims the gun in the sight's place.
+		enemy.GetComponentInChildren<SightingSystem>().enabled = false;
+		Weapon gun = enemy.weapons[0];
+		WeaponAutomaticTurret turret = gun.gameObject.AddComponent<WeaponAutomaticTurret>();
+		typeof(WeaponAutomaticTurret).GetField("weapon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(turret, gun);
+		RunUntil(() => gun.target == player, 60);
+		player.ApplyDamage(new AttackArgs { damage = player.shieldCapacity + player.hullArmor, receiver = player.networkBehaviour.netId });
+		RunUntil(() => !ReferenceEquals(gun.target, player), 60);
+	}
+
+	/// <summary>Exceptions the game logs while the action runs.</summary>
+	static string Errors(Action run)
+	{
+		string errors = "";
+		Application.LogCallback onLog = (condition, stack, type) => errors += type == LogType.Exception ? condition + stack + "\n" : "";
+		Application.logMessageReceived += onLog;
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Application.logMessageReceived -= onLog;
+		}
+		return errors;
+	}
+
+	static ForceShield Shield()
+	{
+		GameObject shell = new GameObject("shield");
+		shell.AddComponent<MeshFilter>().sharedMesh = PlayerInput.Instance.spaceShip.GetComponentInChildren<ForceShield>().GetComponent<MeshFilter>().sharedMesh;
+		shell.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("FXV/FXVShield"));
+		ForceShield shield = shell.AddComponent<ForceShield>();
+		shield.renderSides = ForceShield.FXVRenderSidesOptions.OUTSIDE_AND_INSIDE;
+		return shield;
+	}
+
+	[Test]
+	public void EffectsStartOnTheirOwnRenderersAndOnAnyShipAndShieldsKeepTheirInsideFaces()
+	{
+		string errors = Errors(() =>
+		{
+			GameObject gate = new GameObject("gate");
+			gate.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			gate.AddComponent<FXGateHalo>().speed = 1f;
+			// A ship of the plain kind, not a fighter, with its animations.
+			GameObject hull = new GameObject("hull");
+			SpaceShipAnimations animations = hull.AddComponent<SpaceShipAnimations>();
+			typeof(SpaceShipAnimations).GetField("shipAnimator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(animations, hull.AddComponent<Animator>());
+			typeof(SpaceShipAnimations).GetField("shpaceShip", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(animations, hull.AddComponent<SpaceShip>());
+
+			// A shield goes, and another of the same mesh comes.
+			ForceShield first = Shield();
+			EngineLoop.RunFrame();
+			UnityEngine.Object.Destroy(first.gameObject);
+			EngineLoop.RunFrame();
+			ForceShield second = Shield();
+			EngineLoop.RunFrame();
+			Assert.IsTrue(second.transform.Find("inside").GetComponent<MeshFilter>().sharedMesh != null, "the inside mesh is there");
+			Assert.AreNotEqual(Vector2.zero, gate.GetComponent<MeshRenderer>().material.GetTextureOffset("_MainTex"), "the halo scrolls");
+		});
+		Assert.AreEqual("", errors);
 	}
 
 	[Test]

@@ -25,8 +25,8 @@ public class HandheldCameraController : MonoBehaviour
     
     /// <summary>
     /// The try swallows any failure to resolve the attacker, such as FindLocalObject returning null
-    /// so .transform throws. When that happens, attacker keeps whatever it held before, and the
-    /// finally block still places the camera.
+    /// so .transform throws. When that happens, no attacker is tracked, and the finally block
+    /// still places the camera.
     /// </summary>
     public void Show(Vector3 position, Vector3 direction, AttackArgs attackArgs){
             try
@@ -35,7 +35,7 @@ public class HandheldCameraController : MonoBehaviour
             }
             catch
             {
-
+                attacker = null;
             }
             finally
             {

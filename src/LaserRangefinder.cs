@@ -18,6 +18,8 @@ public class LaserRangefinder : MonoBehaviour
 
 	public void Init()
 	{
+		if (eventCaster.weapon.owner == null || eventCaster.weapon.owner != SpaceShipNetworkBehaviour.Local.owner)
+			return;
 		eventCaster.startAnimationEvent += StartPreparing;
 		eventCaster.finishAnimationEvent += StopPreparing;
 	}

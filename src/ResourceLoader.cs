@@ -54,7 +54,7 @@ public class ResourceLoader : MonoBehaviour, IStorageProvider<GameObject>
 
 		foreach (DictionaryEntry pool in m_objectsGroupsPool)
 		{
-			Destroy(pool.Value as GameObject);
+			Destroy(((Transform)pool.Value).gameObject);
 		}
 
 		m_objectsGroupsPool = null;
@@ -175,6 +175,7 @@ public class ResourceLoader : MonoBehaviour, IStorageProvider<GameObject>
 			{
 				Destroy(reusable.gameObject);
 			}
+			Destroy(m_pool.gameObject);
 		}
 
 		// Both tables are replaced with empty ones, so the loader stays usable after cleaning.

@@ -53,14 +53,9 @@ public class SFXSimpleWeaponPreparing : MonoBehaviour
             sfxs.Remove(m_weaponType);
         }
 
-        // Start and finish handlers are detached only when the weapon's owner hash matches the
-        // local ship owner's hash.
-        if (!(eventCaster.weapon.owner == null) && !(SpaceShipNetworkBehaviour.Local == null)
-                                                && ((object)eventCaster.weapon.owner).GetHashCode() == ((object)SpaceShipNetworkBehaviour.Local.owner).GetHashCode())
-        {
-            eventCaster.startAnimationEvent -= StartPreparing;
-            eventCaster.finishAnimationEvent -= StopPreparing;
-        }
+        // Init attached start and finish on every weapon, so they are detached on every one.
+        eventCaster.startAnimationEvent -= StartPreparing;
+        eventCaster.finishAnimationEvent -= StopPreparing;
     }
 
     public virtual void StartPreparing()

@@ -45,12 +45,8 @@ public class SFXWeaponPreparing : MonoBehaviour
             return;
         }
 
-        if (!(eventCaster.weapon.owner == null) && !(SpaceShipNetworkBehaviour.Local == null)
-                                                && ((object)eventCaster.weapon.owner).GetHashCode() == ((object)SpaceShipNetworkBehaviour.Local.owner).GetHashCode())
-        {
-            eventCaster.startAnimationEvent -= StartPreparing;
-            eventCaster.finishAnimationEvent -= StopPreparing;
-        }
+        eventCaster.startAnimationEvent -= StartPreparing;
+        eventCaster.finishAnimationEvent -= StopPreparing;
     }
 
     public virtual void StartPreparing()

@@ -305,7 +305,9 @@ public class TutorialMission : SingleMissionManager
                                 // This case advances currentState itself, so the next press lands
                                 // on attackingTheTarget and skips attackTheTarget; the lock
                                 // callback must not expect the attackTheTarget panel to be shown.
+                                Corousync.StopTimer(currentState.ToString());
                                 currentState++;
+                                Corousync.StartTimer(currentState.ToString());
                                 break;
                             case TutorialState.attackTheTarget:
                                 HideAllInfo();

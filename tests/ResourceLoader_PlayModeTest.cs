@@ -180,9 +180,7 @@ public class ResourceLoader_PlayModeTest
 	{
 		var ex = Assert.Throws<Exception>(() =>
 		{
-			// This passes null, not an empty string, so the empty-name case is never exercised
-			// here.
-			m_resourceManager.RemoveReusableGroupFromPool(null);
+			m_resourceManager.RemoveReusableGroupFromPool("");
 		});
 		Assert.That(ex.Message, Is.EqualTo("Cache name is null or empty"));
 	}

@@ -1209,9 +1209,9 @@ public class UIOutfitting : UIWindow
 					}
 					else
 					{
-						// When a module was previewed but not bought, it stays selected so the
-						// comparison panel shows it again instead of the installed one.
-						ShowModules(m_currentSlotId, (m_selectedModule == null) ? m_currentModule : m_selectedModule, false, m_currentModule.isWeapon, delegate
+						// The slot's list reloads the installed module; one previewed but not bought
+						// stays selected, so the comparison panel shows it against the installed one.
+						ShowModules(m_currentSlotId, m_currentModule, false, m_currentModule.isWeapon, delegate
 						{
 							itemInfo.CompareModule((m_selectedModule == null) ? m_currentModule : m_selectedModule);
 							m_blockBackButton = false;

@@ -646,6 +646,29 @@ public class HangarTests
 		PlayerPrefs.DeleteKey("verticalSync");
 	}
 
+	[Test, Order(26)]
+	public void AModulePreviewedThenViewedLeavesTheFittedOneToSell()
+	{
+		// The laser fitted, the rail cannon previewed in its slot, the viewer opened and left: selling sells the laser.
+		Give(0, 10000);
+		string laser = BackendManager.GetWeaponModules().First(m => m.name == "laser-cannon")._id;
+		OpenSlot("weapon-label-0");
+		Type("item-laser-cannon OnButtonPressed");
+		Type("items-list BuySelected");
+		Answer("OnActionButton");
+		RunUntil(() => UserManager.Instance.GetCurrentShipSet().weapons[0] == laser && Overlay() == 0f, what: "the laser fitted");
+		OpenSlot("weapon-label-0");
+		Type("item-rail-cannon OnButtonPressed");
+		Type("outfitting Viewer");
+		RunFrames(30);
+		Type("outfitting OnBack");
+		RunFrames(40);
+		Type("outfitting SellModule");
+		Answer("OnActionButton");
+		RunUntil(() => (string)Character()["shipsets"][0]["weapons"][0] != laser && Overlay() == 0f, 300, "the laser sold");
+		CloseOutfitting();
+	}
+
 	// ------------------------------------------------------------------------------------------------ helpers
 
 	static void RunFrames(int count)

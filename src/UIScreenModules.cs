@@ -10,9 +10,9 @@ public class UIScreenModules : UIObject
 	{
 		ship.Init(shipset.shipId, HangarShipBuilder.loadedShip == null ? HangarShipBuilder.getShipMountingPoint : HangarShipBuilder.loadedShip.shipMarker);
 
-		// An empty ship id or this particular id gets only the ship label, without subsystem or
-		// weapon labels.
-		if(string.IsNullOrEmpty(shipset.shipId) || shipset.shipId == "57bd489b595141bc305cf5a7")
+		// An empty ship id, this particular id or no ship on the mount (an empty set previewed)
+		// gets only the ship label, without subsystem or weapon labels.
+		if(string.IsNullOrEmpty(shipset.shipId) || shipset.shipId == "57bd489b595141bc305cf5a7" || HangarShipBuilder.loadedShip == null)
 			return;
 
 		subsystems.Init(-1, shipset.subsystems, HangarShipBuilder.loadedShip.subsystemsMountingPoint);

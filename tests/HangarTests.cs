@@ -669,6 +669,21 @@ public class HangarTests
 		CloseOutfitting();
 	}
 
+	[Test, Order(27)]
+	public void ConfiguringWhileAnEmptySetIsPreviewedShowsTheSlots()
+	{
+		OpenOutfitting();
+		int empty = EmptySlot();
+		RunFrames(30);
+		Type("outfitting ShowShipsets");
+		RunUntil(() => GameObject.Find("item-shipset-" + empty) != null, what: "the ship set list");
+		Type("item-shipset-" + empty + " OnButtonPressed");
+		Type("outfitting ConfigureShipset");
+		RunFrames(30);
+		Assert.That(Alpha("screen-modules"), Is.EqualTo(1f));
+		CloseOutfitting();
+	}
+
 	// ------------------------------------------------------------------------------------------------ helpers
 
 	static void RunFrames(int count)

@@ -106,9 +106,9 @@ public class UIModuleInfoOLD : UIWidget {
         m_buttonType = buttonType;
         isBuy = buy;
 
-        // Buttons are made interactable even for a null or placeholder module. The action button
-        // then still says "buy" or "sell", and a "buy" press on an empty slot opens the module
-        // list instead.
+        // Buttons are made interactable even for a null or placeholder module, but for one the
+        // "sell" action button is turned off again below; a "buy" press on an empty slot opens
+        // the module list instead.
         DisableAll(() => {
             viewButton.SetCallback(OnButtonPressed);
             viewButton.SetParams("view");
@@ -138,6 +138,8 @@ public class UIModuleInfoOLD : UIWidget {
             if (moduleInfo == null ||
                 moduleInfo.name == "empty-weapon" ||
                 moduleInfo.name == "empty-subsystem") {
+                // An empty slot has nothing to sell.
+                actionButton.button.interactable = isBuy;
                 if (callback != null) {
                     callback();
                 }
@@ -229,6 +231,9 @@ public class UIModuleInfoOLD : UIWidget {
     /// been turned off.
     /// </summary>
     public void DisableAll(System.Action callback) {
+        // A hide still running from an earlier call is dropped, so its callback never fills the
+        // panel with an earlier module.
+        StopAllCoroutines();
         StartCoroutine(DisableProcess(callback));
     }
 

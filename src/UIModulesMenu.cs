@@ -81,7 +81,7 @@ public class UIModulesMenu : UIWidget {
 
             HttpModule module = BackendManager.GetModule(shipSetInfo.subsystems[idx]);
 
-            if (shipSetInfo.subsystems[idx] != "empty") {
+            if (module.name != "empty-subsystem") {
                 modulePrice = (module.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString();
                 moduleName = Utilities.ItemNameToLocalizedName(module.name);
             } else {
@@ -89,7 +89,7 @@ public class UIModulesMenu : UIWidget {
             }
 
             m_buttons[i] = CreateButton(transform, buttonTemplate, moduleName,
-                            $"{LocalizationManager.GetTermTranslation("weapon-mounting-point")}: {i + 1}\n{LocalizationManager.GetTermTranslation("price")}: {modulePrice}",
+                            $"{LocalizationManager.GetTermTranslation("subsystem-mounting-point")}: {idx + 1}\n{LocalizationManager.GetTermTranslation("price")}: {modulePrice}",
                             module._id, callback);
 
             m_buttons[i].type = UIModuleActionButton.ButtonType.subsystem;
@@ -132,9 +132,10 @@ public class UIModulesMenu : UIWidget {
 
     /// <summary>
     /// Null entries are skipped. This covers slots that the frame-by-frame creation has not filled
-    /// yet.
+    /// yet; that creation is stopped first, so it adds no button to the next list.
     /// </summary>
     public virtual void RemoveButtons() {
+        StopAllCoroutines();
         foreach (UIModuleActionButton button in m_buttons) {
             if (button != null) {
                 Destroy(button.gameObject);

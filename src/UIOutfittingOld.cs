@@ -741,9 +741,12 @@ public class UIOutfittingOld : UIWindow
 		
 				HangarShipBuilder.ResetShip();
 
-				// ConfigureShip clears m_blockBackButton only by ending in a state where OnBack
-				// can run again. Its own guard returns early if the mode is already modules.
-				ConfigureShip ();
+				// ConfigureShip's callback clears m_blockBackButton once the module screen is
+				// shown. Its own guard returns early if the mode is already modules.
+				ConfigureShip ( ()=>
+				{
+					m_blockBackButton = false;
+				});
 
 				openedWindows--;
                 

@@ -71,8 +71,8 @@ public class UIOutfittingWindow : UIWindowOld2
 		stringBuilder.AppendLine();
 		stringBuilder.AppendLine(ship.ToString());
 		shipDescription.text = stringBuilder.ToString();
-        sellButton.EnableButton(!showSellButton);
-        buyButton.EnableButton(showSellButton);
+        sellButton.EnableButton(showSellButton);
+        buyButton.EnableButton(!showSellButton);
 
         // The loop index becomes the slot id, so slot numbers follow the order of the weapons and
         // subsystems arrays.

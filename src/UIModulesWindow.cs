@@ -48,6 +48,9 @@ public class UIModulesWindow : UIWindowOld2
         string key = string.Empty;
         switch (windowType)
         {
+            case WindowType.ship:
+                key = "ships";
+                break;
             case WindowType.wepons:
                 key = "weapons";
                 break;

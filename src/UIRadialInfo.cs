@@ -66,6 +66,10 @@ public class UIRadialInfo : MonoBehaviour
     {
         SetMainLabel(mainLabelText);
 
+        // An animation from an earlier Compare would write its old target over the new base.
+        if (m_currnetAnimation != null)
+            StopCoroutine(m_currnetAnimation);
+
         m_currentValue = m_baseValue = baseValue;
 
         m_invert = invert;

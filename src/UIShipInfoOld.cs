@@ -275,6 +275,7 @@ public class UIShipInfoOld : UIWidget
             actionButton.SetParams("buy");
             actionButton.SetText(I2.Loc.LocalizationManager.GetTermTranslation("buy"));
             actionButton.button.interactable = true;
+            actionButton.transform.parent.gameObject.SetActive(true);
         }
     }
 

@@ -51,8 +51,7 @@ public class UIShipShortInfo : UIWidget
         m_physicalBasedInfo = BackendManager.GetShipPhysicalBasedModel(m_shipInfo.shipPhysicalBasedModelId);        
 
         // Weapons take indices [0, weapons.Length) and subsystems follow them. Empty entries stay
-        // null. Subsystems are checked against "empty-weapon" only, so an "empty-subsystem" module
-        // is still stored.
+        // null.
         m_modules = new HttpModule[m_shipSetInfo.subsystems.Length + m_shipSetInfo.weapons.Length];        
 
         for (int i = 0; i < m_shipSetInfo.weapons.Length; i++)
@@ -67,7 +66,7 @@ public class UIShipShortInfo : UIWidget
         {
             int index = i - m_shipSetInfo.weapons.Length;
 
-            if (BackendManager.GetModule(m_shipSetInfo.subsystems[index]).name == "empty-weapon")
+            if (BackendManager.GetModule(m_shipSetInfo.subsystems[index]).name == "empty-subsystem")
                 continue;
 
             m_modules[i] = BackendManager.GetModule(m_shipSetInfo.subsystems[index]);

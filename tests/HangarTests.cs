@@ -682,6 +682,44 @@ public class HangarTests
 		Refresh(false);
 	}
 
+	[Test, Order(28)]
+	public void AModulePreviewedThenViewedLeavesTheFittedOneToSell()
+	{
+		// The laser fitted, the rail cannon previewed in its slot, the viewer opened and left: selling sells the laser.
+		Give(0, 10000);
+		string laser = BackendManager.GetWeaponModules().First(m => m.name == "laser-cannon")._id;
+		OpenSlot("weapon-label-0");
+		Type("item-laser-cannon OnButtonPressed");
+		Type("items-list BuySelected");
+		Answer("OnActionButton");
+		RunUntil(() => UserManager.Instance.GetCurrentShipSet().weapons[0] == laser && Overlay() == 0f, what: "the laser fitted");
+		OpenSlot("weapon-label-0");
+		Type("item-rail-cannon OnButtonPressed");
+		Type("outfitting Viewer");
+		RunFrames(30);
+		Type("outfitting OnBack");
+		RunFrames(40);
+		Type("outfitting SellModule");
+		Answer("OnActionButton");
+		RunUntil(() => (string)Character()["shipsets"][0]["weapons"][0] != laser && Overlay() == 0f, 300, "the laser sold");
+		CloseOutfitting();
+	}
+
+	[Test, Order(29)]
+	public void ConfiguringWhileAnEmptySetIsPreviewedShowsTheSlots()
+	{
+		OpenOutfitting();
+		int empty = EmptySlot();
+		RunFrames(30);
+		Type("outfitting ShowShipsets");
+		RunUntil(() => GameObject.Find("item-shipset-" + empty) != null, what: "the ship set list");
+		Type("item-shipset-" + empty + " OnButtonPressed");
+		Type("outfitting ConfigureShipset");
+		RunFrames(30);
+		Assert.That(Alpha("screen-modules"), Is.EqualTo(1f));
+		CloseOutfitting();
+	}
+
 	// ------------------------------------------------------------------------------------------------ helpers
 
 	static void RunFrames(int count)

@@ -168,9 +168,9 @@ public partial class SpaceObject : MonoBehaviour
         float structureDamage = 0f;
         if (currentShieldCapacity == 0f)
         {
-            // Passes the raw damage minus the shield's scaled share, so a shield factor other than
-            // 1 changes how much carries over.
-            structureDamage = ApplyStructureDamage(currentDamage - shieldDamage);
+            // Passes the raw damage minus the raw share the shield absorbed (its scaled share over
+            // the factor).
+            structureDamage = ApplyStructureDamage(currentDamage - shieldDamage / shieldDamageFactor);
         }
         if (attackCallback != null)
         {
@@ -194,7 +194,7 @@ public partial class SpaceObject : MonoBehaviour
     }
     /// <summary>
     /// Returns the scaled damage the shield actually absorbed. Example: damage 10, factor 2, shield
-    /// 6 gives 20 scaled, overflow (20-6)/2 = 7, returned 13, shield 0.
+    /// 6 gives 20 scaled, overflow (20-6)/2 = 7 raw, returned 6, shield 0.
     /// </summary>
     public float ApplyShieldDamage(float currentDamage)
     {
@@ -205,7 +205,7 @@ public partial class SpaceObject : MonoBehaviour
             {
                 var tempDamage = (damage - currentShieldCapacity) / shieldDamageFactor;
                 currentShieldCapacity = 0f;
-                damage -= tempDamage;
+                damage -= tempDamage * shieldDamageFactor;
             }
             else
             {

@@ -156,6 +156,17 @@ public class BattleHostTests
 	}
 
 	[Test]
+	public void AHitThroughAShieldThatTakesDoubleDamageCarriesTheRestToTheHull()
+	{
+		StartHost(600, true);
+		// 500 counts as 1000 against the 800 shield: the 200 left over is 100 of the hit, and the hull takes it.
+		Bot(6).shieldDamageFactor = 2f;
+		Hit(7, 6, 500f);
+		Assert.AreEqual(0f, Bot(6).currentShieldCapacity);
+		Assert.AreEqual(Bot(6).hullArmor - 100f, Bot(6).currentHullArmor, 0.01f);
+	}
+
+	[Test]
 	public void RoundEndsOnTimeWithTheEndAndVictoryBonus()
 	{
 		StartHost(3, true);

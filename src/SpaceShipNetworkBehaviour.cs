@@ -285,12 +285,16 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
 		if (receiverObject == null)
 			return;
 
-		receiverObject.GetComponent<SpaceShipNetworkBehaviour>().RpcDamage(shieldDamage, structureDamage, attackArgs);
+		receiverObject.GetComponent<SpaceShipNetworkBehaviour>().RpcFireDamage(shieldDamage, structureDamage, attackArgs);
 	}
 
 	[ClientRpc]
 	public void RpcFireDamage(float shieldDamage, float structureDamage, AttackArgs attackArgs)
 	{
+		// The host's copy burnt already in SpaceShip.FireProcess.
+		if (isServer)
+			return;
+
 		attackArgs.attackDirection *= 0;
 
 		owner.ForceApplyDamage(shieldDamage, structureDamage, attackArgs);

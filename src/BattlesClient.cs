@@ -212,8 +212,8 @@ public class BattlesClient : MonoBehaviour
   {
     string raw = Encoding.UTF8.GetString(data);
 
-    // json separation
-    string[] separateJson = Regex.Split(raw, "({.+?})");
+    // json separation: an object runs to the brace that closes it, past nested objects and strings
+    string[] separateJson = Regex.Split(raw, "({(?>\"(?:[^\"\\\\]|\\\\.)*\"|[^{}\"]+|{(?<d>)|}(?<-d>))*(?(d)(?!))})");
 
     foreach(var s in separateJson)
     {

@@ -72,6 +72,32 @@ public class ClientTests
 	}
 
 	[Test]
+	public void AMatchmakingMessageWithBracesInsideComesWhole()
+	{
+		SceneManager.LoadScene("boot");
+		Press("UIPrivacyPolicyWindow");
+		string said = null;
+		bool verified = false;
+		Action<BattlesChatMessage> onChat = message => said = message.message;
+		Action<BattlesStatusMessage> onStatus = message => verified = true;
+		BattlesClient.chatEvent += onChat;
+		BattlesClient.statusEvent += onStatus;
+		try
+		{
+			// Once verified, the stand-in sends the chat back to every player.
+			RunUntil(() => verified);
+			BattlesClient.Instance.Chat("{gg}");
+			RunUntil(() => said != null, 600);
+			Assert.AreEqual("{gg}", said);
+		}
+		finally
+		{
+			BattlesClient.chatEvent -= onChat;
+			BattlesClient.statusEvent -= onStatus;
+		}
+	}
+
+	[Test]
 	public void FailedSignInGoesOnAsGuestWhoCannotPurchase()
 	{
 		PlayerPrefs.SetInt("PrivacyPolicy", 1);

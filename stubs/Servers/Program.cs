@@ -734,7 +734,7 @@ static class Matchmaking
 			{
 				string text = pending + new string(chars, 0, decoder.GetChars(buffer, 0, n, chars, 0));
 				int end = 0;
-				foreach (Match m in Regex.Matches(text, @"\{[^{}]*\}"))
+				foreach (Match m in Regex.Matches(text, @"\{(?>""(?:[^""\\]|\\.)*""|[^{}""]+|\{(?<d>)|\}(?<-d>))*(?(d)(?!))\}"))
 				{
 					Handle(p, m.Value);
 					end = m.Index + m.Length;

@@ -715,11 +715,22 @@ public class BackendManager : BackendWrapper
         });
     }
 
-    public static void GetCharacterShipset(string characterId, Action<Exception> error, Action<HttpShipset> callback)
+    /// <summary>
+    /// The player's own token must name the character, so that no one joins a battle as another.
+    /// </summary>
+    public static void GetCharacterShipset(string characterId, HttpAuth characterAuth, Action<Exception> error, Action<HttpShipset> callback)
     {
-        instance.CharacterShipsetRequest(characterId, error, inputShipset =>
+        instance.CharacterRequest(characterAuth, error, inputCharacter =>
         {
-            callback(inputShipset);
+            if (inputCharacter._id != characterId)
+            {
+                error(new Exception("the token is not the character's"));
+                return;
+            }
+            instance.CharacterShipsetRequest(characterId, error, inputShipset =>
+            {
+                callback(inputShipset);
+            });
         });
     }
 

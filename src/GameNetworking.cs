@@ -20,6 +20,8 @@ public class GameNetworking : NetworkManager
 		public ClientInfo[] data;
 		public string userId;
 		public string userName;
+		public string accessToken;
+		public string verifyToken;
 	}
 
 	private string m_targetScene;
@@ -208,7 +210,7 @@ public class GameNetworking : NetworkManager
     	// Other techs
     	else
     	{
-    		BackendManager.GetCharacterShipset( inputData.userId, delegate( Exception ex ) {
+    		BackendManager.GetCharacterShipset( inputData.userId, new HttpAuth { accessToken = inputData.accessToken, verifyToken = inputData.verifyToken }, delegate( Exception ex ) {
 				Debug.LogFormat("{0} {1} - {2}: Cant get player info, disconnected {3} (connid {4})", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, inputData.userId, message.conn.connectionId );
 				message.conn.Disconnect();
 			},
@@ -837,6 +839,12 @@ public class GameNetworking : NetworkManager
     	PlayersData playersData = new PlayersData();
     	playersData.userId = UserManager.Instance.userInfo.userId;
     	playersData.userName = UserManager.Instance.userInfo.name;
+    	// The host checks the id against the player's token; the first run's tutorial has none and needs none.
+    	if ( BackendManager.auth != null )
+    	{
+    		playersData.accessToken = BackendManager.auth.accessToken;
+    		playersData.verifyToken = BackendManager.auth.verifyToken;
+    	}
 
 		conn.Send(GameServerMsgType.PlayersSyncData, playersData);
 

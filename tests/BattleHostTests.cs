@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
@@ -153,6 +154,35 @@ public class BattleHostTests
 		Kill(10, 8, 100f);
 		Assert.AreEqual(-1, Info(10).kills);
 		Assert.AreEqual(-1, LevelManager.Instance.secondTeamKills);
+	}
+
+	/// <summary>Signs a pilot in at the backend stand-in: its token and its character's id.</summary>
+	static string[] SignIn(string user)
+	{
+		using (var http = new System.Net.Http.HttpClient())
+		{
+			var form = new System.Net.Http.FormUrlEncodedContent(new[] { KeyValuePair.Create("userId", user), KeyValuePair.Create("authCode", user), KeyValuePair.Create("userName", user) });
+			var auth = System.Text.Json.Nodes.JsonNode.Parse(http.PostAsync(StandIns.backend + "/auth", form).Result.Content.ReadAsStringAsync().Result);
+			var character = StandIns.State()["characters"].AsArray().First(c => (string)c["accessToken"] == (string)auth["accessToken"]);
+			return new[] { (string)auth["accessToken"], (string)auth["verifyToken"], (string)character["character"]["_id"] };
+		}
+	}
+
+	[Test]
+	public void APlayerJoinsOnlyAsTheCharacterOfItsToken()
+	{
+		StartHost(600, true);
+		string[] pilot = SignIn("pilot-a"), other = SignIn("pilot-b");
+		// The joining client's sync message, as AddPlayerProcess sends it: its own character is taken.
+		NetworkConnection conn = GameNetworking.Instance.client.connection;
+		conn.Send(GameNetworking.GameServerMsgType.PlayersSyncData, new GameNetworking.PlayersData { userId = pilot[2], accessToken = pilot[0], verifyToken = pilot[1] });
+		RunUntil(() => Info(1).userId == pilot[2], 600);
+
+		// Another's id with its own token is refused.
+		int logged = Logger.log.Length;
+		conn.Send(GameNetworking.GameServerMsgType.PlayersSyncData, new GameNetworking.PlayersData { userId = other[2], accessToken = pilot[0], verifyToken = pilot[1] });
+		RunUntil(() => Logger.log.ToString(logged, Logger.log.Length - logged).Contains("Cant get player info"), 600);
+		Assert.AreEqual(pilot[2], Info(1).userId);
 	}
 
 	[Test]

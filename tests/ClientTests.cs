@@ -98,6 +98,41 @@ public class ClientTests
 	}
 
 	[Test]
+	public void AReconnectAfterADropSendsTheVerificationFirst()
+	{
+		if (UnityEngine.Object.FindObjectsOfType<UnityMainThreadDispatcher>().Length == 0)
+			new GameObject("dispatcher").AddComponent<UnityMainThreadDispatcher>();
+		BattlesClient client = new GameObject("matchmaking").AddComponent<BattlesClient>();
+		client.Init(new HttpAuth("token"));
+		var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		server.Start();
+		try
+		{
+			int port = ((System.Net.IPEndPoint)server.LocalEndpoint).Port;
+			// A server that answers with a status and drops the connection.
+			client.Connect("127.0.0.1", port);
+			using (var peer = server.AcceptTcpClient())
+			{
+				peer.GetStream().Write(System.Text.Encoding.UTF8.GetBytes("{\"messageType\":1,\"playersOnline\":1}"));
+				RunUntil(() => client.Connected);
+			}
+			RunUntil(() => !client.Connected);
+			client.Connect("127.0.0.1", port);
+			using (var peer = server.AcceptTcpClient())
+			{
+				RunUntil(() => peer.Available >= 16);
+				var first = new byte[16];
+				int read = peer.GetStream().Read(first, 0, first.Length);
+				StringAssert.StartsWith("{\"messageType\":0", System.Text.Encoding.UTF8.GetString(first, 0, read));
+			}
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
+	[Test]
 	public void FailedSignInGoesOnAsGuestWhoCannotPurchase()
 	{
 		PlayerPrefs.SetInt("PrivacyPolicy", 1);

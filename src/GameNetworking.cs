@@ -428,7 +428,7 @@ public class GameNetworking : NetworkManager
 
 	public SpaceShipFighter SpawnBot( string botName, HttpShipset shipConfig, int group, Vector3 position, Quaternion rotation )
 	{
-		Debug.LogFormat("{0} {1} - {2}: add new bot {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, name );
+		Debug.LogFormat("{0} {1} - {2}: add new bot {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, botName );
 
 		HttpShipset shipset = shipConfig;
         SpaceShipFighter player = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter( shipset, ResourceBuildManager.BuildType.ai );
@@ -667,13 +667,13 @@ public class GameNetworking : NetworkManager
 		
 		StopCoroutine( m_PlayerAddProcess );
     	Debug.Log("Wait init");
+    	// Read now: the message's reader is reused once this handler returns.
+    	PlayersData data = message.ReadMessage<PlayersData>();
 
 		StartCoroutine( WaitInit(delegate() {
 
 			Debug.Log("Init competed");
 
-	    	PlayersData data = message.ReadMessage<PlayersData>();
-	    
 	    	LevelManager.Instance.ApplyPlayersData( data.data );
 			
 			ClientScene.Ready(client.connection);

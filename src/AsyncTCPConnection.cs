@@ -30,7 +30,7 @@ public class AsyncTCPConnection
 
   public AsyncTCPConnection()
   {
-    m_connectionAsyncArgs.Completed += new EventHandler<SocketAsyncEventArgs>(OnAsycnOperationCompleted);
+    m_connectionAsyncArgs.Completed += new EventHandler<SocketAsyncEventArgs>(OnAsyncOperationCompleted);
   }
 
   public bool Connected 
@@ -55,7 +55,7 @@ public class AsyncTCPConnection
     // ConnectAsync returns false when it finished synchronously, in which case Completed is not
     // raised, so the handler is called directly.
     if(!m_connection.ConnectAsync(m_connectionAsyncArgs))
-      OnAsycnOperationCompleted(null, m_connectionAsyncArgs);
+      OnAsyncOperationCompleted(null, m_connectionAsyncArgs);
   }
 
   private void OnConnected(SocketAsyncEventArgs eventArgs)
@@ -95,7 +95,7 @@ public class AsyncTCPConnection
     // A synchronous completion recurses through OnReceive back into Receive, so a burst of
     // already-buffered data deepens the stack.
     if(!m_connection.ReceiveAsync(m_connectionAsyncArgs))
-      OnAsycnOperationCompleted(null, m_connectionAsyncArgs);
+      OnAsyncOperationCompleted(null, m_connectionAsyncArgs);
 
     Debug.LogFormat("{0} - AsyncTCPClient: ready to receive data", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"));
   }
@@ -142,12 +142,12 @@ public class AsyncTCPConnection
     // loop.
     SocketAsyncEventArgs sendEventArgs = new SocketAsyncEventArgs();
     sendEventArgs.SetBuffer(data, 0, data.Length);
-    sendEventArgs.Completed += new EventHandler<SocketAsyncEventArgs>(OnAsycnOperationCompleted);
+    sendEventArgs.Completed += new EventHandler<SocketAsyncEventArgs>(OnAsyncOperationCompleted);
 
     Debug.LogFormat("{0} - AsyncTCPClient: trying to send {1} bytes", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), data.Length);
 
     if(!m_connection.SendAsync(sendEventArgs))
-      OnAsycnOperationCompleted(null, sendEventArgs);
+      OnAsyncOperationCompleted(null, sendEventArgs);
   }
 
   private void OnSend(SocketAsyncEventArgs eventArgs)
@@ -185,7 +185,7 @@ public class AsyncTCPConnection
     if (disconnectEvent != null) UnityMainThreadDispatcher.Instance().Enqueue(() => disconnectEvent());
   }
 
-  private void OnAsycnOperationCompleted(object sender, SocketAsyncEventArgs eventArgs)
+  private void OnAsyncOperationCompleted(object sender, SocketAsyncEventArgs eventArgs)
   {
     // LastOperation tells which call completed, because connect, receive and send all share this
     // one handler.

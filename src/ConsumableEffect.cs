@@ -8,7 +8,7 @@ using UnityEngine;
 public class ConsumableEffect 
 {
     private SpaceShipFighter spaceShip;
-    private ConsumableType consumbaleType;
+    private ConsumableType consumableType;
     private ObscuredFloat durationMax;
     private ObscuredFloat currentDuration;
     private ObscuredFloat effectApplyTime;
@@ -20,7 +20,7 @@ public class ConsumableEffect
     public ConsumableEffect(SpaceShipFighter ship,ConsumableType type, float duration,float reload)
     {
         spaceShip = ship;
-        consumbaleType = type;
+        consumableType = type;
         durationMax = duration;
         reloadMax = reload;
         currentDuration = durationMax;
@@ -66,21 +66,21 @@ public class ConsumableEffect
         OnEffectApply(5f);
     }
 
-    private void OnEffectApply(float multiplayer = 1f)
+    private void OnEffectApply(float multiplier = 1f)
     {
         if(spaceShip == null)
         {
             return;
         }
 
-        float effectValue = ConsumableTypeMethods.GetEffectValue(consumbaleType);
-        switch (consumbaleType)
+        float effectValue = ConsumableTypeMethods.GetEffectValue(consumableType);
+        switch (consumableType)
         {
             case ConsumableType.Repair:
-                spaceShip.ApplyStructureRepair(effectValue * multiplayer);
+                spaceShip.ApplyStructureRepair(effectValue * multiplier);
                 break;
             case ConsumableType.ShieldCharge:
-                spaceShip.ApplyShieldRepair(effectValue * multiplayer);
+                spaceShip.ApplyShieldRepair(effectValue * multiplier);
                 break;
         }
     }
@@ -103,7 +103,7 @@ public class ConsumableEffect
 
     public ConsumableType GetConsumableType()
     {
-        return consumbaleType;
+        return consumableType;
     }
 
     public bool IsExpired()

@@ -42,17 +42,17 @@ public class VoiceController : MonoBehaviour
     /// <summary>
     /// The container that last matched an id; checked first on later lookups regardless of faction.
     /// </summary>
-    private VoiceContainer chachedVoice;
+    private VoiceContainer cachedVoice;
 
     void Awake() {
         Instance = this;
     }
     
     /// <summary>
-    /// Linear search by id in one container; first match wins and becomes cached unless chache is
+    /// Linear search by id in one container; first match wins and becomes cached unless cache is
     /// false.
     /// </summary>
-    private VoiceReference FindRefernce(string voiceId, VoiceContainer container, bool chache = true)
+    private VoiceReference FindReference(string voiceId, VoiceContainer container, bool cache = true)
     {
         VoiceReference result = null;
 
@@ -62,8 +62,8 @@ public class VoiceController : MonoBehaviour
             {
                 result = reference;
 
-                if (chache)
-                    chachedVoice = container;
+                if (cache)
+                    cachedVoice = container;
 
                 break;
             }
@@ -76,10 +76,10 @@ public class VoiceController : MonoBehaviour
     /// Searches only containers of the given faction, in list order; the first container holding
     /// the id wins.
     /// </summary>
-    private VoiceReference FindRefernce(string voiceId, Faction faction, bool chache = true)
+    private VoiceReference FindReference(string voiceId, Faction faction, bool cache = true)
     {
         VoiceReference result = null;
-        bool find = false;
+        bool found = false;
 
         foreach (VoiceContainer container in voices)
         {
@@ -91,16 +91,16 @@ public class VoiceController : MonoBehaviour
                     {
                         result = reference;
 
-                        if (chache)
-                            chachedVoice = container;
+                        if (cache)
+                            cachedVoice = container;
 
-                        find = true;
+                        found = true;
 
                         break;
                     }
                 }
 
-                if (find)
+                if (found)
                     break;
             }
         }
@@ -116,15 +116,15 @@ public class VoiceController : MonoBehaviour
     {
         VoiceReference reference = null;
 
-        if (chachedVoice != null)
+        if (cachedVoice != null)
         {
-            reference = FindRefernce(voiceId, chachedVoice);
+            reference = FindReference(voiceId, cachedVoice);
 
             if (reference != null)
                 return reference;
         }
 
-        reference = FindRefernce(voiceId, faction);
+        reference = FindReference(voiceId, faction);
 
         if (reference == null)
         {
@@ -137,7 +137,7 @@ public class VoiceController : MonoBehaviour
 
             if (defaultVoice != null)
             {
-                reference = FindRefernce(voiceId, defaultVoice);
+                reference = FindReference(voiceId, defaultVoice);
             }
         }
 
@@ -150,17 +150,17 @@ public class VoiceController : MonoBehaviour
     }
 
     /// <summary>
-    /// change is the play probability from 0 to 1; at 1 or above it always plays and at 0 almost
+    /// chance is the play probability from 0 to 1; at 1 or above it always plays and at 0 almost
     /// never does.
     /// </summary>
-    public static void PlayVoice(string voiceId, Faction faction, float change = 1, bool muteDublicates = true)
+    public static void PlayVoice(string voiceId, Faction faction, float chance = 1, bool muteDuplicates = true)
     {
         if (Instance == null)
             return;
 
-        if (muteDublicates)
+        if (muteDuplicates)
         {
-            // With muteDublicates, the same id twice in a row is dropped even long after it
+            // With muteDuplicates, the same id twice in a row is dropped even long after it
             // finished.
             if (lastVoiceId == voiceId)
                 return;
@@ -174,15 +174,15 @@ public class VoiceController : MonoBehaviour
 
         float rand = Random.Range(0.0f, 1.0f);
 
-        if (rand > change)
+        if (rand > chance)
             return;
 
-        VoiceReference refe = Instance.GetVoiceReference(voiceId, faction);
+        VoiceReference voiceReference = Instance.GetVoiceReference(voiceId, faction);
 
-        if (refe == null)
+        if (voiceReference == null)
             return;
 
-        source.PlayOneShot(refe.GetRandomClip());
+        source.PlayOneShot(voiceReference.GetRandomClip());
 
         // Recorded only after a clip actually plays, so skipped calls do not block a later retry.
         lastVoiceId = voiceId;

@@ -100,11 +100,11 @@ public class LevelManager : NetworkBehaviour
 		}
 		if (m_timer <= 0)
 		{
-			int winer = 0;
+			int winner = 0;
 			if (firstTeamKills > secondTeamKills)
-				winer = 1;
+				winner = 1;
 			if (secondTeamKills > firstTeamKills)
-				winer = 2;
+				winner = 2;
 			
 			// Values are copied first because ClientInfo entries are written back by key, and the
 			// dictionary cannot be changed while it is enumerated.
@@ -114,7 +114,7 @@ public class LevelManager : NetworkBehaviour
 			{
 				infos[i].exp += 250;
 				infos[i].credits += 500;
-				if (infos[i].group == winer)
+				if (infos[i].group == winner)
 				{
 					infos[i].win = true;
 					infos[i].exp = (int)(infos[i].exp * ApplicationManager.Instance.victoryBooster);
@@ -215,8 +215,7 @@ public class LevelManager : NetworkBehaviour
 		NetworkHash128 rmId = new NetworkHash128();
 		foreach(var kvp in clientsInfo)
 		{
-			var value = kvp.Value;
-			if (value.connectionId.Equals(connectionId))
+			if (kvp.Value.connectionId.Equals(connectionId))
 			{
 				// For a repeat disconnect, only the scores are copied into the saved entry. Its
 				// other fields keep their first values.
@@ -256,8 +255,7 @@ public class LevelManager : NetworkBehaviour
 		NetworkHash128 rmId = new NetworkHash128();
 		foreach(var kvp in clientsInfo)
 		{
-			var value = kvp.Value;
-			if (value.connectionId.Equals(connectionId))
+			if (kvp.Value.connectionId.Equals(connectionId))
 			{
 				if (disconnectedClients.ContainsKey(kvp.Value.userId))
 				{
@@ -284,15 +282,15 @@ public class LevelManager : NetworkBehaviour
 	}
 
 	[ServerCallback]
-	public void OnDisableSpaceObject(SpaceObject disabledSDpaceObject)
+	public void OnDisableSpaceObject(SpaceObject disabledSpaceObject)
 	{
 		if (!NetworkServer.active) return;
 		// Deaths outside an active round are not scored.
 		if (m_blockTimer) return;
 		List<ClientInfo> changedClients = new List<ClientInfo>();
 
-		var lastAttack = disabledSDpaceObject.GetLastAttackArgs();
-		NetworkHash128 dieClientAssId = disabledSDpaceObject.GetComponent<NetworkIdentity>().assetId;
+		var lastAttack = disabledSpaceObject.GetLastAttackArgs();
+		NetworkHash128 dieClientAssId = disabledSpaceObject.GetComponent<NetworkIdentity>().assetId;
 		// The indexer throws if the destroyed object's assetId is not in clientsInfo.
 		ClientInfo dieInfo = clientsInfo[dieClientAssId];
 		dieInfo.deaths++;
@@ -347,13 +345,13 @@ public class LevelManager : NetworkBehaviour
 				maxPointPerKill = 1500;
 				break;
 		}
-		var hship = BackendManager.GetShip(shipconfig.shipId);
-		var hshipf = BackendManager.GetShipFighter(hship.shipFighterId);
-		float maxHpDie = hshipf.shieldCapacity + hshipf.hullArmor;
+		var ship = BackendManager.GetShip(shipconfig.shipId);
+		var shipFighter = BackendManager.GetShipFighter(ship.shipFighterId);
+		float maxHpDie = shipFighter.shieldCapacity + shipFighter.hullArmor;
 		// Points are spread by damage share, so a ship whose full shield plus hull was dealt gives
 		// out about maxPointPerKill. Example: 625 over 2500 HP is 0.25 per damage point.
 		float pointPerDamage = maxPointPerKill / maxHpDie;
-		foreach(var attack in disabledSDpaceObject.lastAttack)
+		foreach(var attack in disabledSpaceObject.lastAttack)
 		{
 			// The attacker who dealt the last hit counts as the killer; every other entry in
 			// lastAttack is an assist. An attacker with several entries is paid for each one.
@@ -421,11 +419,11 @@ public class LevelManager : NetworkBehaviour
 		}
 		if (firstTeamKills >= ApplicationManager.Instance.maxKillsPerRound || secondTeamKills >= ApplicationManager.Instance.maxKillsPerRound)
 		{
-			int winer = 0;
+			int winner = 0;
 			if (firstTeamKills > secondTeamKills)
-				winer = 1;
+				winner = 1;
 			if (secondTeamKills > firstTeamKills)
-				winer = 2;
+				winner = 2;
 			
 			ClientInfo[] infos = new ClientInfo[clientsInfo.Count];
 			clientsInfo.Values.CopyTo(infos, 0);
@@ -433,12 +431,12 @@ public class LevelManager : NetworkBehaviour
 			{
 				infos[i].exp += (int)maxPointPerKill;
 				infos[i].credits += (int)maxPointPerKill*2;
-				if (infos[i].group == winer)
+				if (infos[i].group == winner)
 				{
 					infos[i].win = true;
 					infos[i].exp = (int)(infos[i].exp * ApplicationManager.Instance.victoryBooster);
 					// The winner multiplier covers the base bonus and everything earned in the
-					// round. On a draw winer is 0, so no group gets it.
+					// round. On a draw winner is 0, so no group gets it.
 					infos[i].credits = (int)(infos[i].credits * ApplicationManager.Instance.victoryBooster);
 				}
 				clientsInfo[infos[i].assetId] = infos[i];
@@ -453,9 +451,9 @@ public class LevelManager : NetworkBehaviour
 			});
 		}
 
-		ClientInfo[] ch = new ClientInfo[changedClients.Count];
-		changedClients.CopyTo(ch, 0);
-		CallRpcOnClientsChange(ch);
+		ClientInfo[] updatedData = new ClientInfo[changedClients.Count];
+		changedClients.CopyTo(updatedData, 0);
+		CallRpcOnClientsChange(updatedData);
 	}
 
 	[ClientRpc]

@@ -59,7 +59,7 @@ public class GameNetworking : NetworkManager
 		}
 	}
 
-	private int battlePostAttempsCount;
+	private int battlePostAttemptsCount;
 	public void OnBattleClientConnectEvent( bool success )
 	{
 		if ( success )
@@ -258,7 +258,7 @@ public class GameNetworking : NetworkManager
     {
         Debug.LogFormat("{0} {1} - {2}: new connection, connectionId {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, conn.connectionId);
 
-        string testScene = SceneManager.GetActiveScene().name;
+        string sceneName = SceneManager.GetActiveScene().name;
 
         if ( !battleIsStarted )
 		{
@@ -273,7 +273,7 @@ public class GameNetworking : NetworkManager
 		}
 
         // unspawn bots after client enter game
-        switch( testScene )
+        switch( sceneName )
 		{
 		  case "abandoned-mine-base":
 		  	if ( AIShipFighter.bots.Contains( conn.connectionId ) )
@@ -368,35 +368,35 @@ public class GameNetworking : NetworkManager
 	{
 		Debug.LogFormat("{0} {1} - {2}: add new bot {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, connectionId ); 
 
-        int tempId = AIShipFighter.GetFreeBot( connectionId );
-		  if ( tempId == -1 ) return;
+        int botIndex = AIShipFighter.GetFreeBot( connectionId );
+		  if ( botIndex == -1 ) return;
 
 		  ClientInfo clientInfo = new ClientInfo();
 
 		  clientInfo.assetId = NetworkHash128.Parse("player-ship " + connectionId);
 		  clientInfo.connectionId = connectionId;
-		  clientInfo.userId = string.Format("bot-{0}", AIShipFighter.botNames[tempId]);
-		  clientInfo.userName = AIShipFighter.botNames[tempId];
+		  clientInfo.userId = string.Format("bot-{0}", AIShipFighter.botNames[botIndex]);
+		  clientInfo.userName = AIShipFighter.botNames[botIndex];
 
         switch (ApplicationManager.Instance.rank)
         {
             case 1:
-                clientInfo.shipConfig = AIShipFighter.firstRankShipConfig[tempId].ToNetworkShipset();
+                clientInfo.shipConfig = AIShipFighter.firstRankShipConfig[botIndex].ToNetworkShipset();
                 break;
             case 2:
-                clientInfo.shipConfig = AIShipFighter.secondRankShipConfig[tempId].ToNetworkShipset();
+                clientInfo.shipConfig = AIShipFighter.secondRankShipConfig[botIndex].ToNetworkShipset();
                 break;
             case 3:
-                clientInfo.shipConfig = AIShipFighter.thirdRankShipConfig[tempId].ToNetworkShipset();
+                clientInfo.shipConfig = AIShipFighter.thirdRankShipConfig[botIndex].ToNetworkShipset();
                 break;
             case 4:
-                clientInfo.shipConfig = AIShipFighter.fourthRankShipConfig[tempId].ToNetworkShipset();
+                clientInfo.shipConfig = AIShipFighter.fourthRankShipConfig[botIndex].ToNetworkShipset();
                 break;
             case 5:
-                clientInfo.shipConfig = AIShipFighter.fifthRankShipConfig[tempId].ToNetworkShipset();
+                clientInfo.shipConfig = AIShipFighter.fifthRankShipConfig[botIndex].ToNetworkShipset();
                 break;
             default:
-                clientInfo.shipConfig = AIShipFighter.firstRankShipConfig[tempId].ToNetworkShipset();
+                clientInfo.shipConfig = AIShipFighter.firstRankShipConfig[botIndex].ToNetworkShipset();
                 break;
         }
 
@@ -421,7 +421,7 @@ public class GameNetworking : NetworkManager
 		player.name = "bot " + clientInfo.connectionId + " " + clientInfo.userId;
 
         AIShipFighter.bots.Add(connectionId, player.gameObject);
-		AIShipFighter.SetBotEmployment( tempId, connectionId );
+		AIShipFighter.SetBotEmployment( botIndex, connectionId );
 
 		NetworkServer.Spawn( player.gameObject, clientInfo.assetId );
 	}
@@ -430,8 +430,7 @@ public class GameNetworking : NetworkManager
 	{
 		Debug.LogFormat("{0} {1} - {2}: add new bot {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, botName );
 
-		HttpShipset shipset = shipConfig;
-        SpaceShipFighter player = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter( shipset, ResourceBuildManager.BuildType.ai );
+        SpaceShipFighter player = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter( shipConfig, ResourceBuildManager.BuildType.ai );
 
 		ClientInfo clientInfo = new ClientInfo();
 
@@ -463,18 +462,18 @@ public class GameNetworking : NetworkManager
 	}
 
 
-	public void RespawnBot( NetworkIdentity networkIdtentity )
+	public void RespawnBot( NetworkIdentity networkIdentity )
 	{
-		StartCoroutine( RespawnBotProcess( networkIdtentity ) );
+		StartCoroutine( RespawnBotProcess( networkIdentity ) );
 	}
 
-	IEnumerator RespawnBotProcess( NetworkIdentity networkIdtentity )
+	IEnumerator RespawnBotProcess( NetworkIdentity networkIdentity )
 	{
 		yield return new WaitForSeconds(10f);
 
 		if ( ( SceneManager.GetActiveScene().name != "start-screen") && ( SceneManager.GetActiveScene().name != "hangar") )
 		{
-			ClientInfo clientInfo = LevelManager.Instance.GetClientInfo( networkIdtentity.assetId );
+			ClientInfo clientInfo = LevelManager.Instance.GetClientInfo( networkIdentity.assetId );
 
 			if ( (clientInfo.userId[0] == 'b') && (clientInfo.userId[1] == 'o') && (clientInfo.userId[2] == 't') && (clientInfo.userId[3] == '-') )
 			{

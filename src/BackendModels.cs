@@ -222,16 +222,16 @@ public class HttpShipPhysicalBasedModel : HttpBaseResponse
         input.mass = (float)mass;
         // Sets mass both on the fighter and on its rigid body so physics and stats agree.
         input.spaceShipPhysicalBasedModel.rigidBody.mass = (float)mass;
-        var phisycs = input.GetComponent<SpaceShipPhysicalBasedModel>();
-        phisycs.engiePower = (float)enginePower;
-        phisycs.pitch = (float)pitch;
-        phisycs.yaw = (float)yaw;
-        phisycs.roll = (float)roll;
-        phisycs.maxPitch = (float)maxPitch;
-        phisycs.maxYaw = (float)maxYaw;
-        phisycs.maxRoll = (float)maxRoll;
-        phisycs.forsagePower = (float)forsagePower;
-        phisycs.forsageTime = (float)forsageTime;
+        var physics = input.GetComponent<SpaceShipPhysicalBasedModel>();
+        physics.engiePower = (float)enginePower;
+        physics.pitch = (float)pitch;
+        physics.yaw = (float)yaw;
+        physics.roll = (float)roll;
+        physics.maxPitch = (float)maxPitch;
+        physics.maxYaw = (float)maxYaw;
+        physics.maxRoll = (float)maxRoll;
+        physics.forsagePower = (float)forsagePower;
+        physics.forsageTime = (float)forsageTime;
     }
 }
 
@@ -905,7 +905,7 @@ public class HttpShipset : HttpBaseResponse
                     // with tempOfFire 0.5 gives 100. A zero tempOfFire yields infinity rather than
                     // an exception, since this is floating-point division.
                     dps += (float)(projectileCharge.damage * (1f / projectile.tempOfFire));
-                    alphaStrike += (float)projectileCharge.damage;
+                    alphaStrike += projectileCharge.damage;
                     break;
             }
         }
@@ -930,10 +930,10 @@ public class HttpShipset : HttpBaseResponse
                     shipPhysicalBasedModel.mass += sightingSystem.mass;
                     break;
                 case "afterburnerinjector":
-                    HttpAfterburnerInjector afterSystem = BackendManager.GetAfterburnerInjector(subsystemInfo.moduleDetailId);
+                    HttpAfterburnerInjector afterburnerInjector = BackendManager.GetAfterburnerInjector(subsystemInfo.moduleDetailId);
                     // The afterburner adds one extra unit of mass on top of its own listed mass.
-                    shipPhysicalBasedModel.mass += 1 + afterSystem.mass;
-                    shipPhysicalBasedModel.forsagePower *= 1 + afterSystem.boostFactor;
+                    shipPhysicalBasedModel.mass += 1 + afterburnerInjector.mass;
+                    shipPhysicalBasedModel.forsagePower *= 1 + afterburnerInjector.boostFactor;
                     break;
                 case "engineinjector":
                     HttpEngineInjector engineInjector = BackendManager.GetEngineInjector(subsystemInfo.moduleDetailId);
@@ -980,24 +980,24 @@ public class HttpShipset : HttpBaseResponse
     /// </summary>
     public HttpRank GetRank()
     {
-        HttpRank hullRank = BackendManager.GetRank(BackendManager.GetShip(shipId).rankId);
+        HttpRank highestRank = BackendManager.GetRank(BackendManager.GetShip(shipId).rankId);
         foreach (string weaponId in weapons)
         {
             HttpRank weaponRank = BackendManager.GetRank(BackendManager.GetModule(weaponId).rankId);
-            if (weaponRank.exp > hullRank.exp)
+            if (weaponRank.exp > highestRank.exp)
             {
-                hullRank = weaponRank;
+                highestRank = weaponRank;
             }
         }
         foreach (string subsystemId in subsystems)
         {
             HttpRank subsystemRank = BackendManager.GetRank(BackendManager.GetModule(subsystemId).rankId);
-            if (subsystemRank.exp > hullRank.exp)
+            if (subsystemRank.exp > highestRank.exp)
             {
-                hullRank = subsystemRank;
+                highestRank = subsystemRank;
             }
         }
-        return hullRank;
+        return highestRank;
     }
 }
 

@@ -3,5 +3,5 @@ using UnityEngine;
 public partial class NetworkTransformSync
 {
 	// Distance travelled at the synced velocity since the last position update.
-	Vector3 tmp;
+	Vector3 extrapolatedOffset;
 }

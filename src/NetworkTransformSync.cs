@@ -52,8 +52,8 @@ public partial class NetworkTransformSync : NetworkBehaviour
 		}
 
 		rotationOffsetTime += Time.deltaTime*10;
-		tmp +=networkVelocity * Time.deltaTime;
-		myTransform.position	= Vector3.Lerp(oldNetworkPosition+tmp, targetNetworkPosition+tmp, .1f);
+		extrapolatedOffset +=networkVelocity * Time.deltaTime;
+		myTransform.position	= Vector3.Lerp(oldNetworkPosition+extrapolatedOffset, targetNetworkPosition+extrapolatedOffset, .1f);
 		myTransform.rotation	= Quaternion.Lerp(Quaternion.Euler(oldNetworkRotation), Quaternion.Euler(targetNetworkRotation), rotationOffsetTime);
 	}
 
@@ -70,7 +70,7 @@ public partial class NetworkTransformSync : NetworkBehaviour
 
 			if(isLocalPlayer) return;
 		}
-		tmp = Vector3.zero;
+		extrapolatedOffset = Vector3.zero;
 		oldNetworkPosition      = myTransform.position;
 		targetNetworkPosition   = value;
 	}

@@ -14,9 +14,9 @@ public class BattlesChatMessage : BattlesMessageBase
   {
     try
     {
-      var tmp = JsonUtility.FromJson<BattlesChatMessage>(json);
-      messageType = tmp.messageType;
-      message = tmp.message;
+      var parsed = JsonUtility.FromJson<BattlesChatMessage>(json);
+      messageType = parsed.messageType;
+      message = parsed.message;
     }
     catch (Exception ex)
     {

@@ -19,11 +19,11 @@ public class BattlesJoinMessage : BattlesMessageBase
   {
     try
     {
-      var tmp = JsonUtility.FromJson<BattlesJoinMessage>(json);
-      messageType = tmp.messageType;
-      host = tmp.host;
-      port = tmp.port;
-      map = tmp.map;
+      var parsed = JsonUtility.FromJson<BattlesJoinMessage>(json);
+      messageType = parsed.messageType;
+      host = parsed.host;
+      port = parsed.port;
+      map = parsed.map;
     }
     catch (Exception ex)
     {

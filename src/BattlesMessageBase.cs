@@ -19,8 +19,8 @@ public class BattlesMessageBase
   {
     try
     {
-      var tmp = JsonUtility.FromJson<BattlesMessageBase>(json);
-      messageType = tmp.messageType;
+      var parsed = JsonUtility.FromJson<BattlesMessageBase>(json);
+      messageType = parsed.messageType;
     }
     catch (Exception ex)
     {
@@ -35,8 +35,8 @@ public class BattlesMessageBase
   {
     try
     {
-      var tmp = JsonUtility.FromJson<BattlesMessageBase>(json);
-      messageType = tmp.messageType;
+      var parsed = JsonUtility.FromJson<BattlesMessageBase>(json);
+      messageType = parsed.messageType;
     }
     catch (Exception ex)
     {
@@ -48,7 +48,6 @@ public class BattlesMessageBase
   public byte[] ToByteArray()
   {
     var json = JsonUtility.ToJson(this);
-    var data = System.Text.Encoding.UTF8.GetBytes(json);
-    return data;
+    return System.Text.Encoding.UTF8.GetBytes(json);
   }
 }

@@ -20,12 +20,12 @@ public class BattlesStatusMessage : BattlesMessageBase
   {
     try
     {
-      var tmp = JsonUtility.FromJson<BattlesStatusMessage>(json);
-      messageType = tmp.messageType;
-      playersOnline = tmp.playersOnline;
-      playersInBattles = tmp.playersInBattles;
-      playersInQueue = tmp.playersInQueue;
-      battlesOnline = tmp.battlesOnline;
+      var parsed = JsonUtility.FromJson<BattlesStatusMessage>(json);
+      messageType = parsed.messageType;
+      playersOnline = parsed.playersOnline;
+      playersInBattles = parsed.playersInBattles;
+      playersInQueue = parsed.playersInQueue;
+      battlesOnline = parsed.battlesOnline;
     }
     catch (Exception ex)
     {

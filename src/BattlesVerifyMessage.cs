@@ -19,11 +19,11 @@ public class BattlesVerifyMessage : BattlesMessageBase
   {
     try
     {
-      var tmp = JsonUtility.FromJson<BattlesVerifyMessage>(json);
-      messageType = tmp.messageType;
-      accessToken = tmp.accessToken;
-      verifyToken = tmp.verifyToken;
-      version = tmp.version;
+      var parsed = JsonUtility.FromJson<BattlesVerifyMessage>(json);
+      messageType = parsed.messageType;
+      accessToken = parsed.accessToken;
+      verifyToken = parsed.verifyToken;
+      version = parsed.version;
     }
     catch (Exception ex)
     {

@@ -62,8 +62,7 @@ public class Corousync : MonoBehaviour
     {
         if (m_instance.m_timers.ContainsKey(timerName))
         {
-            float timer = Time.unscaledTime - m_instance.m_timers[timerName];
-            return timer;
+            return Time.unscaledTime - m_instance.m_timers[timerName];
         }
         return 0f;
     }

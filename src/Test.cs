@@ -5,8 +5,8 @@ public class Test : MonoBehaviour
 
    void Start()
     {
-        var b = new HttpBattle[2];
-        var http = new HttpBattle()
+        var battles = new HttpBattle[2];
+        var battle = new HttpBattle()
         {
             characterId = "56b391f933189a9812f8d3c9",
             kills = 0,
@@ -17,7 +17,7 @@ public class Test : MonoBehaviour
         };
 
         // Both slots hold the same instance, so a change through one shows in the other.
-        b[0] = http;
-        b[1] = http;
+        battles[0] = battle;
+        battles[1] = battle;
     }
 }

@@ -10,24 +10,24 @@ public class Gun : Weapon
 		chargeRotation = projectileStartPoint.rotation.eulerAngles;
 		// Spread grows linearly with heat, from dispersion when cold to three times dispersion at
 		// overHeating. Example: dispersion 2, heat 50 of 100 gives 2*0.5*2+2 = 4.
-		float spread = dispersion * ((float)currentHeating / (float)overHeating) * 2f + dispersion;
+		float spread = dispersion * (currentHeating / overHeating) * 2f + dispersion;
 		randomDispersionVector = new Vector3(Random.Range(0f - spread, spread), Random.Range(0f - spread, spread), 0f);
 		// The random offset is scaled by 0.005 before building the rotation, so spread units stay
 		// small angles added to the muzzle rotation.
 		chargeRotation += Quaternion.FromToRotation(Vector3.forward, Vector3.forward + randomDispersionVector * 0.005f).eulerAngles;
 		// The projectile prefab is loaded by the charge's name each shot.
-		Charge component = ResourceLoader.Instance.Load(ChargesPath + ((Object)charge).name, true).GetComponent<Charge>();
-		((Component)component).transform.position = ((Component)projectileStartPoint).transform.position;
-		((Component)component).transform.rotation = Quaternion.Euler(chargeRotation);
+		Charge component = ResourceLoader.Instance.Load(ChargesPath + charge.name, true).GetComponent<Charge>();
+		component.transform.position = projectileStartPoint.transform.position;
+		component.transform.rotation = Quaternion.Euler(chargeRotation);
 		NetworkIdentity networkIdentity = null;
 		// A shot without a target passes a null NetworkIdentity to the charge.
-		if ((Object)target != (Object)null)
+		if (target != null)
 		{
-			networkIdentity = ((Component)target).GetComponent<NetworkIdentity>();
+			networkIdentity = target.GetComponent<NetworkIdentity>();
 		}
-		component.StartCharge(projectileStartPoint, networkIdentity, (SpaceShipFighter)(object)owner);
+		component.StartCharge(projectileStartPoint, networkIdentity, (SpaceShipFighter)owner);
 		base.Shoot();
-		return ((Component)component).gameObject;
+		return component.gameObject;
 	}
 
 	public void Update()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -53,16 +52,16 @@ public class Radar : Subsystem
 		// Until a local camera is found, line of sight and the locking cone are measured from the
 		// ship's root transform.
 		m_raycastPoint = base.transform.root;
-		TargetLockedEvent += ((SpaceShipFighter)(object)owner).SetTarget;
-		TargetLostEvent += ((SpaceShipFighter)(object)owner).UnsetTarget;
+		TargetLockedEvent += ((SpaceShipFighter)owner).SetTarget;
+		TargetLostEvent += ((SpaceShipFighter)owner).UnsetTarget;
 	}
 
 	public void OnDestroy()
 	{
 		if (!(owner == null))
 		{
-			TargetLockedEvent -= ((SpaceShipFighter)(object)owner).SetTarget;
-			TargetLostEvent -= ((SpaceShipFighter)(object)owner).UnsetTarget;
+			TargetLockedEvent -= ((SpaceShipFighter)owner).SetTarget;
+			TargetLostEvent -= ((SpaceShipFighter)owner).UnsetTarget;
 		}
 	}
 
@@ -240,9 +239,9 @@ public class Radar : Subsystem
 
 	private void OnTargetLockingProcessStart(SpaceShip inputTarget)
 	{
-		Debug.LogFormat("{0} {1} - {2}: start locking process, name {3}, InstanceID {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), ((MemberInfo)GetType()).Name, name, inputTarget.name, inputTarget.GetInstanceID().ToString());
+		Debug.LogFormat("{0} {1} - {2}: start locking process, name {3}, InstanceID {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, inputTarget.name, inputTarget.GetInstanceID().ToString());
 		processedTarget = inputTarget;
-		((SpaceObject)processedTarget).DisableSpaceObjectEvent += new Action<SpaceObject>(OnTargetLost);
+		processedTarget.DisableSpaceObjectEvent += OnTargetLost;
 		StartCoroutine(LockingProcess(lockingSpeed, processedTarget));
 		if (TargetLockingStartEvent != null)
 		{
@@ -252,7 +251,7 @@ public class Radar : Subsystem
 
 	private void OnTargetLost(SpaceObject inputTarget)
 	{
-		OnTargetLost((SpaceShip)(object)inputTarget);
+		OnTargetLost((SpaceShip)inputTarget);
 	}
 
 	private void OnTargetLost(SpaceShip inputTarget)
@@ -265,7 +264,7 @@ public class Radar : Subsystem
 			{
 				try
 				{
-					owner.networkBehaviour.CallCmdLocking(inputLocking: false, ((Component)inputTarget).GetComponent<NetworkIdentity>().netId);
+					owner.networkBehaviour.CallCmdLocking(inputLocking: false, inputTarget.GetComponent<NetworkIdentity>().netId);
 				}
 				catch
 				{
@@ -279,16 +278,16 @@ public class Radar : Subsystem
 		}
 		if (!(this == null))
 		{
-			Debug.LogFormat("{0} {1} - {2}: target lost, name {3}, InstanceID {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), ((MemberInfo)GetType()).Name, name, inputTarget.name, inputTarget.GetInstanceID().ToString());
+			Debug.LogFormat("{0} {1} - {2}: target lost, name {3}, InstanceID {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, inputTarget.name, inputTarget.GetInstanceID().ToString());
 			// Stops the locking coroutine so a lost target cannot later become locked.
 			StopAllCoroutines();
-			((SpaceObject)inputTarget).DisableSpaceObjectEvent -= new Action<SpaceObject>(OnTargetLost);
+			inputTarget.DisableSpaceObjectEvent -= OnTargetLost;
 			processedTarget = null;
 			currentTarget = null;
 			// Only the server sends the unlock command.
 			if (ApplicationManager.Instance.isServer)
 			{
-				owner.networkBehaviour.CallCmdLocking(inputLocking: false, ((Component)inputTarget).GetComponent<NetworkIdentity>().netId);
+				owner.networkBehaviour.CallCmdLocking(inputLocking: false, inputTarget.GetComponent<NetworkIdentity>().netId);
 			}
 			if (TargetLostEvent != null)
 			{
@@ -299,12 +298,12 @@ public class Radar : Subsystem
 
 	private void OnTargetLocked(SpaceShip inputTarget)
 	{
-		Debug.LogFormat("{0} {1} - {2}: target locked, name {3}, InstanceID {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), ((MemberInfo)GetType()).Name, name, inputTarget.name, inputTarget.GetInstanceID().ToString());
+		Debug.LogFormat("{0} {1} - {2}: target locked, name {3}, InstanceID {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, inputTarget.name, inputTarget.GetInstanceID().ToString());
 		currentTarget = inputTarget;
 		processedTarget = null;
 		if (ApplicationManager.Instance.isServer)
 		{
-			owner.networkBehaviour.CallCmdLocking(inputLocking: true, ((Component)inputTarget).GetComponent<NetworkIdentity>().netId);
+			owner.networkBehaviour.CallCmdLocking(inputLocking: true, inputTarget.GetComponent<NetworkIdentity>().netId);
 		}
 		if (TargetLockedEvent != null)
 		{
@@ -326,7 +325,7 @@ public class Radar : Subsystem
 
 	public void CalculateInterceptPoint()
 	{
-		SpaceShipFighter fighter = (SpaceShipFighter)(object)owner;
+		SpaceShipFighter fighter = (SpaceShipFighter)owner;
 		if (!(currentTarget == null))
 		{
 			int calculatedCount = 0;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -33,7 +32,7 @@ public class SFXSimpleWeaponPreparing : MonoBehaviour
     {
         // The weapon's runtime type name; OnDestroy returns early while it is empty, so only an
         // initialised instance unsubscribes start and finish.
-        m_weaponType = ((MemberInfo)((object)eventCaster.weapon).GetType()).Name;
+        m_weaponType = eventCaster.weapon.GetType().Name;
         eventCaster.rechargingAnimationEvent += Recharging;
         eventCaster.startAnimationEvent += StartPreparing;
         eventCaster.finishAnimationEvent += StopPreparing;

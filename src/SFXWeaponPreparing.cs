@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -30,7 +29,7 @@ public class SFXWeaponPreparing : MonoBehaviour
     {
         // Empty until Init runs; OnDestroy uses this to skip unsubscribing handlers that were
         // never added.
-        m_weaponType = ((MemberInfo)((object)eventCaster.weapon).GetType()).Name;
+        m_weaponType = eventCaster.weapon.GetType().Name;
         eventCaster.rechargingAnimationEvent += Recharging;
         eventCaster.startAnimationEvent += StartPreparing;
         eventCaster.finishAnimationEvent += StopPreparing;

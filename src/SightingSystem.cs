@@ -15,7 +15,7 @@ public class SightingSystem : Subsystem
 	public override void Init(SpaceShip inputOwner, int inputModuleId)
 	{
 		base.Init(inputOwner, inputModuleId);
-		SpaceShipFighter fighter = (SpaceShipFighter)(object)owner;
+		SpaceShipFighter fighter = (SpaceShipFighter)owner;
 		// Target changes come from the fighter's events, which the radar's lock and loss feed.
 		fighter.SetTargetEvent += SetTarget;
 		fighter.UnsetTargetEvent += UnsetTarget;
@@ -25,15 +25,15 @@ public class SightingSystem : Subsystem
 	public void SetTarget(SpaceObject inputTarget)
 	{
 		target = inputTarget;
-		SpaceShipFighter fighter = (SpaceShipFighter)(object)owner;
-		if (!((Object)fighter == (Object)null) && fighter.weapons != null)
+		SpaceShipFighter fighter = (SpaceShipFighter)owner;
+		if (!(fighter == null) && fighter.weapons != null)
 		{
 			var weapons = fighter.weapons;
 			foreach (Weapon weapon in weapons)
 			{
-				if (!((Object)weapon == (Object)null))
+				if (!(weapon == null))
 				{
-					weapon.SetTarget((SpaceShip)(object)target);
+					weapon.SetTarget((SpaceShip)target);
 				}
 			}
 		}
@@ -46,19 +46,19 @@ public class SightingSystem : Subsystem
 
 	public void LateUpdate()
 	{
-		SpaceShipFighter fighter = (SpaceShipFighter)(object)owner;
-		if (!((Object)fighter == (Object)null) && fighter.weapons != null)
+		SpaceShipFighter fighter = (SpaceShipFighter)owner;
+		if (!(fighter == null) && fighter.weapons != null)
 		{
 			// While a target and radar exist, every weapon is re-targeted and given the radar's
 			// lead point each frame.
-			if ((Object)target != (Object)null && (Object)radar != (Object)null)
+			if (target != null && radar != null)
 			{
 				var weapons = fighter.weapons;
 				foreach (Weapon weapon in weapons)
 				{
-					if (!((Object)weapon == (Object)null))
+					if (!(weapon == null))
 					{
-						weapon.SetTarget((SpaceShipFighter)(object)target);
+						weapon.SetTarget((SpaceShipFighter)target);
 						weapon.SetAttackPoint(radar.interceptPoint);
 					}
 				}
@@ -67,7 +67,7 @@ public class SightingSystem : Subsystem
 			var weapons2 = fighter.weapons;
 			foreach (Weapon weapon in weapons2)
 			{
-				if (!((Object)weapon == (Object)null))
+				if (!(weapon == null))
 				{
 					// Without a target, weapons get a zero attack point and are untargeted.
 					weapon.SetAttackPoint(Vector3.zero);

@@ -147,15 +147,15 @@ public partial class SpaceObject : MonoBehaviour
     }
     public void ApplyDamage(AttackArgs attackArgs)
     {
-        ApplyDamage(attackArgs, (Action<float, float>)null, (Action<bool>)null);
+        ApplyDamage(attackArgs, null, null);
     }
     public void ApplyDamage(AttackArgs attackArgs, Action<bool> killedCallback)
     {
-        ApplyDamage(attackArgs, (Action<float, float>)null, killedCallback);
+        ApplyDamage(attackArgs, null, killedCallback);
     }
     public void ApplyDamage(AttackArgs attackArgs, Action<float, float> attackCallback)
     {
-        ApplyDamage(attackArgs, attackCallback, (Action <bool>)null);
+        ApplyDamage(attackArgs, attackCallback, null);
     }
     /// <summary>
     /// Shield takes the hit first; the hull is damaged only if this hit drained the shield to

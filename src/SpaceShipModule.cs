@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public class SpaceShipModule : MonoBehaviour
@@ -31,7 +30,7 @@ public class SpaceShipModule : MonoBehaviour
 	/// <summary>
 	/// Module name is the runtime class name.
 	/// </summary>
-	public string itemName => ((MemberInfo)GetType()).Name;
+	public string itemName => GetType().Name;
 
 	public List<MeshRenderer> GetMeshRenderers()
 	{
@@ -40,7 +39,7 @@ public class SpaceShipModule : MonoBehaviour
 
 	public virtual void Init(SpaceShip inputOwner, int inputModuleId)
 	{
-		Debug.LogFormat("{0} {1} - {2}: initialization, owner - {3}, moduleId - {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), ((MemberInfo)GetType()).Name, name, inputOwner.name, inputModuleId);
+		Debug.LogFormat("{0} {1} - {2}: initialization, owner - {3}, moduleId - {4}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, inputOwner.name, inputModuleId);
 		owner = inputOwner;
 		moduleId = inputModuleId;
 		isInit = true;

@@ -16,9 +16,9 @@ public class TutorialPlayerDirection : PlayerDirectionTrigger
 		// All targets are switched on at start so each can be reached in turn.
 		foreach (SpaceObject spaceObject in activationTargets)
 		{
-			((Component)spaceObject).gameObject.SetActive(true);
+			spaceObject.gameObject.SetActive(true);
 		}
-		base.Init((Action)null);
+		base.Init(null);
 		m_selectCallback = selectCallback;
 		m_completeCallback = completeCallback;
 	}

@@ -332,8 +332,7 @@ public class Radar : Subsystem
 			// If any weapon wants prediction, weapons marked DontCalculatePredictive are skipped;
 			// otherwise all are used.
 			bool hasPredictiveWeapon = false;
-			var weapons = fighter.weapons;
-			foreach (Weapon weapon in weapons)
+			foreach (Weapon weapon in fighter.weapons)
 			{
 				if (!(weapon == null) && !weapon.DontCalculatePredictive)
 				{
@@ -341,8 +340,7 @@ public class Radar : Subsystem
 					break;
 				}
 			}
-			var weapons2 = fighter.weapons;
-			foreach (Weapon weapon in weapons2)
+			foreach (Weapon weapon in fighter.weapons)
 			{
 				if (!(weapon == null) && (!weapon.DontCalculatePredictive || !hasPredictiveWeapon))
 				{

@@ -44,7 +44,6 @@ public class ShaderOptimizer : MonoBehaviour
 	{
 		int qualityLevel = QualitySettings.GetQualityLevel();
 		// Needs one entry per quality level index; level 2 uses the third entry.
-		ShaderOptimizationLevel graphicLevel = graphicsLevels[qualityLevel];
-		return graphicLevel;
+		return graphicsLevels[qualityLevel];
 	}
 }

@@ -71,7 +71,6 @@ public class ShipOptimizer : MonoBehaviour
 	private ShaderOptimizationLevel GetCurrentOptimizationShader()
 	{
 		int shipLevel = GraphicsUtilities.CurrentShipsLevel;
-		ShaderOptimizationLevel graphicLevel = graphicsLevels[shipLevel];
-		return graphicLevel;
+		return graphicsLevels[shipLevel];
 	}
 }

@@ -28,8 +28,7 @@ public class SightingSystem : Subsystem
 		SpaceShipFighter fighter = (SpaceShipFighter)owner;
 		if (!(fighter == null) && fighter.weapons != null)
 		{
-			var weapons = fighter.weapons;
-			foreach (Weapon weapon in weapons)
+			foreach (Weapon weapon in fighter.weapons)
 			{
 				if (!(weapon == null))
 				{
@@ -53,8 +52,7 @@ public class SightingSystem : Subsystem
 			// lead point each frame.
 			if (target != null && radar != null)
 			{
-				var weapons = fighter.weapons;
-				foreach (Weapon weapon in weapons)
+				foreach (Weapon weapon in fighter.weapons)
 				{
 					if (!(weapon == null))
 					{
@@ -64,8 +62,7 @@ public class SightingSystem : Subsystem
 				}
 				return;
 			}
-			var weapons2 = fighter.weapons;
-			foreach (Weapon weapon in weapons2)
+			foreach (Weapon weapon in fighter.weapons)
 			{
 				if (!(weapon == null))
 				{

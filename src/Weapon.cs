@@ -362,8 +362,7 @@ public class Weapon : SpaceShipModule
         float deviation = Vector2.Distance(Vector2.zero, new Vector2(localDirection.x, localDirection.y));
         // Sideways offset in the gun's local space: 0 gives 1, 5 units gives 0.5, 10 or more gives
         // 0.
-        float accuracy = Mathf.Clamp(1f - deviation * 0.1f, 0f, 1f);
-        return accuracy;
+        return Mathf.Clamp(1f - deviation * 0.1f, 0f, 1f);
     }
 
 	private IEnumerator PreparationProcess()

@@ -31,10 +31,10 @@ public class Charge : MonoBehaviour
 
   public void ShowTrace(bool show)
   {
-    var subObj = GetComponentsInChildren<MeshRenderer>();
+    var traceRenderers = GetComponentsInChildren<MeshRenderer>();
 
-    foreach (var so in subObj)
-      so.enabled = show;
+    foreach (var traceRenderer in traceRenderers)
+      traceRenderer.enabled = show;
   }
 
   public void StartCharge(Transform startPoint, SpaceShipFighter inputOwner)
@@ -102,28 +102,28 @@ public class Charge : MonoBehaviour
     OnHit(hit);
     // The impact effect is spawned only when the point is on screen; otherwise zero position and
     // rotation and index 0 are sent.
-    bool pointer = Utilities.ObjectInScreen(hit.point, 500);
+    bool onScreen = Utilities.ObjectInScreen(hit.point, 500);
     Vector3 FXHitLocalPosition = Vector3.zero;
     Quaternion FXHitLocalRotation = Quaternion.identity;
     GameObject FXHit = null;
-    int metalHitIndx = 0;
+    int hitFxIndex = 0;
 
-    if (pointer)
+    if (onScreen)
     {
       switch (hit.collider.material.name)
       {
         case "metal (Instance)":
           // An empty effect array makes Random.Range return 0 and the index lookup throw.
-          metalHitIndx = Random.Range(0, metalHitFxs.Length); 
-          FXHit = ResourceLoader.Instance.Load(metalHitFxs[metalHitIndx], true);
+          hitFxIndex = Random.Range(0, metalHitFxs.Length); 
+          FXHit = ResourceLoader.Instance.Load(metalHitFxs[hitFxIndex], true);
           break;
         case "ground (Instance)":
-          metalHitIndx = Random.Range(0, groundHitFxs.Length);
-          FXHit = ResourceLoader.Instance.Load(groundHitFxs[metalHitIndx], true);
+          hitFxIndex = Random.Range(0, groundHitFxs.Length);
+          FXHit = ResourceLoader.Instance.Load(groundHitFxs[hitFxIndex], true);
           break;
         default:
-          metalHitIndx = Random.Range(0, groundHitFxs.Length);
-          FXHit = ResourceLoader.Instance.Load(groundHitFxs[metalHitIndx], true);
+          hitFxIndex = Random.Range(0, groundHitFxs.Length);
+          FXHit = ResourceLoader.Instance.Load(groundHitFxs[hitFxIndex], true);
           break;
       }
 
@@ -140,17 +140,17 @@ public class Charge : MonoBehaviour
         }));
     }
 
-    var nw = hit.transform.GetComponent<NetworkIdentity>();
+    var hitIdentity = hit.transform.GetComponent<NetworkIdentity>();
     if(networkOwner != null)
     {
-      if(nw != null)
+      if(hitIdentity != null)
       {
-        networkOwner.CallCmdHit(nw.netId, FXHitLocalPosition, FXHitLocalRotation, hit.collider.material.name, metalHitIndx);
+        networkOwner.CallCmdHit(hitIdentity.netId, FXHitLocalPosition, FXHitLocalRotation, hit.collider.material.name, hitFxIndex);
       }
       else
       {
         // An empty NetworkInstanceId is sent when the hit object has no NetworkIdentity.
-        networkOwner.CallCmdHit(new NetworkInstanceId(), FXHitLocalPosition, FXHitLocalRotation, hit.collider.material.name, metalHitIndx);
+        networkOwner.CallCmdHit(new NetworkInstanceId(), FXHitLocalPosition, FXHitLocalRotation, hit.collider.material.name, hitFxIndex);
       }
     }
 

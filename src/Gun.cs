@@ -16,18 +16,18 @@ public class Gun : Weapon
 		// small angles added to the muzzle rotation.
 		chargeRotation += Quaternion.FromToRotation(Vector3.forward, Vector3.forward + randomDispersionVector * 0.005f).eulerAngles;
 		// The projectile prefab is loaded by the charge's name each shot.
-		Charge component = ResourceLoader.Instance.Load(ChargesPath + charge.name, true).GetComponent<Charge>();
-		component.transform.position = projectileStartPoint.transform.position;
-		component.transform.rotation = Quaternion.Euler(chargeRotation);
+		Charge firedCharge = ResourceLoader.Instance.Load(ChargesPath + charge.name, true).GetComponent<Charge>();
+		firedCharge.transform.position = projectileStartPoint.transform.position;
+		firedCharge.transform.rotation = Quaternion.Euler(chargeRotation);
 		NetworkIdentity networkIdentity = null;
 		// A shot without a target passes a null NetworkIdentity to the charge.
 		if (target != null)
 		{
 			networkIdentity = target.GetComponent<NetworkIdentity>();
 		}
-		component.StartCharge(projectileStartPoint, networkIdentity, (SpaceShipFighter)owner);
+		firedCharge.StartCharge(projectileStartPoint, networkIdentity, (SpaceShipFighter)owner);
 		base.Shoot();
-		return component.gameObject;
+		return firedCharge.gameObject;
 	}
 
 	public void Update()

@@ -62,13 +62,13 @@ public class Projectile : Charge
         // trail. If there is no local ship, the trail is left as it is.
         if (trail != null && trailOptimization)
         {
-            SpaceShipNetworkBehaviour ssnb = SpaceShipNetworkBehaviour.Local;
-            if (ssnb != null)
+            SpaceShipNetworkBehaviour localPlayer = SpaceShipNetworkBehaviour.Local;
+            if (localPlayer != null)
             {
-                bool fl = owner == ssnb.owner;
-                if (trail.enabled != fl)
+                bool isOwnShot = owner == localPlayer.owner;
+                if (trail.enabled != isOwnShot)
                 {
-                    trail.enabled = fl;
+                    trail.enabled = isOwnShot;
                 }
             }
         }
@@ -115,13 +115,13 @@ public class Projectile : Charge
                 float angle = Vector3.Dot(transform.forward, targetVector.normalized);
                 // The dot of two unit vectors is the cosine of the angle between them, so 0.95
                 // keeps a target within about 18 degrees of the nose.
-                bool fl = angle >= guidanceSearchTargetCone;
+                bool inSearchCone = angle >= guidanceSearchTargetCone;
                 switch (guidanceType)
                 {
                     // Turns only while the target is inside the cone. Outside it, the missile
                     // holds its heading and can re-acquire later.
                     case GuidanceType.Simple: //Slow guidance "S"
-                        if (fl)
+                        if (inSearchCone)
                         {
                             targetRotation = Quaternion.LookRotation(targetVector);
                             // guidanceSpeed is the most degrees turned per Update call, so the

@@ -82,7 +82,7 @@ public class Radar : Subsystem
 		// A new target is searched for only when nothing is locked or being locked.
 		if (processedTarget == null && currentTarget == null)
 		{
-			SpaceShip spaceShip = null;
+			SpaceShip bestCandidate = null;
 			float bestScore = 0f;
 			foreach (DictionaryEntry entry in SpaceObject.spaceObjects)
 			{
@@ -111,9 +111,9 @@ public class Radar : Subsystem
 					Vector3 normalized = localPosition.normalized;
 					if (CheckRect(lockingField, normalized.x, normalized.y))
 					{
-						if (spaceShip == null)
+						if (bestCandidate == null)
 						{
-							spaceShip = candidate;
+							bestCandidate = candidate;
 							// Score is |x|+|y| of the normalized local direction; the lowest
 							// score, nearest the view centre, wins.
 							bestScore = Mathf.Abs(normalized.x) + Mathf.Abs(normalized.y);
@@ -123,17 +123,17 @@ public class Radar : Subsystem
 							float score = Mathf.Abs(normalized.x) + Mathf.Abs(normalized.y);
 							if (score < bestScore)
 							{
-								spaceShip = candidate;
+								bestCandidate = candidate;
 								bestScore = score;
 							}
 						}
 					}
 				}
 			}
-			if (spaceShip != null)
+			if (bestCandidate != null)
 			{
-				OnTargetLockingProcessStart(spaceShip);
-				spaceShip = null;
+				OnTargetLockingProcessStart(bestCandidate);
+				bestCandidate = null;
 			}
 		}
 		if (currentTarget == null)

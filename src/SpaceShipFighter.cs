@@ -354,7 +354,7 @@ public class SpaceShipFighter : SpaceShip
 	/// </summary>
 	public bool CheckWeaponOnTarget()
 	{
-		bool availablerResult = false;
+		bool isOnTarget = false;
 
 		for (int i = 0; i < weapons.Count; i++)
 		{
@@ -365,12 +365,12 @@ public class SpaceShipFighter : SpaceShip
 			
 			if (weapons[i].GetTargetIsUnderCrosshair())
 				{
-					availablerResult = true;
+					isOnTarget = true;
 					break;
 				}
 		}
 		
-		return availablerResult;
+		return isOnTarget;
 	}
 
 	public bool IsWeaponOnTargets()

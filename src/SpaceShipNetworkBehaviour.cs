@@ -213,10 +213,10 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
 
 		prefabId = 0;
 
-		string name = owner.weapons.Count > 0 && owner.weapons[0] != null ? owner.weapons[0].charge.metalHitFxs[prefabId] :
+		string hitFxName = owner.weapons.Count > 0 && owner.weapons[0] != null ? owner.weapons[0].charge.metalHitFxs[prefabId] :
 			owner.weapons.Count > 1 && owner.weapons[1] != null ? owner.weapons[1].charge.metalHitFxs[prefabId] : string.Empty;
 
-		if (string.IsNullOrEmpty(name))
+		if (string.IsNullOrEmpty(hitFxName))
 			return;
 
 		GameObject spaceObject = ClientScene.FindLocalObject(target);
@@ -227,9 +227,9 @@ public class SpaceShipNetworkBehaviour : NetworkBehaviour
 		{
 			switch (collideMaterial)
 			{
-				case "metal (Instance)": FXHit = ResourceLoader.Instance.Load(name, true); break;
-				case "ground (Instance)": FXHit = ResourceLoader.Instance.Load(name, true); break;
-				default: FXHit = ResourceLoader.Instance.Load(name, true); break;
+				case "metal (Instance)": FXHit = ResourceLoader.Instance.Load(hitFxName, true); break;
+				case "ground (Instance)": FXHit = ResourceLoader.Instance.Load(hitFxName, true); break;
+				default: FXHit = ResourceLoader.Instance.Load(hitFxName, true); break;
 			}
 
 			if (spaceObject != null)

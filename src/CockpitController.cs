@@ -111,11 +111,11 @@ public partial class CockpitController : MonoBehaviour {
 
 		cockpitCamera.transform.localRotation = Quaternion.Lerp(cockpitCamera.transform.localRotation, Quaternion.Euler(localAngularVelocity), smooth * Time.deltaTime);
 
-		Vector3 v = cockpitCamera.transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.velocity) * 0.4f + randomVector * 5;
+		Vector3 sway = cockpitCamera.transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.velocity) * 0.4f + randomVector * 5;
 		// Zeroing z keeps forward speed from pushing the camera along its view axis.
-		v.z *= 0;
+		sway.z *= 0;
 
-		cockpitCamera.transform.localPosition = Vector3.Lerp(cockpitCamera.transform.localPosition, v * hudDynamicValues, smooth * Time.deltaTime);
+		cockpitCamera.transform.localPosition = Vector3.Lerp(cockpitCamera.transform.localPosition, sway * hudDynamicValues, smooth * Time.deltaTime);
 	}
 
 	private void SetPanelsColor(Color color) {

@@ -91,9 +91,9 @@ public class FXEngineJetFlame : MonoBehaviour
 	/// </summary>
 	public void StateRenders(bool state)
 	{
-		foreach (var v in jetsFlame)
+		foreach (var jetFlame in jetsFlame)
 		{
-			var em = v.emission;
+			var em = jetFlame.emission;
 			em.enabled = state;
 		}
 	}

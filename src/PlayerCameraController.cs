@@ -44,9 +44,9 @@ public partial class PlayerCameraController : MonoBehaviour {
         {
             // Lag offset opposite to velocity at 10%, with vertical reduced to 70%. A velocity of
             // (0, 10, 50) gives (0, -0.7, -5).
-            Vector3 a = -currentShip.spaceShipPhysicalBasedModel.rigidBody.velocity * 0.1f;
-            a.y *= 0.7f;
-            m_smoothedSpeed = Vector3.Lerp(m_smoothedSpeed, a, currentViewMode.GetCameraMoveSmooth() * Time.deltaTime);
+            Vector3 lagOffset = -currentShip.spaceShipPhysicalBasedModel.rigidBody.velocity * 0.1f;
+            lagOffset.y *= 0.7f;
+            m_smoothedSpeed = Vector3.Lerp(m_smoothedSpeed, lagOffset, currentViewMode.GetCameraMoveSmooth() * Time.deltaTime);
            
             transform.position = CalculateCameraMove(currentShip.transform);
             if (autoHorizon && !currentViewMode.GetForceDisableAutohorizon())

@@ -299,12 +299,12 @@ public partial class SpaceObject : MonoBehaviour
     /// Returns false only when no ConsumablesManager is attached; true does not mean the consumable
     /// was actually used.
     /// </summary>
-    public bool UseConsumable(ConsumableType consmbaleType)
+    public bool UseConsumable(ConsumableType consumableType)
     {
         ConsumablesManager conManager = GetComponent<ConsumablesManager>();
         if (conManager == null)
             return false;
-        conManager.UseConsumable(consmbaleType);
+        conManager.UseConsumable(consumableType);
         return true;
     }
 }

@@ -8,12 +8,12 @@ public class ThrustersInjector : Subsystem
 	{
 		base.Init(inputOwner, inputModuleId);
 		// One factor, 1.01 to 2, scales both turn rates and their caps so limits keep pace.
-		float num = 1f + Mathf.Clamp(boostFactor, 0.01f, 1f);
-		inputOwner.spaceShipPhysicalBasedModel.pitch *= num;
-		inputOwner.spaceShipPhysicalBasedModel.yaw *= num;
-		inputOwner.spaceShipPhysicalBasedModel.roll *= num;
-		inputOwner.spaceShipPhysicalBasedModel.maxPitch *= num;
-		inputOwner.spaceShipPhysicalBasedModel.maxYaw *= num;
-		inputOwner.spaceShipPhysicalBasedModel.maxRoll *= num;
+		float factor = 1f + Mathf.Clamp(boostFactor, 0.01f, 1f);
+		inputOwner.spaceShipPhysicalBasedModel.pitch *= factor;
+		inputOwner.spaceShipPhysicalBasedModel.yaw *= factor;
+		inputOwner.spaceShipPhysicalBasedModel.roll *= factor;
+		inputOwner.spaceShipPhysicalBasedModel.maxPitch *= factor;
+		inputOwner.spaceShipPhysicalBasedModel.maxYaw *= factor;
+		inputOwner.spaceShipPhysicalBasedModel.maxRoll *= factor;
 	}
 }

@@ -2,17 +2,17 @@ using UnityEngine;
 
 public class FXExpFlare : FXFlareIntensity, IFX
 {
-	private float initBrgh;
+	private float flashStrength;
 
     public override void Update()
     {
 		// After Play the target falls from 1 to 0 within 0.2 s. Zero means no override.
-		if (initBrgh != 0)
+		if (flashStrength != 0)
 		{
-			initBrgh -= Time.deltaTime * 5f;
-			initBrgh = Mathf.Clamp(initBrgh, 0, 1);
+			flashStrength -= Time.deltaTime * 5f;
+			flashStrength = Mathf.Clamp(flashStrength, 0, 1);
 
-            SetEngineFlareStrength(initBrgh);
+            SetEngineFlareStrength(flashStrength);
 		}
 
         // The base then eases the actual strength towards that target.
@@ -22,12 +22,12 @@ public class FXExpFlare : FXFlareIntensity, IFX
 
     public void Play(int inputModuleId)
     {
-		initBrgh = 1f;
+		flashStrength = 1f;
 	}
 
     public void Stop()
     {
-        initBrgh = 0f;
+        flashStrength = 0f;
 
     }
 }

@@ -7,7 +7,7 @@ public class FXGlobalNoiseIntensityController : MonoBehaviour
 
     public float smooth;
     
-	private static float m_noiseIntensity = 0.1f;
+	private static float m_baseNoiseIntensity = 0.1f;
 	private static float lastTime;
 	private static float deltaTime;
 
@@ -17,7 +17,7 @@ public class FXGlobalNoiseIntensityController : MonoBehaviour
     {
         // In FixedUpdate, Time.deltaTime is the fixed step. This eases towards 0.1 plus the
         // externally set throttle.
-        noiseIntensity = Mathf.Lerp(noiseIntensity, m_noiseIntensity + throttle, smooth * Time.deltaTime);
+        noiseIntensity = Mathf.Lerp(noiseIntensity, m_baseNoiseIntensity + throttle, smooth * Time.deltaTime);
         noiseIntensity = Mathf.Clamp(noiseIntensity, 0, 1);
     }
 }

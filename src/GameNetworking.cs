@@ -414,7 +414,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-		player.SetupTransfrom( spawnPosition, spawnRotation );
+		player.SetupTransform( spawnPosition, spawnRotation );
 
 		player.tag = clientInfo.group.ToString();
 
@@ -448,7 +448,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( position, rotation );
-		player.SetupTransfrom( position, rotation );
+		player.SetupTransform( position, rotation );
 
 		player.tag = group.ToString();
 
@@ -490,7 +490,7 @@ public class GameNetworking : NetworkManager
 				player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 				player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-				player.SetupTransfrom( spawnPosition, spawnRotation );
+				player.SetupTransform( spawnPosition, spawnRotation );
 
 				player.tag = clientInfo.group.ToString();
 
@@ -557,7 +557,7 @@ public class GameNetworking : NetworkManager
 				player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 				player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-				player.SetupTransfrom( spawnPosition, spawnRotation );
+				player.SetupTransform( spawnPosition, spawnRotation );
 
 				player.tag = clientInfo.group.ToString();
 
@@ -576,7 +576,7 @@ public class GameNetworking : NetworkManager
 			player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 			player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-			player.SetupTransfrom( spawnPosition, spawnRotation );
+			player.SetupTransform( spawnPosition, spawnRotation );
 
 			player.tag = clientInfo.group.ToString();
 
@@ -611,7 +611,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-		player.SetupTransfrom( spawnPosition, spawnRotation );
+		player.SetupTransform( spawnPosition, spawnRotation );
 
 		player.tag = clientInfo.group.ToString();
 
@@ -881,7 +881,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( position, spawnRotation );
-		player.SetupTransfrom( position, spawnRotation );
+		player.SetupTransform( position, spawnRotation );
 
         return player.gameObject;
 	}

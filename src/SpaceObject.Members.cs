@@ -6,6 +6,6 @@ public partial class SpaceObject
 	// Hits taken since the last respawn, one entry per attacker, the latest last.
 	public List<AttackArgs> lastAttack;
 	// Spawn pose, restored on respawn.
-	protected Vector3 startPositoin;
+	protected Vector3 startPosition;
 	protected Quaternion startRotation;
 }

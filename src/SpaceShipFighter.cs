@@ -28,9 +28,9 @@ public class SpaceShipFighter : SpaceShip
 
 	public static event System.Action<SpaceShip> OnLocalPlayerSpawn;
 
-	public void SetupTransfrom(Vector3 position, Quaternion rotation)
+	public void SetupTransform(Vector3 position, Quaternion rotation)
 	{
-		startPositoin = position;
+		startPosition = position;
 		startRotation = rotation;
 	}
 
@@ -151,7 +151,7 @@ public class SpaceShipFighter : SpaceShip
 
 		// Activated before the transform is set so the ship appears at its start pose.
 		gameObject.SetActive(true);
-		transform.position = startPositoin;
+		transform.position = startPosition;
 		transform.rotation = startRotation;
 
 		if (objectType == ResourceBuildManager.BuildType.ai)
@@ -208,7 +208,7 @@ public class SpaceShipFighter : SpaceShip
 		{
 			GameObject cameraController = ResourceLoader.Instance.Load("player/player-camera", false);
 			currentCameraController = Instantiate(cameraController).transform.GetChild(0).GetComponent<PlayerCameraController>();
-			currentCameraController.transform.position = startPositoin;
+			currentCameraController.transform.position = startPosition;
 			currentCameraController.transform.rotation = startRotation;
 			currentCameraController.gameObject.SetActive(true);
 
@@ -534,7 +534,7 @@ public class SpaceShipFighter : SpaceShip
 	{
 		GameObject cameraController = ResourceLoader.Instance.Load("player/player-camera", false);
 		currentCameraController = Instantiate(cameraController).transform.GetChild(0).GetComponent<PlayerCameraController>();
-		currentCameraController.transform.position = startPositoin;
+		currentCameraController.transform.position = startPosition;
 		currentCameraController.transform.rotation = startRotation;
 		currentCameraController.gameObject.SetActive(true);
 

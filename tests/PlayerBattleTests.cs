@@ -238,7 +238,7 @@ public class PlayerBattleTests
 		other.objectGroup = 2;
 		other.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = other;
 		other.gameObject.AddComponent<NetworkTransformSync>().Init(new Vector3(0f, 0f, 300f), Quaternion.identity);
-		other.SetupTransfrom(new Vector3(0f, 0f, 300f), Quaternion.identity);
+		other.SetupTransform(new Vector3(0f, 0f, 300f), Quaternion.identity);
 		NetworkServer.Spawn(other.gameObject, NetworkHash128.Parse("player-ship 3"));
 		Assert.IsNotNull(other.GetComponent<ConsumablesManager>());
 		other.ApplyDamage(new AttackArgs { damage = other.shieldCapacity + 500f, receiver = other.networkBehaviour.netId });

@@ -92,7 +92,7 @@ public class FXEngineJetFlare : MonoBehaviour
 	{
 		foreach (var jetFlare in jetsFlare)
 		{
-			jetFlare.StateRenrers(state);
+			jetFlare.StateRenders(state);
 		}
 	}
 }

@@ -46,7 +46,7 @@ public class FXFlareIntensity : MonoBehaviour
 		}
     }
 
-	public void StateRenrers(bool state)
+	public void StateRenders(bool state)
 	{
 		lensFlare.enabled = state;
 	}

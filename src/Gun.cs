@@ -33,7 +33,7 @@ public class Gun : Weapon
 	public void Update()
 	{
 		CalculateCooling();
-		CalculateTurelRotation();
+		CalculateTurretRotation();
 	}
 
 	public void LateUpdate()

@@ -72,7 +72,7 @@ public partial class PlayerCameraController : MonoBehaviour {
             case PlayerCameraTranslationType.moveOutside:
                 // Only moveOutside uses the smoothed lag and the view-mode offset, and the
                 // offset's x is ignored.
-                return currentShip.transform.position + m_smoothedSpeed + currentShip.transform.up * currentViewMode.GetCameraPostion().y + currentShip.transform.forward * currentViewMode.GetCameraPostion().z;
+                return currentShip.transform.position + m_smoothedSpeed + currentShip.transform.up * currentViewMode.GetCameraPosition().y + currentShip.transform.forward * currentViewMode.GetCameraPosition().z;
             case PlayerCameraTranslationType.lockMove:
                 return currentShip.transform.position;         
             default:

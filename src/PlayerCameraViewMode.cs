@@ -28,7 +28,7 @@ public partial class PlayerCameraViewMode : ScriptableObject {
     [SerializeField] bool showShip;
     [SerializeField] bool showCockpit;
 
-    public Vector3 GetCameraPostion()
+    public Vector3 GetCameraPosition()
     {
         return this.cameraPosition;
     }

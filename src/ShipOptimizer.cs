@@ -15,7 +15,7 @@ public class ShipOptimizer : MonoBehaviour
 
 	private void Awake()
 	{
-		ChacheRenders(false);
+		CacheRenderers(false);
 	}
 
 	private void Start()
@@ -27,7 +27,7 @@ public class ShipOptimizer : MonoBehaviour
 	/// A list already filled in the inspector is kept unless force is true. A forced rescan appends
 	/// to the list and never removes entries.
 	/// </summary>
-	public void ChacheRenders(bool force = false)
+	public void CacheRenderers(bool force = false)
 	{
 		if (shipMeshes != null && shipMeshes.Count > 0 && !force)
 		{

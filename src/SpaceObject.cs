@@ -70,7 +70,7 @@ public partial class SpaceObject : MonoBehaviour
             // Keyed by instance id, so calling Init again does not add a duplicate entry.
             spaceObjects.Add(GetInstanceID(), this);
         }
-        ChacheMeshRenderers();
+        CacheMeshRenderers();
         networkBehaviour = GetComponent<SpaceShipNetworkBehaviour>();
         if(CreateSpaceObjectEvent != null)
         {
@@ -101,7 +101,7 @@ public partial class SpaceObject : MonoBehaviour
     /// <summary>
     /// Runs only when the list is null or empty, so renderers assigned in the inspector are kept.
     /// </summary>
-    private void ChacheMeshRenderers()
+    private void CacheMeshRenderers()
     {
         if (meshRenderers == null)
         {

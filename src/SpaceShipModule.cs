@@ -44,7 +44,7 @@ public class SpaceShipModule : MonoBehaviour
 		moduleId = inputModuleId;
 		isInit = true;
 		// Renderers are gathered from children only when none were assigned in the inspector.
-		ChacheMeshRenderers();
+		CacheMeshRenderers();
 	}
 
 	public virtual bool CanShowEffects()
@@ -52,11 +52,11 @@ public class SpaceShipModule : MonoBehaviour
 		return true;
 	}
 
-	private void ChacheMeshRenderers()
+	private void CacheMeshRenderers()
 	{
 		if (meshRenderers == null || meshRenderers.Count == 0)
 		{
-			meshRenderers = Utilities.ChacheMeshRenderers(base.transform);
+			meshRenderers = Utilities.CacheMeshRenderers(base.transform);
 		}
 	}
 }

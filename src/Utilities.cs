@@ -63,7 +63,7 @@ public static class Utilities
 	/// <summary>
 	/// Same rule as SpaceObject's own cache: child renderers with a "Standard" shader material.
 	/// </summary>
-	public static List<MeshRenderer> ChacheMeshRenderers(Transform root)
+	public static List<MeshRenderer> CacheMeshRenderers(Transform root)
 	{
 		List<MeshRenderer> meshRenderers = new List<MeshRenderer>();
 

@@ -392,7 +392,7 @@ public class Weapon : SpaceShipModule
 	}
 
 	//Calculates the turrel rotation
-	public void CalculateTurelRotation()
+	public void CalculateTurretRotation()
 	{
 		if (trackingType == WeaponTurretTrackingType.STATIC)
 			return;

@@ -112,7 +112,7 @@ public class ForceShield : MonoBehaviour{
 			if(insideMeshes.ContainsKey(meshName)){
 				insideMesh = insideMeshes[meshName];
 			}else{
-				insideMesh = (Mesh)Instantiate(originalMesh);
+				insideMesh = Instantiate(originalMesh);
 				Vector3[] norms = insideMesh.normals;
 				for(int i=0;i<norms.Length;i++)
 					norms[i] = -norms[i];

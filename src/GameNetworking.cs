@@ -414,7 +414,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-		player.SetupTransfrom( spawnPosition, spawnRotation );
+		player.SetupTransform( spawnPosition, spawnRotation );
 
 		player.tag = clientInfo.group.ToString();
 
@@ -447,7 +447,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( position, rotation );
-		player.SetupTransfrom( position, rotation );
+		player.SetupTransform( position, rotation );
 
 		player.tag = group.ToString();
 
@@ -489,7 +489,7 @@ public class GameNetworking : NetworkManager
 				player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 				player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-				player.SetupTransfrom( spawnPosition, spawnRotation );
+				player.SetupTransform( spawnPosition, spawnRotation );
 
 				player.tag = clientInfo.group.ToString();
 
@@ -556,7 +556,7 @@ public class GameNetworking : NetworkManager
 				player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 				player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-				player.SetupTransfrom( spawnPosition, spawnRotation );
+				player.SetupTransform( spawnPosition, spawnRotation );
 
 				player.tag = clientInfo.group.ToString();
 
@@ -575,7 +575,7 @@ public class GameNetworking : NetworkManager
 			player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 			player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-			player.SetupTransfrom( spawnPosition, spawnRotation );
+			player.SetupTransform( spawnPosition, spawnRotation );
 
 			player.tag = clientInfo.group.ToString();
 
@@ -610,7 +610,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( spawnPosition, spawnRotation );
-		player.SetupTransfrom( spawnPosition, spawnRotation );
+		player.SetupTransform( spawnPosition, spawnRotation );
 
 		player.tag = clientInfo.group.ToString();
 
@@ -880,7 +880,7 @@ public class GameNetworking : NetworkManager
 		player.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = player;
 
 		player.gameObject.AddComponent<NetworkTransformSync>().Init( position, spawnRotation );
-		player.SetupTransfrom( position, spawnRotation );
+		player.SetupTransform( position, spawnRotation );
 
         return player.gameObject;
 	}

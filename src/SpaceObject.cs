@@ -70,7 +70,7 @@ public partial class SpaceObject : MonoBehaviour
             // Keyed by instance id, so calling Init again does not add a duplicate entry.
             spaceObjects.Add(GetInstanceID(), this);
         }
-        ChacheMeshRenderers();
+        CacheMeshRenderers();
         networkBehaviour = GetComponent<SpaceShipNetworkBehaviour>();
         if(CreateSpaceObjectEvent != null)
         {
@@ -101,7 +101,7 @@ public partial class SpaceObject : MonoBehaviour
     /// <summary>
     /// Runs only when the list is null or empty, so renderers assigned in the inspector are kept.
     /// </summary>
-    private void ChacheMeshRenderers()
+    private void CacheMeshRenderers()
     {
         if (meshRenderers == null)
         {
@@ -147,15 +147,15 @@ public partial class SpaceObject : MonoBehaviour
     }
     public void ApplyDamage(AttackArgs attackArgs)
     {
-        ApplyDamage(attackArgs, (Action<float, float>)null, (Action<bool>)null);
+        ApplyDamage(attackArgs, null, null);
     }
     public void ApplyDamage(AttackArgs attackArgs, Action<bool> killedCallback)
     {
-        ApplyDamage(attackArgs, (Action<float, float>)null, killedCallback);
+        ApplyDamage(attackArgs, null, killedCallback);
     }
     public void ApplyDamage(AttackArgs attackArgs, Action<float, float> attackCallback)
     {
-        ApplyDamage(attackArgs, attackCallback, (Action <bool>)null);
+        ApplyDamage(attackArgs, attackCallback, null);
     }
     /// <summary>
     /// Shield takes the hit first; the hull is damaged only if this hit drained the shield to
@@ -299,12 +299,12 @@ public partial class SpaceObject : MonoBehaviour
     /// Returns false only when no ConsumablesManager is attached; true does not mean the consumable
     /// was actually used.
     /// </summary>
-    public bool UseConsumable(ConsumableType consmbaleType)
+    public bool UseConsumable(ConsumableType consumableType)
     {
         ConsumablesManager conManager = GetComponent<ConsumablesManager>();
         if (conManager == null)
             return false;
-        conManager.UseConsumable(consmbaleType);
+        conManager.UseConsumable(consumableType);
         return true;
     }
 }

@@ -79,14 +79,14 @@ public class HUDTargetMarker : MonoBehaviour
 
     public void SetColor(Color color)
     {
-        foreach(var mt in m_makerTexts)
+        foreach(var text in m_makerTexts)
         {
-            mt.color = color;
+            text.color = color;
         }
 
-        foreach (var mt in m_makerImages)
+        foreach (var image in m_makerImages)
         {
-            mt.color = color;
+            image.color = color;
         }
     }
 
@@ -190,35 +190,35 @@ public class HUDTargetMarker : MonoBehaviour
 
         helperPivot.localRotation = Quaternion.Lerp(helperPivot.localRotation, Quaternion.Euler(Vector3.forward * angle), 10f * Time.deltaTime);
 
-        var p = Vector2.zero;
-        p = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(target.transform.position);
+        var markerPoint = Vector2.zero;
+        markerPoint = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(target.transform.position);
 
-        marker.position = p;
+        marker.position = markerPoint;
 
         if (m_radar != null)
         {
-            var z = Vector2.zero;
-            z = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(m_radar.interceptPoint);
+            var interceptPoint = Vector2.zero;
+            interceptPoint = HUDMarkersController.Instance.gameCamera.WorldToScreenPoint(m_radar.interceptPoint);
 
             // For a training target, the lead line is drawn to the screen centre rather than to
             // the intercept point.
             if (target.tag.Contains("info"))
             {
-                z = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                interceptPoint = new Vector2(Screen.width / 2f, Screen.height / 2f);
             }
 
-            var direction = (z - p);
+            var direction = (interceptPoint - markerPoint);
             // The 270 offset turns the lead sprite's axis to face the direction from the marker to
             // the intercept point.
             var rotation = 270 - Vector2.Angle(Vector2.up, direction.normalized) * Mathf.Sign(direction.x);
-            var zx = Vector3.forward * rotation;
-            preemptionMarker.localRotation = Quaternion.Euler(zx);
+            var leadAngles = Vector3.forward * rotation;
+            preemptionMarker.localRotation = Quaternion.Euler(leadAngles);
 
-            var zz = preemptionMarker.sizeDelta;
+            var leadSize = preemptionMarker.sizeDelta;
             // Screen pixels are scaled to a 1080-high reference canvas. At 2160 p, 400 px becomes
             // 200.
-            zz.x = Vector2.Distance(z, p) * (1080f / Screen.height);
-            preemptionMarker.sizeDelta = zz;
+            leadSize.x = Vector2.Distance(interceptPoint, markerPoint) * (1080f / Screen.height);
+            preemptionMarker.sizeDelta = leadSize;
         }
 
         if (m_isHide)

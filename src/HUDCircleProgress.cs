@@ -23,10 +23,10 @@ public class HUDCircleProgress : HUDText
     {
         // Compares at 3 decimals so the easing stops once it is close enough, instead of updating
         // forever.
-        var a = System.Math.Round(value, 3);
-        var b = System.Math.Round(currentValue, 3);
+        var roundedTarget = System.Math.Round(value, 3);
+        var roundedCurrent = System.Math.Round(currentValue, 3);
 
-        if (a != b)
+        if (roundedTarget != roundedCurrent)
         {
             // Exponential easing: each frame covers 3*deltaTime of the remaining gap, so it is
             // about 5% per frame at 60 fps.

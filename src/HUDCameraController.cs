@@ -21,14 +21,14 @@ public class HUDCameraController : NoiseFX{
 
         vel.z *= 0;
 
-        Vector3 angidr = transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.angularVelocity);
+        Vector3 tilt = transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.angularVelocity);
 
         // Only the roll rate is kept, negated, so the HUD tilts against the roll.
-        angidr.x = 0;
-        angidr.y = 0;
-        angidr.z *= -1;
+        tilt.x = 0;
+        tilt.y = 0;
+        tilt.z *= -1;
 
-        transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(angidr + randomVector * 2), 3 * Time.deltaTime);
+        transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(tilt + randomVector * 2), 3 * Time.deltaTime);
         // This clears the field itself, so a z noise value reaches the rotation for one frame and
         // never the position.
         randomVector.z *= 0;

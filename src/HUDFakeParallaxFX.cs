@@ -17,23 +17,23 @@ public class HUDFakeParallaxFX : NoiseFX
         if (PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody == null)
             return;
 
-        var currentV = (PlayerInput.Instance.spaceShip.transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.angularVelocity) + randomVector);
+        var tilt = (PlayerInput.Instance.spaceShip.transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.angularVelocity) + randomVector);
         // Only roll (local z) is kept, and it is inverted so the HUD leans against the turn. The
         // angular velocity in rad/s is used directly as Euler degrees.
-        currentV.x = 0;
-        currentV.y = 0;
-        currentV.z *= -1;
-        transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(currentV), smooth * Time.deltaTime);
+        tilt.x = 0;
+        tilt.y = 0;
+        tilt.z *= -1;
+        transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(tilt), smooth * Time.deltaTime);
 
         // The velocity is taken in camera space and scaled by 0.4, with noise amplified 5×. Depth
         // is zeroed so elements only move in the screen plane.
-        var currentV2 = (gameCamera.transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.velocity) * (0.2f * 2)) + randomVector * 5;
-        currentV2.z *= 0;
+        var shift = (gameCamera.transform.InverseTransformDirection(PlayerInput.Instance.spaceShip.spaceShipPhysicalBasedModel.rigidBody.velocity) * (0.2f * 2)) + randomVector * 5;
+        shift.z *= 0;
 
         // hudDynamicValues must be at least as long as hudDynamicObjects, or the indexer throws.
         for (int i = 0; i < hudDynamicObjects.Length; i++)
         {
-            hudDynamicObjects[i].localPosition = Vector3.Lerp(hudDynamicObjects[i].localPosition, currentV2 * hudDynamicValues[i], smooth * Time.deltaTime); ;
+            hudDynamicObjects[i].localPosition = Vector3.Lerp(hudDynamicObjects[i].localPosition, shift * hudDynamicValues[i], smooth * Time.deltaTime); ;
         }
     }
 }

@@ -26,7 +26,7 @@ public partial class HUDCounterElement : MonoBehaviour {
 
     private float timeToLive;
 
-    private Camera chachedCamera;
+    private Camera cachedCamera;
     private float gravitySpeed = 100.0f;
     private float currentGravity;
     
@@ -37,12 +37,12 @@ public partial class HUDCounterElement : MonoBehaviour {
     {
         get
         {
-            if (chachedCamera == null)
+            if (cachedCamera == null)
             {
-                chachedCamera = Camera.main;
+                cachedCamera = Camera.main;
             }
 
-            return chachedCamera;
+            return cachedCamera;
         }
     }
 
@@ -135,9 +135,9 @@ public partial class HUDCounterElement : MonoBehaviour {
         }
         
         
-        Vector3 worldPosition = Camera.WorldToScreenPoint(attachObject.position);
+        Vector3 screenPosition = Camera.WorldToScreenPoint(attachObject.position);
         // Text sits 25 px above the object's screen point plus the accumulated rise.
-        currentPosition.Set(worldPosition.x, worldPosition.y + DEFAULT_POSITION.y + currentGravity, worldPosition.z);
+        currentPosition.Set(screenPosition.x, screenPosition.y + DEFAULT_POSITION.y + currentGravity, screenPosition.z);
         textRectTranform.position = currentPosition;
     }
 

@@ -18,17 +18,17 @@ public partial class HUDDangerMarkerElement : MonoBehaviour {
     private Transform attachObject;
     private HUDDangerMarkersController hudMarkerController;
 
-    private Camera chachedCamera;
+    private Camera cachedCamera;
 
     private float currentAlpha = 1.0f;
 
     private Camera Camera {
         get {
-            if (chachedCamera == null) {
-                chachedCamera = Camera.main;
+            if (cachedCamera == null) {
+                cachedCamera = Camera.main;
             }
 
-            return chachedCamera;
+            return cachedCamera;
         }
     }
 
@@ -57,7 +57,7 @@ public partial class HUDDangerMarkerElement : MonoBehaviour {
         if (active) {
             // Uses the screen position from the previous frame's UpdatePosition; negative z means
             // behind the camera, so the marker is hidden.
-            float alpha = worldPosition.z >= 0.0 ? 1.0f : 0.0f;
+            float alpha = screenPosition.z >= 0.0 ? 1.0f : 0.0f;
             canvasGroup.alpha = alpha;
             UpdatePosition();
         }
@@ -70,8 +70,8 @@ public partial class HUDDangerMarkerElement : MonoBehaviour {
         if (attachObject == null) {
             return;
         }
-        worldPosition = Camera.WorldToScreenPoint(attachObject.position);
-        currentPosition.Set(worldPosition.x, worldPosition.y + DEFAULT_POSITION.y, 0.0f);
+        screenPosition = Camera.WorldToScreenPoint(attachObject.position);
+        currentPosition.Set(screenPosition.x, screenPosition.y + DEFAULT_POSITION.y, 0.0f);
         textRectTranform.position = currentPosition;
     }
 

@@ -37,11 +37,11 @@ public class HUDDangerMarkersController : MonoBehaviour {
             return null;
         }
 
-        GameObject newCounter = Instantiate(markerReference.gameObject, transform);
-        RectTransform newCounterRectTransform = newCounter.GetComponent<RectTransform>();
-        newCounterRectTransform.SetParent(markerPanel);
+        GameObject newMarker = Instantiate(markerReference.gameObject, transform);
+        RectTransform newMarkerRectTransform = newMarker.GetComponent<RectTransform>();
+        newMarkerRectTransform.SetParent(markerPanel);
 
-        HUDDangerMarkerElement newElement = newCounter.GetComponent<HUDDangerMarkerElement>();
+        HUDDangerMarkerElement newElement = newMarker.GetComponent<HUDDangerMarkerElement>();
         newElement.Setup(attachObject, text, color);
         newElement.UpdatePosition();
 

@@ -33,20 +33,20 @@ public class UIKillLogController : MonoBehaviour
 
     public void OnClientListAdd(ClientInfo client)
     {
-		string player1 = string.Empty;
-		string action1 = string.Empty;
-		Color color1 = Color.black;
+		string playerName = string.Empty;
+		string action = string.Empty;
+		Color playerColor = Color.black;
 
-		player1 = Utilities.PlayerNameStringToPlayerName(client.userName);
-		action1 = string.Empty;
+		playerName = Utilities.PlayerNameStringToPlayerName(client.userName);
+		action = string.Empty;
 		// Same group as the local ship's owner is green, any other group red.
 		// SpaceShipNetworkBehaviour.Local must be set when the event arrives.
-		color1 = client.group == SpaceShipNetworkBehaviour.Local.owner.objectGroup ? Color.green : Color.red;
+		playerColor = client.group == SpaceShipNetworkBehaviour.Local.owner.objectGroup ? Color.green : Color.red;
 
 		clients = new ClientInfo[LevelManager.Instance.clientsInfo.Count];
 		LevelManager.Instance.clientsInfo.Values.CopyTo(clients, 0);
 
-		action1 = I2.Loc.LocalizationManager.GetTermTranslation("joined-to-battle").ToLower();
+		action = I2.Loc.LocalizationManager.GetTermTranslation("joined-to-battle").ToLower();
 
 		UIKillLogText2 logText = Instantiate(textTemplate);
 		logText.transform.SetParent(transform);
@@ -56,31 +56,31 @@ public class UIKillLogController : MonoBehaviour
 		logText.transform.localScale = new Vector3(1f, 1f, 1f);
 		logText.transform.localRotation = Quaternion.identity;
 		// Join lines pass an empty second player, which makes UIKillLogText2 hide that field.
-		logText.Init(player1 + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(client.shipConfig.shipId).name) + ")", color1, action1, string.Empty, Color.black);
+		logText.Init(playerName + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(client.shipConfig.shipId).name) + ")", playerColor, action, string.Empty, Color.black);
 	}
 
     public void OnClientListRemove(ClientInfo client)
     {
-		string player1 = string.Empty;
-		string action1 = string.Empty;
-		Color color1 = Color.black;
+		string playerName = string.Empty;
+		string action = string.Empty;
+		Color playerColor = Color.black;
 
-		player1 = Utilities.PlayerNameStringToPlayerName(client.userName);
-		action1 = string.Empty;
-		color1 = client.group == SpaceShipNetworkBehaviour.Local.owner.objectGroup ? Color.green : Color.red;
+		playerName = Utilities.PlayerNameStringToPlayerName(client.userName);
+		action = string.Empty;
+		playerColor = client.group == SpaceShipNetworkBehaviour.Local.owner.objectGroup ? Color.green : Color.red;
 
 		clients = new ClientInfo[LevelManager.Instance.clientsInfo.Count];
 		LevelManager.Instance.clientsInfo.Values.CopyTo(clients, 0);
 
 		// Same line as a join, only with the leave term.
-		action1 = I2.Loc.LocalizationManager.GetTermTranslation("left-the-battle").ToLower();
+		action = I2.Loc.LocalizationManager.GetTermTranslation("left-the-battle").ToLower();
 
 		UIKillLogText2 logText = Instantiate(textTemplate);
 		logText.transform.SetParent(transform);
 		logText.transform.localPosition = Vector3.zero;
 		logText.transform.localScale = new Vector3(1f, 1f, 1f);
 		logText.transform.localRotation = Quaternion.identity;
-		logText.Init(player1 + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(client.shipConfig.shipId).name) + ")", color1, action1, string.Empty, Color.black);
+		logText.Init(playerName + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(client.shipConfig.shipId).name) + ")", playerColor, action, string.Empty, Color.black);
 	}
 
     public void OnKillShip(AttackArgs attackArgs, int exp, int cr)
@@ -98,28 +98,24 @@ public class UIKillLogController : MonoBehaviour
 		ClientInfo killedClient = LevelManager.Instance.GetClientInfo(killedObject.GetComponent<UnityEngine.Networking.NetworkIdentity>().assetId);
 		ClientInfo attackerClient = LevelManager.Instance.GetClientInfo(attackerObject.GetComponent<UnityEngine.Networking.NetworkIdentity>().assetId);
 
-		string player1 = string.Empty;
-		string player2 = string.Empty;
-		string action1 = string.Empty;
-		Color color1 = Color.black;
-		Color color2 = Color.black;
+		string killedName = string.Empty;
+		string attackerName = string.Empty;
+		string action = string.Empty;
 
 		Color killedColor = killedClient.group == SpaceShipNetworkBehaviour.Local.owner.objectGroup ? Color.green : Color.red;
 		Color attackerColor = attackerClient.group == SpaceShipNetworkBehaviour.Local.owner.objectGroup ? Color.green : Color.red;
 
 		// The line reads victim (ship), "destroyed by", attacker (ship). Each name is coloured by
 		// its own side.
-		player1 = Utilities.PlayerNameStringToPlayerName(killedClient.userName) + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(killedClient.shipConfig.shipId).name) + ")";
-		action1 = I2.Loc.LocalizationManager.GetTermTranslation("destroyed-by").ToLower();
-		player2 = Utilities.PlayerNameStringToPlayerName(attackerClient.userName) + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(attackerClient.shipConfig.shipId).name) + ")";
-		color1 = killedColor;
-		color2 = attackerColor;
+		killedName = Utilities.PlayerNameStringToPlayerName(killedClient.userName) + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(killedClient.shipConfig.shipId).name) + ")";
+		action = I2.Loc.LocalizationManager.GetTermTranslation("destroyed-by").ToLower();
+		attackerName = Utilities.PlayerNameStringToPlayerName(attackerClient.userName) + " (" + Utilities.ItemNameToLocalizedName(BackendManager.GetShip(attackerClient.shipConfig.shipId).name) + ")";
 
 		UIKillLogText2 logText = Instantiate(textTemplate);
 		logText.transform.SetParent(transform);
 		logText.transform.localPosition = Vector3.zero;
 		logText.transform.localScale = new Vector3(1f, 1f, 1f);
 		logText.transform.localRotation = Quaternion.identity;
-		logText.Init(player1, color1, action1, player2, color2);
+		logText.Init(killedName, killedColor, action, attackerName, attackerColor);
 	}
 }

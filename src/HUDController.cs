@@ -317,10 +317,10 @@ public class HUDController : MonoBehaviour {
                     Vector2 anglesMarkerPosition = hudCamera.WorldToScreenPoint(spaceShipFighter.weapons[i].GetTurretDirection);
                     weaponAim.rectTransform.position = anglesMarkerPosition;
                     
-                    var legacyFireRange = spaceShipFighter.CheckWeaponOnTarget();
-                    if (legacyFireRange != this.fireRange)
+                    var inFireRange = spaceShipFighter.CheckWeaponOnTarget();
+                    if (inFireRange != this.fireRange)
                     {
-                        this.fireRange = legacyFireRange;
+                        this.fireRange = inFireRange;
                         weaponAnimAnimator.SetBool("Locked", this.fireRange);
 
                         if (this.fireRange)

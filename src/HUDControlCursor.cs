@@ -17,10 +17,10 @@ public partial class HUDControlCursor : MonoBehaviour, IDragHandler {
 	bool m_isInit;
 	#endregion
 
-	float sensivity;
+	float sensitivity;
 	Vector2 mouseDelta;
 
-	bool invertionY;
+	bool invertY;
 
 	public void Init() {
 		// Starts the cursor at the screen center and stores that view direction as the aim anchor.
@@ -31,8 +31,8 @@ public partial class HUDControlCursor : MonoBehaviour, IDragHandler {
 
 		m_strobeAnchorPoint = tempRay.direction;
 
-		sensivity = PlayerPrefs.GetFloat("control-sensivity", 0.5f);
-		invertionY = PlayerPrefs.GetInt("invert-vertical") == 1 ? true : false;
+		sensitivity = PlayerPrefs.GetFloat("control-sensivity", 0.5f);
+		invertY = PlayerPrefs.GetInt("invert-vertical") == 1 ? true : false;
 	}
 
 	public void OnDrag(PointerEventData eventData) {
@@ -41,7 +41,7 @@ public partial class HUDControlCursor : MonoBehaviour, IDragHandler {
 
 		// Drag is scaled by screen height so sensitivity feels the same across resolutions; for
 		// example, a 10 px drag at 1080 px height and 0.5 sensitivity moves 54 px.
-		m_cursorTargetPosition += (invertionY ? new Vector2(eventData.delta.x, -eventData.delta.y) : eventData.delta) * Screen.height * 0.01f * sensivity;
+		m_cursorTargetPosition += (invertY ? new Vector2(eventData.delta.x, -eventData.delta.y) : eventData.delta) * Screen.height * 0.01f * sensitivity;
 
 		cursorImage.transform.position = m_cursorTargetPosition;
 

@@ -34,13 +34,13 @@ public class HUDControlCursorHelper : MonoBehaviour {
 			distance = 500;
 
 		// maxDistance must differ from startDistance; the result is clamped to 0 to 1.
-		float normaDistance = (distance - startDistance) / (maxDistance - startDistance);
-		normaDistance = Mathf.Clamp(normaDistance, 0, 1);
+		float normalizedDistance = (distance - startDistance) / (maxDistance - startDistance);
+		normalizedDistance = Mathf.Clamp(normalizedDistance, 0, 1);
 
-		helperCanvasGroup.alpha = normaDistance;
+		helperCanvasGroup.alpha = normalizedDistance;
 		for (int i = 0; i < helperSections.Length; ++i) {
 			// Sections spread further apart as the cursor moves away, starting 250 units deep.
-			helperSections[i].localPosition = new Vector3(0, 0, 250 + offset * i * (normaDistance + 0.25f) + 100 * normaDistance);
+			helperSections[i].localPosition = new Vector3(0, 0, 250 + offset * i * (normalizedDistance + 0.25f) + 100 * normalizedDistance);
 		}
 
 	}

@@ -64,7 +64,7 @@ public class HUDController : MonoBehaviour {
     public FXWarp fxWarp;
     
     private bool fireRange = false;
-    private bool targetScaning = false;
+    private bool targetScanning = false;
     private bool targetLocked = false;
     private bool shieldCritical = false;
     private bool structureCritical = false;
@@ -162,11 +162,11 @@ public class HUDController : MonoBehaviour {
             GameObject marker = Instantiate(weaponMarkerReference.gameObject);
             HUDWeaponMarker hudWeaponMarker = marker.GetComponent<HUDWeaponMarker>();
 
-            RectTransform markerTransfom = hudWeaponMarker.GetComponent<RectTransform>();
+            RectTransform markerTransform = hudWeaponMarker.GetComponent<RectTransform>();
 
-            markerTransfom.SetParent(markerPosition.transform);
-            markerTransfom.localScale = Vector3.one;
-            markerTransfom.localPosition = Vector3.zero;
+            markerTransform.SetParent(markerPosition.transform);
+            markerTransform.localScale = Vector3.one;
+            markerTransform.localPosition = Vector3.zero;
 
             weaponMarkers[i] = hudWeaponMarker;
             hudWeaponMarker.weaponId = i;
@@ -299,11 +299,11 @@ public class HUDController : MonoBehaviour {
                  if (radar != null)
                  {
                      // Scanning means a lock is in progress, strictly between 0 and 1.
-                     bool scaning = radar.lockingProgress > 0.0f && radar.lockingProgress < 1.0f;
-                     if (scaning != this.targetScaning)
+                     bool scanning = radar.lockingProgress > 0.0f && radar.lockingProgress < 1.0f;
+                     if (scanning != this.targetScanning)
                      {
-                         this.targetScaning = scaning;
-                         if (this.targetScaning)
+                         this.targetScanning = scanning;
+                         if (this.targetScanning)
                          {
                              VoiceController.PlayVoice("scaning", spaceShipFighter.faction, 0.8f);
                          }

@@ -30,7 +30,7 @@ public class HUDCustomizeFactionElement : MonoBehaviour
     [SerializeField]
     private List<HUDCustomizeFactionReference> variants; 
     
-    private HUDCustomizeFactionReference GetRefefcrence(HudColorPreset preset)
+    private HUDCustomizeFactionReference GetReference(HudColorPreset preset)
     {
         foreach (var item in variants)
         {
@@ -48,18 +48,18 @@ public class HUDCustomizeFactionElement : MonoBehaviour
     /// </summary>
     public void ApplyFactionTweaks(HudColorPreset preset)
     {
-        HUDCustomizeFactionReference reference = GetRefefcrence(preset);
+        HUDCustomizeFactionReference reference = GetReference(preset);
         if (reference == null)
         {
             return;
         }
 
-        Sprite newVatiant = reference.GetSprite();
-        if (newVatiant == null)
+        Sprite newVariant = reference.GetSprite();
+        if (newVariant == null)
         {
             return;
         }
         
-        graphic.sprite = newVatiant;
+        graphic.sprite = newVariant;
     }
 }

@@ -24,7 +24,7 @@ public class HUDMessages : MonoBehaviour
     public SFXPlayer threatAudio;
 
     private SpaceObject m_target;
-    private Dictionary<NetworkInstanceId, GameObject> m_agressors = new Dictionary<NetworkInstanceId, GameObject>();
+    private Dictionary<NetworkInstanceId, GameObject> m_aggressors = new Dictionary<NetworkInstanceId, GameObject>();
 
     /// <summary>
     /// Must be called after PlayerInput.Instance.spaceShip exists. OnDestroy dereferences the same
@@ -147,34 +147,34 @@ public class HUDMessages : MonoBehaviour
         }
     }
 
-    public void CreateThreatMessage(bool threat, NetworkInstanceId agressorNetId)
+    public void CreateThreatMessage(bool threat, NetworkInstanceId aggressorNetId)
     {
         if (threat)
         {
             // The banner and voice alert happen only when moving from zero aggressors to one.
             // Extra lockers only add a sound and an entry in the dictionary.
-            if (m_agressors.Count == 0)
+            if (m_aggressors.Count == 0)
             {
                 threatRemoveCallback = CreateMessage(I2.Loc.LocalizationManager.GetTermTranslation("a-threat"), MessageType.warrning, 9999);
                 VoiceController.PlayVoice("alert", PlayerInput.Instance.spaceShip.faction, 1, true);
             }
 
-            if(!m_agressors.ContainsKey(agressorNetId))
+            if(!m_aggressors.ContainsKey(aggressorNetId))
             {
                 threatAudio.Play();
-                m_agressors.Add(agressorNetId, ClientScene.FindLocalObject(agressorNetId));
+                m_aggressors.Add(aggressorNetId, ClientScene.FindLocalObject(aggressorNetId));
             }
         }
         else
         {
-            if(m_agressors.ContainsKey(agressorNetId))
+            if(m_aggressors.ContainsKey(aggressorNetId))
             {
                 threatAudio.Stop();
-                m_agressors.Remove(agressorNetId);
+                m_aggressors.Remove(aggressorNetId);
             }
 
             // The banner hides only when the last aggressor has been removed.
-            if (threatRemoveCallback != null && m_agressors.Count == 0)
+            if (threatRemoveCallback != null && m_aggressors.Count == 0)
             {
                 threatRemoveCallback.CustomHide(0.0f);
                 threatRemoveCallback = null;
@@ -191,11 +191,11 @@ public class HUDMessages : MonoBehaviour
         }
     }
 
-    public void CreateWarpMessage(bool fire)
+    public void CreateWarpMessage(bool warp)
     {
-        // A repeated fire=true while the message is already shown falls into the else branch,
+        // A repeated warp=true while the message is already shown falls into the else branch,
         // which hides it.
-        if (fire && warpRemoveCallback == null)
+        if (warp && warpRemoveCallback == null)
         {
             warpRemoveCallback = CreateMessage(I2.Loc.LocalizationManager.GetTermTranslation("hyperdrive-is-active"), MessageType.info, 9999);
         }
@@ -256,13 +256,13 @@ public class HUDMessages : MonoBehaviour
     {
         // Aggressor objects that have been destroyed compare equal to null. Only one stale entry
         // is cleared per frame, because removing inside the foreach would break the enumeration.
-        if (m_agressors.Count > 0)
+        if (m_aggressors.Count > 0)
         {
             var netId = new NetworkInstanceId();
             var needRemoveMessage = false;
-            foreach (var key in m_agressors.Keys)
+            foreach (var key in m_aggressors.Keys)
             {
-                if (m_agressors[key] == null)
+                if (m_aggressors[key] == null)
                 {
                     needRemoveMessage = true;
                     netId = key;

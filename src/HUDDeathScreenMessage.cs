@@ -91,10 +91,10 @@ public class HUDDeathScreenMessage : HUDCombatMessage
 
         foreach (var weapon in weapons)
         {
-            var weaponShip = BackendManager.GetModule(weapon);
-            if(weaponShip != null)
+            var weaponModule = BackendManager.GetModule(weapon);
+            if(weaponModule != null)
             {
-                CreateAttackerItem(weaponShip.name);
+                CreateAttackerItem(weaponModule.name);
             }
         }
     }

@@ -96,14 +96,14 @@ public class HUDMarkersController : MonoBehaviour
         if (owner.tag != "info" && owner.networkBehaviour.isLocalPlayer)
             return;
 
-        RectTransform tmpItem = Instantiate(markerTemplate);
-        tmpItem.transform.SetParent(markersContainer);
+        RectTransform newMarker = Instantiate(markerTemplate);
+        newMarker.transform.SetParent(markersContainer);
 
-        tmpItem.transform.localScale = markerTemplate.transform.localScale;
-        tmpItem.transform.localPosition = Vector3.zero;
-        tmpItem.transform.localRotation = Quaternion.identity;
+        newMarker.transform.localScale = markerTemplate.transform.localScale;
+        newMarker.transform.localPosition = Vector3.zero;
+        newMarker.transform.localRotation = Quaternion.identity;
 
-        var target = tmpItem.GetComponent<HUDTargetMarker>();
+        var target = newMarker.GetComponent<HUDTargetMarker>();
         target.Init(owner);
 
         if (owner.alwaysLockedTarget)

@@ -104,7 +104,7 @@ public class UIDetailedBattleResult : UIWindow {
         else {
             // 3 kills and 1 death give 75%, shown tinted three quarters of the way from red to
             // green.
-            eff = (float)battle.kills / (float)(battle.kills + battle.deaths) * 100;
+            eff = (float)battle.kills / (battle.kills + battle.deaths) * 100;
         }
 
         efficiencyLabel.text = System.Math.Round(eff, 1).ToString() + "%";

@@ -48,14 +48,14 @@ public partial class HangarCamera : MonoBehaviour
     /// </summary>
     public void CameraUpdate(float delta)
     {
-        Vector3 radation = Vector3.zero;
+        Vector3 containerRotation = Vector3.zero;
 
         if (m_useCameraOrbit)
         {
-            radation = targetRotation;
+            containerRotation = targetRotation;
         }
 
-        cameraContainer.transform.localRotation = Quaternion.Slerp(cameraContainer.transform.localRotation, Quaternion.Euler(radation), delta * smooth);
+        cameraContainer.transform.localRotation = Quaternion.Slerp(cameraContainer.transform.localRotation, Quaternion.Euler(containerRotation), delta * smooth);
         cameraDistance.transform.localPosition = Vector3.Lerp(cameraDistance.transform.localPosition, targetDistance, delta * smooth);
         
         transform.localRotation = Quaternion.Slerp(transform.localRotation, Quaternion.Euler(rootRotation), delta * rootSmooth);
@@ -69,9 +69,9 @@ public partial class HangarCamera : MonoBehaviour
         targetRotation.x = Mathf.Clamp(targetRotation.x, xMinAngle, xMaxAngle);
     }
 
-    public void SetCameraRotation(Vector3 rotationalue)
+    public void SetCameraRotation(Vector3 rotationValue)
     {
-        targetRotation = rotationalue;
+        targetRotation = rotationValue;
         targetRotation.x = Mathf.Clamp(targetRotation.x, xMinAngle, xMaxAngle);
     }
 
@@ -115,13 +115,13 @@ public partial class HangarCamera : MonoBehaviour
     /// Enables the orbit, then sets the distance, the targets, the root pose and a zero camera
     /// rotation. CameraUpdate eases toward all of them.
     /// </summary>
-    public void ActiveShipCameraOrbit(Vector3 position, Vector3 rotation, float distance, float zoomMultiplayer = 1.2f)
+    public void ActiveShipCameraOrbit(Vector3 position, Vector3 rotation, float distance, float zoomMultiplier = 1.2f)
     {
         m_useCameraOrbit = true;
         SetCameraDistance(distance);
         handheldController.SetTarget(defaultTargetPoint.transform);
         targetFieldOfView.SetTarget(HangarShipBuilder.getShipMountingPoint);
-        targetFieldOfView.m_ZoomAmountMultiplier = zoomMultiplayer;
+        targetFieldOfView.m_ZoomAmountMultiplier = zoomMultiplier;
         SetRootPosition(position);
         SetRootRotation(rotation);
         SetCameraRotation(Vector3.zero);
@@ -243,17 +243,17 @@ public partial class HangarCamera : MonoBehaviour
     public void OnWeaponSelect(int slotId)
     {
         Transform weaponTransform = HangarShipBuilder.loadedShip.weaponMountingPoints[slotId];
-        // Slots other than 0 and 1 use this default angle. This local hides the field of the same
-        // name and feeds the root rotation, not the orbit rotation.
-        Vector3 targetRotation = new Vector3(85, 55, 0);
+        // Slots other than 0 and 1 use this default angle. It feeds the root rotation, not the
+        // orbit rotation.
+        Vector3 rootRotationValue = new Vector3(85, 55, 0);
         Vector3 rootPositionValue = weaponTransform.position + (Vector3.forward * 1.0f) + (Vector3.up * 0.5f);
         float distance = -5f;
 
         switch (slotId)
         {
-            case 0: targetRotation = new Vector3(25, 145, 0);
+            case 0: rootRotationValue = new Vector3(25, 145, 0);
                 break;
-            case 1: targetRotation = new Vector3(15, -130, 0);
+            case 1: rootRotationValue = new Vector3(15, -130, 0);
                 break;
         }
 
@@ -265,7 +265,7 @@ public partial class HangarCamera : MonoBehaviour
         targetFieldOfView.m_ZoomAmountMultiplier = 1.5f;
 
         SetRootPosition(rootPositionValue);
-        SetRootRotation(targetRotation);
+        SetRootRotation(rootRotationValue);
         SetCameraDistance(distance);
 }
 }

@@ -68,9 +68,8 @@ public class ResourceBuildManager : MonoBehaviour {
             switch (BackendManager.GetModuleType(gunInfo.moduleTypeId).name) {
 
                 case "projectile":
-                    int tmp = i;
-                    SpaceShipModule module = BuildGun(gunInfo, buildType);
-                    ConnectWeapon(spaceShipFighter, module as Weapon, tmp);
+                    Gun module = BuildGun(gunInfo, buildType);
+                    ConnectWeapon(spaceShipFighter, module, i);
                     break;
             }
         }
@@ -87,54 +86,54 @@ public class ResourceBuildManager : MonoBehaviour {
                 continue;
             }
 
-            HttpModule gunInfo = BackendManager.GetModule(shipSetInfo.subsystems[i]);
+            HttpModule subsystemInfo = BackendManager.GetModule(shipSetInfo.subsystems[i]);
 
             // An unrecognised subsystem type leaves the slot null and instantiates nothing.
-            switch (BackendManager.GetModuleType(gunInfo.moduleTypeId).name) {
+            switch (BackendManager.GetModuleType(subsystemInfo.moduleTypeId).name) {
 
                 case "radar": {
-                    SpaceShipModule module = BuildRadar(gunInfo, buildType);
-                    ConnectSubsystem(spaceShipFighter, module as Radar, i);
+                    Radar module = BuildRadar(subsystemInfo, buildType);
+                    ConnectSubsystem(spaceShipFighter, module, i);
                     break;
                 }
                     
                 case "sightingSystem":
-                    SightingSystem sightingSystem = BuildSightingSystem(gunInfo, buildType);
+                    SightingSystem sightingSystem = BuildSightingSystem(subsystemInfo, buildType);
                     ConnectSubsystem(spaceShipFighter, sightingSystem, i);
                     break;
                     
                 case "afterburnerinjector": {
-                    AfterburnerInjector module = BuildAfterburnerInjector(gunInfo, buildType);
+                    AfterburnerInjector module = BuildAfterburnerInjector(subsystemInfo, buildType);
                     ConnectSubsystem(spaceShipFighter, module, i);
                     break;
                 }
 
                 case "engineinjector": {
-                    EngineInjector module = BuildEngineInjector(gunInfo, buildType);
+                    EngineInjector module = BuildEngineInjector(subsystemInfo, buildType);
                     ConnectSubsystem(spaceShipFighter, module, i);
                     break;
                 }
 
                 case "hulloptimization": {
-                    HullOptimization module = BuildHullOptimization(gunInfo, buildType);
+                    HullOptimization module = BuildHullOptimization(subsystemInfo, buildType);
                     ConnectSubsystem(spaceShipFighter, module, i);
                     break;
                 }
 
                 case "thrustersinjector": {
-                    ThrustersInjector module = BuildThrustersInjector(gunInfo, buildType);
+                    ThrustersInjector module = BuildThrustersInjector(subsystemInfo, buildType);
                     ConnectSubsystem(spaceShipFighter, module, i);
                     break;
                 }
 
                 case "shieldextender": {
-                    ShieldExtender module = BuildShieldExtender(gunInfo, buildType);
+                    ShieldExtender module = BuildShieldExtender(subsystemInfo, buildType);
                     ConnectSubsystem(spaceShipFighter, module, i);
                     break;
                 }
 
                 case "shieldrecharger": {
-                    ShieldRecharger module = BuildShieldRecharger(gunInfo, buildType);
+                    ShieldRecharger module = BuildShieldRecharger(subsystemInfo, buildType);
                     ConnectSubsystem(spaceShipFighter, module, i);
                     break;
                 }
@@ -169,7 +168,7 @@ public class ResourceBuildManager : MonoBehaviour {
     /// Depth-first search that tests each child before descending into it. Returns the first match,
     /// or null.
     /// </summary>
-    Transform FindChildRecurce(Transform owner, string childName) {
+    Transform FindChildRecursive(Transform owner, string childName) {
 
         foreach (Transform child in owner.transform)  {
 
@@ -177,9 +176,9 @@ public class ResourceBuildManager : MonoBehaviour {
                 return child;
             }
 
-            Transform tmp = FindChildRecurce(child, childName);
-            if (tmp != null) {
-                return tmp;
+            Transform found = FindChildRecursive(child, childName);
+            if (found != null) {
+                return found;
             }
         }
 
@@ -204,7 +203,7 @@ public class ResourceBuildManager : MonoBehaviour {
                 Weapon w = gun.GetComponent<Weapon>();
                 // A dummy gun keeps its stats but has its "VFXs" child hidden and its animation
                 // handler disabled below.
-                Transform VFXContainer = FindChildRecurce(w.transform, "VFXs");
+                Transform VFXContainer = FindChildRecursive(w.transform, "VFXs");
                 VFXContainer.gameObject.SetActive(false);
 
                 gunInfo.ConfigureProjectile(gun);

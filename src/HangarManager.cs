@@ -69,7 +69,7 @@ public class HangarManager : MonoBehaviour
                             UIMainMenuController.Instance.OnMenuStateChange(((int)MainMenuState.PilotOffline).ToString());
                         });
                     },
-                    (HttpFullCharacter) =>
+                    (fullCharacter) =>
                     {
                         UIMainMenuController.Instance.OnUserInfoUpdate(UserManager.Instance.userInfo);
                         UIMainMenuController.Instance.notification.Hide();

@@ -52,7 +52,7 @@ public class HangarUIManager : MonoBehaviour {
 
 		// The ship list is drawn from cached data first; the statistics refresh only after the
 		// full character data arrives.
-		BackendManager.FetchFullCharacterData(ApplicationManager.OnError, delegate(HttpFullCharacter HttpFullCharacter) {
+		BackendManager.FetchFullCharacterData(ApplicationManager.OnError, delegate(HttpFullCharacter fullCharacter) {
 			UpdateUIPlayerInfo();
 		});
 	}
@@ -69,7 +69,7 @@ public class HangarUIManager : MonoBehaviour {
 	{
 		uIShipList.Init(UserManager.Instance.userInfo.shipSets, null);
 
-		BackendManager.FetchFullCharacterData(ApplicationManager.OnError, delegate(HttpFullCharacter HttpFullCharacter) {
+		BackendManager.FetchFullCharacterData(ApplicationManager.OnError, delegate(HttpFullCharacter fullCharacter) {
 			UpdateUIPlayerInfo();
 		});
 	}
@@ -236,12 +236,12 @@ public class HangarUIManager : MonoBehaviour {
 			return;
 		}
 		
-		string padj = I2.Loc.LocalizationManager.GetTermTranslation("buy");
+		string verb = I2.Loc.LocalizationManager.GetTermTranslation("buy");
 		// The ship is found by shipSetInfo.shipId, but the purchase below sends shipSetInfo.name.
 		HttpShip shipInfo = BackendManager.GetShip(shipSetInfo.shipId);
 		Debug.LogError(shipInfo.name);
-		string adj = Utilities.ItemNameToLocalizedName(shipInfo.name);
-		string title = string.Format("{0} {1}?", padj, adj);
+		string itemName = Utilities.ItemNameToLocalizedName(shipInfo.name);
+		string title = string.Format("{0} {1}?", verb, itemName);
 		OpenSubmitWindow(title, delegate{
 		UserManager.Instance.BuyShip (shipSetInfo.name, delegate {
 			if (submit != null) {
@@ -266,12 +266,12 @@ public class HangarUIManager : MonoBehaviour {
 			UIInfoWindow.Instance.Init(message);
 			return;
 		}
-		string padj = I2.Loc.LocalizationManager.GetTermTranslation("sell");
+		string verb = I2.Loc.LocalizationManager.GetTermTranslation("sell");
 		HttpShip shipInfo = BackendManager.GetShip(shipSetInfo.shipId);
 		// The ship name is used as a localization term here, unlike the buy path, which uses
 		// ItemNameToLocalizedName.
-		string adj = I2.Loc.LocalizationManager.GetTermTranslation(shipInfo.name);
-		string title = string.Format("{0} {1}?", padj, adj);
+		string itemName = I2.Loc.LocalizationManager.GetTermTranslation(shipInfo.name);
+		string title = string.Format("{0} {1}?", verb, itemName);
 		OpenSubmitWindow(title, delegate{
 		    // The sale request takes no slot id, so it acts on whatever UserManager holds as
 		    // current.
@@ -304,9 +304,9 @@ public class HangarUIManager : MonoBehaviour {
 			return;
 		}
 
-		string padj = I2.Loc.LocalizationManager.GetTermTranslation("buy");
-		string adj = Utilities.ItemNameToLocalizedName(moduleInfo.name);
-		string title = string.Format("{0} {1}?", padj, adj);
+		string verb = I2.Loc.LocalizationManager.GetTermTranslation("buy");
+		string itemName = Utilities.ItemNameToLocalizedName(moduleInfo.name);
+		string title = string.Format("{0} {1}?", verb, itemName);
 		OpenSubmitWindow(title, delegate{
 			UserManager.Instance.BuyModule(moduleInfo._id, moduleSlotId, delegate{
 				if (submit != null) { submit(); }
@@ -319,9 +319,9 @@ public class HangarUIManager : MonoBehaviour {
 	/// </summary>
 	public void SellModule(int moduleSlotId, HttpModule moduleInfo, UIModulesWindow.WindowType wType, System.Action submit)
 	{
-		string padj = I2.Loc.LocalizationManager.GetTermTranslation("sell");
-		string adj = Utilities.ItemNameToLocalizedName(moduleInfo.name);
-		string title = string.Format("{0} {1}?", padj, adj);
+		string verb = I2.Loc.LocalizationManager.GetTermTranslation("sell");
+		string itemName = Utilities.ItemNameToLocalizedName(moduleInfo.name);
+		string title = string.Format("{0} {1}?", verb, itemName);
 		OpenSubmitWindow(title, delegate{
 			// The wepons window type chooses weapons; every other type sells from the subsystem
 			// slot.

@@ -77,7 +77,7 @@ public class StartScreenManager : MonoBehaviour
             {
                 BackendManager.FetchFullGameData(ApplicationManager.OnError, (HttpFullGameData inputGameData) =>
                 {
-                    callback(); ;
+                    callback();
                 });
             },
 

@@ -57,10 +57,10 @@ public class StartingManager : MonoBehaviour {
             OneSignal.GetTags(delegate (Dictionary<string, object> inputTags) {
                 Dictionary<string, string> myTags = new Dictionary<string, string>();
 
-                foreach (KeyValuePair<string, object> tags in inputTags) {
+                foreach (KeyValuePair<string, object> tag in inputTags) {
                     // Null tag values become empty strings so the tags can be stored as a
                     // string-to-string map.
-                    myTags.Add(tags.Key, tags.Value == null ? string.Empty : tags.Value.ToString());
+                    myTags.Add(tag.Key, tag.Value == null ? string.Empty : tag.Value.ToString());
                 }
 
                 UserManager.Instance.tags = myTags;
@@ -120,7 +120,7 @@ public class StartingManager : MonoBehaviour {
             (Action next) => { 
                 BackendManager.FetchDescriptionData(
                     (Exception ex) => { ApplicationManager.OnError(ex, () => { FetchStaticData(callback); }); }, 
-                    (HttpDescriptionData gameData) => {
+                    (HttpDescriptionData descriptionData) => {
                         next(); }); });
     }
 

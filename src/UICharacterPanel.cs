@@ -23,7 +23,7 @@ public class UICharacterPanel : MonoBehaviour {
     /// <summary>
     /// Текущая анимация.
     /// </summary>
-    private Coroutine m_currnetAnimation = null;
+    private Coroutine m_currentAnimation = null;
 
     /// <summary>
     /// Информация о игроке.
@@ -73,9 +73,9 @@ public class UICharacterPanel : MonoBehaviour {
 
         // A running animation is stopped so two coroutines never write the labels at once; the new
         // one restarts from zero.
-        if (m_currnetAnimation != null)
-            StopCoroutine(m_currnetAnimation);
-        m_currnetAnimation = StartCoroutine(Animate(animationSpeed));
+        if (m_currentAnimation != null)
+            StopCoroutine(m_currentAnimation);
+        m_currentAnimation = StartCoroutine(Animate(animationSpeed));
     }
 
     /// <summary>

@@ -10,9 +10,9 @@ public class UIDynamicDescriptionLoader : UIDescriptionLoader
         SetValue(labelValue);
     }
 
-    public void SetValue(string inputlabelValue)
+    public void SetValue(string inputLabelValue)
     {
-        labelValue = inputlabelValue;
+        labelValue = inputLabelValue;
 
         string newFormat = "{0}{1} {2}";
         if (valueOnNewLine)

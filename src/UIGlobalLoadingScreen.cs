@@ -12,7 +12,7 @@ public class UIGlobalLoadingScreen : UIObject {
     public Text label = null;
     public Text loadingState = null;
     public UISplash[]splash = null;
-    private int m_splahsId = 0;
+    private int m_splashId = 0;
     public UITips uiTips = null;
     private UISplash m_currentSplash = null;
     //----------------------------------------------------------------------------------------------------
@@ -54,8 +54,8 @@ public class UIGlobalLoadingScreen : UIObject {
         if (m_instance.m_currentSplash != null) {
             GameObject.Destroy(m_instance.m_currentSplash.gameObject);
         }
-        m_instance.m_splahsId = id;
-        m_instance.m_currentSplash = GameObject.Instantiate(m_instance.splash[m_instance.m_splahsId]).GetComponent<UISplash>();
+        m_instance.m_splashId = id;
+        m_instance.m_currentSplash = GameObject.Instantiate(m_instance.splash[m_instance.m_splashId]).GetComponent<UISplash>();
         m_instance.m_currentSplash.transform.SetParent(m_instance.transform);
 
         // The screen fade and the splash fade run as parallel steps; callback fires only after

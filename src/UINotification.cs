@@ -115,8 +115,8 @@ public class UINotification : MonoBehaviour {
         positioveButtom.Hide(delay);
     }
 
-    public void ConfigurePosetiveButton(string dysplayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback) {
-        positioveButtom.SetText(dysplayName);
+    public void ConfigurePosetiveButton(string displayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback) {
+        positioveButtom.SetText(displayName);
         positioveButtom.SetPlayAnimation(playAnimation);
         positioveButtom.SetParams(inputParams);
         positioveButtom.SetCallback(actionCallback);
@@ -142,8 +142,8 @@ public class UINotification : MonoBehaviour {
         negativeButtom.Hide(delay);
     }
 
-    public void ConfigureNegativeButton(string dysplayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback) {
-        negativeButtom.SetText(dysplayName);
+    public void ConfigureNegativeButton(string displayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback) {
+        negativeButtom.SetText(displayName);
         negativeButtom.SetPlayAnimation(playAnimation);
         negativeButtom.SetParams(inputParams);
         negativeButtom.SetCallback(actionCallback);

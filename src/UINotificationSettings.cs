@@ -39,8 +39,8 @@ public class UINotificationSettings : MonoBehaviour {
         toggle.Configure(tags);
     }
 
-    public void ConfigureAcceptButton(string dysplayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback) {
-        button.SetText(dysplayName);
+    public void ConfigureAcceptButton(string displayName, bool playAnimation, string inputParams, System.Action<Hashtable> actionCallback) {
+        button.SetText(displayName);
         button.SetPlayAnimation(playAnimation);
         button.SetParams(inputParams);
         button.SetCallback(actionCallback);

@@ -57,7 +57,7 @@ public class UIRectSizeAnimation : MonoBehaviour
             StopCoroutine(resizeProcess);
         }
 
-        resizeProcess = StartCoroutine(ShowProcess(height, time, () =>
+        resizeProcess = StartCoroutine(ResizeProcess(height, time, () =>
         {
             resizeProcess = null;
 
@@ -72,7 +72,7 @@ public class UIRectSizeAnimation : MonoBehaviour
 
     protected virtual void OnAnimation(float progress) { }
 
-    private IEnumerator ShowProcess(float height, float time, Action callback)
+    private IEnumerator ResizeProcess(float height, float time, Action callback)
     {
         var startTime = Time.time;
         var sizeDelta = rectTransform.sizeDelta;

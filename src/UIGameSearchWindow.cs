@@ -7,7 +7,7 @@ public class UIGameSearchWindow : UIWindow {
     public UIDynamicDescriptionLoader rankLabel, playersOnlineLabel, battlesOnlineLabel, playersInBattlesLabel, playersInQeueLabel;
     public Text timerLabel;
 
-    float timer;
+    float searchStartTime;
 
     public string color;
 
@@ -54,7 +54,7 @@ public class UIGameSearchWindow : UIWindow {
         rankLabel.SetValue(string.Format("<color={0}>{1}</color>", color, LocalizationManager.GetTermTranslation("rank").ToUpper() + " " + UserManager.Instance.userInfo.GetCurrentShipSet().GetRank().name));
 
         // The search start time that the elapsed timer in Update counts from.
-        timer = Time.time;
+        searchStartTime = Time.time;
 
         GameNetworking.Instance.StartNetworkGame();
 
@@ -80,8 +80,8 @@ public class UIGameSearchWindow : UIWindow {
     public void Update() {
         if (isOpen) {
             // Elapsed time as minutes and zero-padded seconds: 125 s shows 2:05.
-            int minutes = (int)((Time.time - timer) / 60);
-            int seconds = (int)((Time.time - timer) % 60);
+            int minutes = (int)((Time.time - searchStartTime) / 60);
+            int seconds = (int)((Time.time - searchStartTime) % 60);
 
             timerLabel.text = string.Format("{0}:{1}", minutes.ToString(), seconds.ToString("D2"));
 

@@ -41,15 +41,15 @@ public class UIPlayerInfo : UIWidget {
         defeats.text = inputBattleStatistic.loses.ToString();
         losses.text = inputBattleStatistic.deaths.ToString();
 
-        float efficiency_f = 0;
+        float efficiencyPercent = 0;
         if (inputBattleStatistic.deaths == 0 && inputBattleStatistic.kills == 0) {
-            efficiency_f = 0;
+            efficiencyPercent = 0;
         } else {
             // Efficiency is kills as a percent of kills plus deaths. For example, 3 kills and 1
             // death give 75. With neither, the value stays 0.
-            efficiency_f = (float)inputBattleStatistic.kills / (float)(inputBattleStatistic.kills + inputBattleStatistic.deaths) * 100f;
+            efficiencyPercent = (float)inputBattleStatistic.kills / (float)(inputBattleStatistic.kills + inputBattleStatistic.deaths) * 100f;
         }
         // The value is rounded to one decimal, so 66.666 shows as 66.7.
-        efficiency.text = System.Math.Round(efficiency_f, 1).ToString();
+        efficiency.text = System.Math.Round(efficiencyPercent, 1).ToString();
     }
 }

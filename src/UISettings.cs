@@ -412,11 +412,11 @@ public class UISettings : UIWindow
 
         // Every post-process controller in the scene re-reads the setting, so the change takes
         // effect immediately.
-        var a = FindObjectsOfType<FXCameraPostProcessController>();
+        var postProcessControllers = FindObjectsOfType<FXCameraPostProcessController>();
 
-        foreach (var work in a)
+        foreach (var controller in postProcessControllers)
         {
-            work.CheckGraphicSettings();
+            controller.CheckGraphicSettings();
         }
 
         AppMetrica.Instance.ReportEvent("Apply post process: " + postprocessingSync.isOn);
@@ -427,11 +427,11 @@ public class UISettings : UIWindow
         GraphicsUtilities.CurrentFlares = flares.isOn;
 
         // Existing flare controllers are updated in place so the change shows without reloading.
-        var a = FXProFlaresController.StaticList;
+        var flareControllers = FXProFlaresController.StaticList;
 
-        foreach (var work in a)
+        foreach (var controller in flareControllers)
         {
-            work.CheckSettings();
+            controller.CheckSettings();
         }
 
         AppMetrica.Instance.ReportEvent("Apply flares: " + flares.isOn);
@@ -494,11 +494,11 @@ public class UISettings : UIWindow
         level = shipsDropDown.value;
         GraphicsUtilities.CurrentShipsLevel = shipsDropDown.value;
 
-        var a = FindObjectsOfType<ShipOptimizer>().ToList();
+        var optimizers = FindObjectsOfType<ShipOptimizer>().ToList();
 
-        foreach (var work in a)
+        foreach (var optimizer in optimizers)
         {
-            work.UpdateOptimization();
+            optimizer.UpdateOptimization();
         }
 
         AppMetrica.Instance.ReportEvent("Apply graphics ship level: " + shipsDropDown.value);

@@ -24,18 +24,18 @@ public class UISocialBanner : UIWindow
 	/// </summary>
 	public void Open()
 	{
-		var c = PlayerPrefs.GetInt("hangarShowsCount", 0);
-		var s = PlayerPrefs.GetInt("socialBannerShows", 0);
+		var hangarShows = PlayerPrefs.GetInt("hangarShowsCount", 0);
+		var bannerShows = PlayerPrefs.GetInt("socialBannerShows", 0);
 
-		if (s < showCount.Length && c >= showCount[s])
+		if (bannerShows < showCount.Length && hangarShows >= showCount[bannerShows])
 		{
 			Show();
 
-			PlayerPrefs.SetInt("socialBannerShows", ++s);
+			PlayerPrefs.SetInt("socialBannerShows", ++bannerShows);
 		}
 
 		// The visit count goes up on every call, whether or not the banner was shown.
-		PlayerPrefs.SetInt("hangarShowsCount", ++c);
+		PlayerPrefs.SetInt("hangarShowsCount", ++hangarShows);
 	}
 
 	public void Facebook()

@@ -38,9 +38,9 @@ public class UISocialRateUs : MonoBehaviour
 		{
 			// Stars 0 through starsCount are filled; an index of 2 fills three stars.
 			var sprite = i <= starsCount && starsCount != -1 ? fullStar : emptyStar;
-			var s = i <= starsCount && starsCount != -1;
+			var filled = i <= starsCount && starsCount != -1;
 			starImage.sprite = sprite;
-			starImage.GetComponent<Animator>().SetBool("Filled", s);
+			starImage.GetComponent<Animator>().SetBool("Filled", filled);
 			++i;
 		}
 	}

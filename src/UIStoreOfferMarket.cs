@@ -45,7 +45,7 @@ public class UIStoreOfferMarket : MonoBehaviour
 		marketItems = Resources.LoadAll<UIStoreOfferMarketItem>(offersResourcePath + "/").ToList();
 		if (marketItems.Count > 0)
 		{
-			marketItems = marketItems.OrderBy(go => go.discount).ToList();
+			marketItems = marketItems.OrderBy(item => item.discount).ToList();
 		}
 	}
 

@@ -16,20 +16,20 @@ public class UITransactionsLogButton : MonoBehaviour
     {
         m_transaction = transaction;
         string operation = "sale";
-        string market = "+";
+        string sign = "+";
         Color color = Color.green;
         // Zero counts as a sale and gets a plus sign; only negative values are purchases.
         if (m_transaction.value < 0)
         {
             operation = "purchase";
-            market = string.Empty;
+            sign = string.Empty;
             color = Color.red;
         }
 
         operationLabel.text = LocalizationManager.GetTermTranslation(operation).ToUpper() + "\n" + DateTime.Parse(transaction.date).ToString("dd.MM.yyyy HH:mm:ss");
         // Purchases get no prefix since the negative number already carries its minus sign; "ru"
         // grouping uses spaces, so 2500 shows as "2 500".
-        valueLabel.text = string.Format("{0}{1} {2}", market, transaction.value.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat), BackendManager.GetCurrency(transaction.currencyId).name).ToUpper();
+        valueLabel.text = string.Format("{0}{1} {2}", sign, transaction.value.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat), BackendManager.GetCurrency(transaction.currencyId).name).ToUpper();
         valueLabel.color = color;
 
         string product = string.Empty;

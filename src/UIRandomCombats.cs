@@ -12,17 +12,14 @@ public class UIRandomCombats : UIMenuElement {
     public Color valueColor;
 
     public void SetCombatsCount(int combatsCount) {
-        string text = combatsCount.ToString();
-        combatsCountLabel.SetValue(text);
+        combatsCountLabel.SetValue(combatsCount.ToString());
     }
 
     public void SetPlayersInCombats(int playersInCombatsCount) {
-        string text = playersInCombatsCount.ToString();
-        playersInCombatsLabel.SetValue(text);
+        playersInCombatsLabel.SetValue(playersInCombatsCount.ToString());
     }
 
     public void SetPlayersInQueue(int playersInQueueCount) {
-        string text = playersInQueueCount.ToString();
-        playersInQueueLabel.SetValue(text);
+        playersInQueueLabel.SetValue(playersInQueueCount.ToString());
     }
 }

@@ -60,7 +60,7 @@ public class HangarShipBuilder: MonoBehaviour
 
 	private static int m_moduleHash = 0;
 
-	public static void ResetModuelHash()
+	public static void ResetModuleHash()
 	{
 		m_moduleHash = 0;
 	}
@@ -163,7 +163,7 @@ public class HangarShipBuilder: MonoBehaviour
 		m_moduleHash = hash;
 
 		// Clears the slot before building the new module so the two are not connected at once.
-		RemoveModuleFormSlot(module, slotId);
+		RemoveModuleFromSlot(module, slotId);
 		SetModuleToSlot(module, slotId);
 	}
 
@@ -241,12 +241,12 @@ public class HangarShipBuilder: MonoBehaviour
 		onShipBuildEvent?.Invoke(loadedShip, loadedHttpShip);
 	}
 
-	public static void RemoveModuleFormSlot(HttpModule moduleInfo, int slotId)
+	public static void RemoveModuleFromSlot(HttpModule moduleInfo, int slotId)
 	{
-		RemoveModuleFormSlot(moduleInfo, slotId, false);
+		RemoveModuleFromSlot(moduleInfo, slotId, false);
 	}
 
-	public static void RemoveModuleFormSlot(HttpModule moduleInfo, int slotId, bool resetHash)
+	public static void RemoveModuleFromSlot(HttpModule moduleInfo, int slotId, bool resetHash)
 	{
 		if(moduleInfo == null || !moduleInfo.isWeapon)
 		{

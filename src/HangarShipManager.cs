@@ -125,7 +125,7 @@ public class HangarShipManager: MonoBehaviour
 		}
 	}
 
-	public void RemoveModuleFormSlot(HttpModule moduleInfo, int slotId)
+	public void RemoveModuleFromSlot(HttpModule moduleInfo, int slotId)
 	{
 		switch(BackendManager.GetModuleType(moduleInfo.moduleTypeId).name)
 		{
@@ -151,7 +151,7 @@ public class HangarShipManager: MonoBehaviour
 	/// </summary>
 	public void ResetModule(HttpModule module, int slotId, Action callback)
 	{
-		RemoveModuleFormSlot(module, slotId);
+		RemoveModuleFromSlot(module, slotId);
 		SetModuleToSlot(module, slotId, callback);
 	}
 }

@@ -365,7 +365,7 @@ public class UIModuleInfoOLD : UIWidget {
 
                 // The module is taken out of the hangar ship's slot before the sell request is
                 // sent, so the hangar view changes even if the request fails.
-                HangarManager.Instance.hangarShipManager.RemoveModuleFormSlot(m_currentHttpModule, m_slotId);
+                HangarManager.Instance.hangarShipManager.RemoveModuleFromSlot(m_currentHttpModule, m_slotId);
 
                 UserManager.Instance.SellModule(m_slotId, m_currentHttpModule.isWeapon, () => {
                     // Character data is fetched again after the sale so that the ship set and user

@@ -1177,13 +1177,13 @@ public class UIOutfitting : UIWindow
 				HangarShipBuilder.ResetShip();
 				if (m_selectedModule != null)
 				{
-					HangarShipBuilder.RemoveModuleFormSlot(m_selectedModule, m_currentSlotId, true);
+					HangarShipBuilder.RemoveModuleFromSlot(m_selectedModule, m_currentSlotId, true);
 					HangarShipBuilder.ChangeModule(m_currentModule, m_currentSlotId);
 					m_selectedModule = null;
 				}
 				else
 				{
-					HangarShipBuilder.ResetModuelHash();
+					HangarShipBuilder.ResetModuleHash();
 				}
 				m_iternalWindows--;
 				// useCounter is false because the decrement above has already set the depth to 1.

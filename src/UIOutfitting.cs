@@ -102,10 +102,10 @@ public class UIOutfitting : UIWindow
 		SpaceShipFighter currentShip = HangarShipBuilder.GetCurrentShip();
 		if (currentShip != null)
 		{
-			SpaceShipAnimations component = currentShip.GetComponent<SpaceShipAnimations>();
-			if (component != null)
+			SpaceShipAnimations animations = currentShip.GetComponent<SpaceShipAnimations>();
+			if (animations != null)
 			{
-				component.SetWeapon(weaponIsOn);
+				animations.SetWeapon(weaponIsOn);
 			}
 		}
 	}
@@ -115,10 +115,10 @@ public class UIOutfitting : UIWindow
 		SpaceShipFighter currentShip = HangarShipBuilder.GetCurrentShip();
 		if (currentShip != null)
 		{
-			ForceShield componentInChildren = currentShip.GetComponentInChildren<ForceShield>();
-			if (componentInChildren != null)
+			ForceShield forceShield = currentShip.GetComponentInChildren<ForceShield>();
+			if (forceShield != null)
 			{
-				componentInChildren.SetShieldActive(shield, true, true);
+				forceShield.SetShieldActive(shield, true, true);
 			}
 		}
 	}
@@ -389,16 +389,16 @@ public class UIOutfitting : UIWindow
 		// Counts shipsets that hold a real ship. Any ship name containing "empty-ship" is an
 		// unused slot. The sale is refused unless at least two real ships remain, so the player
 		// always keeps one.
-		int num = 0;
+		int realShipCount = 0;
 		HttpShipset[] shipSets = UserManager.Instance.GetShipSets();
 		foreach (HttpShipset shipset in shipSets)
 		{
 			if (!BackendManager.GetShip(shipset.shipId).name.Contains("empty-ship"))
 			{
-				num++;
+				realShipCount++;
 			}
 		}
-		if (num <= 1)
+		if (realShipCount <= 1)
 		{
 			UIGlobalDialogWindow.GlobalNotify(LocalizationManager.GetTermTranslation("error").ToUpper(), LocalizationManager.GetTermTranslation("cantSellOneShip"), LocalizationManager.GetTermTranslation("cancel").ToUpper(), null);
 			return;
@@ -428,22 +428,22 @@ public class UIOutfitting : UIWindow
 		{
 			if (!(m_currentShipset.subsystems[i] == "57a712bf4c3bbe3c24f539e8"))
 			{
-				HttpModule module2 = BackendManager.GetModule(m_currentShipset.subsystems[i]);
-				httpCurrency = BackendManager.GetCurrency(module2.currencyId);
-				text = text + "\n" + Utilities.ItemNameToLocalizedName(module2.name) + " +" + (module2.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + httpCurrency.name;
+				HttpModule subsystem = BackendManager.GetModule(m_currentShipset.subsystems[i]);
+				httpCurrency = BackendManager.GetCurrency(subsystem.currencyId);
+				text = text + "\n" + Utilities.ItemNameToLocalizedName(subsystem.name) + " +" + (subsystem.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + httpCurrency.name;
 			}
 		}
 		// Totals are taken per currency from the shipset's own price sums. A currency is printed
 		// only when its total is above zero. The slash appears only when both currencies are
 		// present.
 		int crPrice = m_currentShipset.CalculateCRPrice();
-		int crPrice2 = m_currentShipset.CalculateCRYPrice();
+		int cryPrice = m_currentShipset.CalculateCRYPrice();
 		text = text + "\n\n" +
 			LocalizationManager.GetTermTranslation("total-cost").ToUpper() + "<b><color=" + Utilities.GetCurrencyColorHex("CR") + ">"
 			+ ((crPrice > 0) ? (" +" + (crPrice * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR") : string.Empty)
-			+ (((crPrice > 0) && (crPrice2 > 0)) ? " / " : string.Empty) + "</color></b>"
+			+ (((crPrice > 0) && (cryPrice > 0)) ? " / " : string.Empty) + "</color></b>"
 			+ "<b><color=" + Utilities.GetCurrencyColorHex("CRY") + ">"
-			+ ((crPrice2 > 0) ? (" +" + (crPrice2 * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
+			+ ((cryPrice > 0) ? (" +" + (cryPrice * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
 			+ "</color></b>";
 
 		string title = buttonText;
@@ -531,19 +531,19 @@ public class UIOutfitting : UIWindow
 					  Utilities.ToBoldItemName(Utilities.ItemNameToLocalizedName(ship.name)) +
 					  "?";
 		HttpShipset currentShipSet = UserManager.Instance.GetCurrentShipSet();
-		HttpShip ship2 = BackendManager.GetShip(currentShipSet.shipId);
+		HttpShip currentShip = BackendManager.GetShip(currentShipSet.shipId);
 		// A real ship in the current slot is sold first, then the new ship is bought. The dialog
 		// therefore lists the refunds of the old ship and its modules against the price of the new
 		// ship.
 		bool sellOperationRequire = false;
-		HttpCurrency httpCurrency2;
-		if (ship2.name != "empty-ship")
+		HttpCurrency currentShipCurrency;
+		if (currentShip.name != "empty-ship")
 		{
-			httpCurrency2 = BackendManager.GetCurrency(ship2.currencyId);
+			currentShipCurrency = BackendManager.GetCurrency(currentShip.currencyId);
 			sellOperationRequire = true;
 			text = text + "\n" + LocalizationManager.GetTermTranslation("buy-note") + "\n";
 			text = text + "\n" + LocalizationManager.GetTermTranslation("specification").ToUpper();
-			text = text + "\n" + Utilities.ItemNameToLocalizedName(ship2.name) + " +" + (ship2.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + httpCurrency2.name;
+			text = text + "\n" + Utilities.ItemNameToLocalizedName(currentShip.name) + " +" + (currentShip.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currentShipCurrency.name;
 			for (int i = 0; i < currentShipSet.weapons.Length; i++)
 			{
 				if (!(currentShipSet.weapons[i] == "57a7129b4c3bbe3c24f539e7"))
@@ -557,24 +557,24 @@ public class UIOutfitting : UIWindow
 			{
 				if (!(currentShipSet.subsystems[j] == "57a712bf4c3bbe3c24f539e8"))
 				{
-					HttpModule module2 = BackendManager.GetModule(currentShipSet.subsystems[j]);
-					HttpCurrency currency2 = BackendManager.GetCurrency(module2.currencyId);
-					text = text + "\n" + Utilities.ItemNameToLocalizedName(module2.name) + " +" + (module2.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currency2.name;
+					HttpModule subsystem = BackendManager.GetModule(currentShipSet.subsystems[j]);
+					HttpCurrency subsystemCurrency = BackendManager.GetCurrency(subsystem.currencyId);
+					text = text + "\n" + Utilities.ItemNameToLocalizedName(subsystem.name) + " +" + (subsystem.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + subsystemCurrency.name;
 				}
 			}
 			text = text + "\n" + Utilities.ItemNameToLocalizedName(ship.name) + " -" + ship.price.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + httpCurrency.name;
-			float num = currentShipSet.CalculateCRPrice() * (1f - UserManager.Instance.userInfo.sellTax);
-			float num2 = currentShipSet.CalculateCRYPrice() * (1f - UserManager.Instance.userInfo.sellTax);
+			float crTotal = currentShipSet.CalculateCRPrice() * (1f - UserManager.Instance.userInfo.sellTax);
+			float cryTotal = currentShipSet.CalculateCRYPrice() * (1f - UserManager.Instance.userInfo.sellTax);
 			// The net total per currency is refund minus price. Example: CR refund 7000 against a
 			// 10000 CR ship gives −3 000 CR. A net of zero hides that currency.
-			num -= ((httpCurrency.name == "CR") ? ship.price : 0);
-			num2 -= ((httpCurrency.name == "CRY") ? ship.price : 0);
+			crTotal -= ((httpCurrency.name == "CR") ? ship.price : 0);
+			cryTotal -= ((httpCurrency.name == "CRY") ? ship.price : 0);
 			text = text + "\n\n" +
 				LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " <b><color=" + Utilities.GetCurrencyColorHex("CR") + ">"
-				+ ((num != 0f) ? ((num > 0f ? "+" : "-") + Mathf.Abs(num).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR") : string.Empty)
+				+ ((crTotal != 0f) ? ((crTotal > 0f ? "+" : "-") + Mathf.Abs(crTotal).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR") : string.Empty)
 				+ "</color></b>"
 				+ "<b><color=" + Utilities.GetCurrencyColorHex("CRY") + ">"
-				+ ((num2 != 0f) ? (" / " + (num2 > 0f ? "+" : "-") + Mathf.Abs(num2).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
+				+ ((cryTotal != 0f) ? (" / " + (cryTotal > 0f ? "+" : "-") + Mathf.Abs(cryTotal).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
 				+ "</color></b>";
 		}
 		else
@@ -741,15 +741,15 @@ public class UIOutfitting : UIWindow
 		HangarShipBuilder.ChangeModule(module, m_currentSlotId);
 		if (selectModuleSound != null)
 		{
-			Camera main = Camera.main;
-			if (!(main == null))
+			Camera mainCamera = Camera.main;
+			if (!(mainCamera == null))
 			{
-				AudioSource component = main.GetComponent<AudioSource>();
+				AudioSource audioSource = mainCamera.GetComponent<AudioSource>();
 				// The selection sound is skipped while the camera's source is already playing, so
 				// fast scrolling through the list does not stack sounds.
-				if (!(component == null) && !component.isPlaying)
+				if (!(audioSource == null) && !audioSource.isPlaying)
 				{
-					component.PlayOneShot(selectModuleSound);
+					audioSource.PlayOneShot(selectModuleSound);
 				}
 			}
 		}
@@ -757,51 +757,51 @@ public class UIOutfitting : UIWindow
 
 	private int GetRadarCount()
 	{
-		int num = 0;
+		int radarCount = 0;
 		for (int i = 0; i < m_currentShipset.subsystems.Length; i++)
 		{
 			HttpModule module = BackendManager.GetModule(m_currentShipset.subsystems[i]);
 			if (BackendManager.GetModuleType(module.moduleTypeId).name == "radar")
 			{
-				num++;
+				radarCount++;
 			}
 		}
-		return num;
+		return radarCount;
 	}
 
 	private int GetSightCount()
 	{
-		int num = 0;
+		int sightCount = 0;
 		for (int i = 0; i < m_currentShipset.subsystems.Length; i++)
 		{
 			HttpModule module = BackendManager.GetModule(m_currentShipset.subsystems[i]);
 			if (BackendManager.GetModuleType(module.moduleTypeId).name == "sightingSystem")
 			{
-				num++;
+				sightCount++;
 			}
 		}
-		return num;
+		return sightCount;
 	}
 
 	/// <summary>
 	/// Returns true, after showing an error, when removing this module would leave no radar or no
-	/// sighting system. NewModule is the replacement. When it is of the same type it is counted
+	/// sighting system. newModule is the replacement. When it is of the same type it is counted
 	/// too, so swapping a radar for another radar is allowed.
 	/// </summary>
-	private bool CheckModule(HttpModule module, HttpModule NewModule = null)
+	private bool CheckModule(HttpModule module, HttpModule newModule = null)
 	{
 		bool result = false;
 		string name = BackendManager.GetModuleType(module.moduleTypeId).name;
 		if (name == "radar")
 		{
-			int num = GetRadarCount();
-			if (NewModule != null && BackendManager.GetModuleType(NewModule.moduleTypeId).name == "radar")
+			int radarCount = GetRadarCount();
+			if (newModule != null && BackendManager.GetModuleType(newModule.moduleTypeId).name == "radar")
 			{
-				num++;
+				radarCount++;
 			}
 			// Example: one installed radar and a non-radar replacement gives a count of 1, which
 			// is blocked. Two radars, or a radar-for-radar swap, gives 2, which is allowed.
-			if (num <= 1)
+			if (radarCount <= 1)
 			{
 				UIGlobalDialogWindow.GlobalNotify(LocalizationManager.GetTermTranslation("error").ToUpper(), LocalizationManager.GetTermTranslation("cantSellOneRadar"), LocalizationManager.GetTermTranslation("cancel").ToUpper(), null);
 				result = true;
@@ -809,12 +809,12 @@ public class UIOutfitting : UIWindow
 		}
 		else if (name == "sightingSystem")
 		{
-			int num2 = GetSightCount();
-			if (NewModule != null && BackendManager.GetModuleType(NewModule.moduleTypeId).name == "sightingSystem")
+			int sightCount = GetSightCount();
+			if (newModule != null && BackendManager.GetModuleType(newModule.moduleTypeId).name == "sightingSystem")
 			{
-				num2++;
+				sightCount++;
 			}
-			if (num2 <= 1)
+			if (sightCount <= 1)
 			{
 				UIGlobalDialogWindow.GlobalNotify(LocalizationManager.GetTermTranslation("error").ToUpper(), LocalizationManager.GetTermTranslation("cantSellOneSight"), LocalizationManager.GetTermTranslation("cancel").ToUpper(), null);
 				result = true;
@@ -834,14 +834,14 @@ public class UIOutfitting : UIWindow
 			string buttonText = LocalizationManager.GetTermTranslation("sell").ToUpper() + " " + Utilities.ItemNameToLocalizedName(module.name).ToUpper();
 			string text = LocalizationManager.GetTermTranslation("do-you-really-want-to") + " " + LocalizationManager.GetTermTranslation("sell").ToLower() + " " + Utilities.ToBoldItemName(Utilities.ItemNameToLocalizedName(module.name)) + "?";
 			text = text + "\n\n" + LocalizationManager.GetTermTranslation("sale-warning").ToUpper();
-			int num = (httpCurrency.name == "CR") ? module.price : 0;
-			int num2 = (httpCurrency.name == "CRY") ? module.price : 0;
+			int crPrice = (httpCurrency.name == "CR") ? module.price : 0;
+			int cryPrice = (httpCurrency.name == "CRY") ? module.price : 0;
 			text = text + "\n\n" +
 				LocalizationManager.GetTermTranslation("total-cost").ToUpper() + "<b><color=" + Utilities.GetCurrencyColorHex("CR") + ">"
-				+ ((num > 0) ? (" +" + (num * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR") : string.Empty)
-				+ (((num > 0) && (num2 > 0)) ? " / " : string.Empty) + "</color></b>"
+				+ ((crPrice > 0) ? (" +" + (crPrice * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR") : string.Empty)
+				+ (((crPrice > 0) && (cryPrice > 0)) ? " / " : string.Empty) + "</color></b>"
 				+ "<b><color=" + Utilities.GetCurrencyColorHex("CRY") + ">"
-				+ ((num2 > 0) ? (" +" + (num2 * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
+				+ ((cryPrice > 0) ? (" +" + (cryPrice * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
 				+ "</color></b>";
 
 			string title = buttonText;
@@ -934,9 +934,9 @@ public class UIOutfitting : UIWindow
 		HttpShipset currentShipSet = UserManager.Instance.GetCurrentShipSet();
 		// A slot with "empty-weapon" or "empty-subsystem" is a plain purchase. Any other module is
 		// sold first. The radar and sight check then takes the incoming module into account.
-		HttpModule module2 = BackendManager.GetModule(module.isWeapon ? currentShipSet.weapons[m_currentSlotId] : currentShipSet.subsystems[m_currentSlotId]);
+		HttpModule installedModule = BackendManager.GetModule(module.isWeapon ? currentShipSet.weapons[m_currentSlotId] : currentShipSet.subsystems[m_currentSlotId]);
 		bool sellOperationRequire = false;
-		if (module2.name == "empty-weapon" || module2.name == "empty-subsystem")
+		if (installedModule.name == "empty-weapon" || installedModule.name == "empty-subsystem")
 		{
 			text = text + "\n\n" +
 				LocalizationManager.GetTermTranslation("total-cost").ToUpper() + "<b><color=" + Utilities.GetCurrencyColorHex(httpCurrency.name) + "> -"
@@ -944,28 +944,28 @@ public class UIOutfitting : UIWindow
 		}
 		else
 		{
-			HttpCurrency currency = BackendManager.GetCurrency(module2.currencyId);
-			if (CheckModule(module2, module))
+			HttpCurrency installedCurrency = BackendManager.GetCurrency(installedModule.currencyId);
+			if (CheckModule(installedModule, module))
 			{
 				return;
 			}
 			sellOperationRequire = true;
 			text = text + "\n" + LocalizationManager.GetTermTranslation("buy-module-note") + "\n";
 			text = text + "\n" + LocalizationManager.GetTermTranslation("specification").ToUpper();
-			text = text + "\n" + Utilities.ItemNameToLocalizedName(module2.name) + " +" + (module2.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currency.name;
+			text = text + "\n" + Utilities.ItemNameToLocalizedName(installedModule.name) + " +" + (installedModule.price * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + installedCurrency.name;
 			text = text + "\n" + Utilities.ItemNameToLocalizedName(module.name) + " -" + module.price.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + httpCurrency.name;
 			// The refund is cast to int before netting, unlike the ship dialog, which nets floats.
 			// Example: refund 6999.6 CR becomes 6999, and 6999 − 8000 shows −1 001 CR.
-			int num = (int)((currency.name == "CR") ? (module2.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
-			int num2 = (int)((currency.name == "CRY") ? (module2.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
-			num -= ((httpCurrency.name == "CR") ? module.price : 0);
-			num2 -= ((httpCurrency.name == "CRY") ? module.price : 0);
+			int crTotal = (int)((installedCurrency.name == "CR") ? (installedModule.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
+			int cryTotal = (int)((installedCurrency.name == "CRY") ? (installedModule.price * (1f - UserManager.Instance.userInfo.sellTax)) : 0f);
+			crTotal -= ((httpCurrency.name == "CR") ? module.price : 0);
+			cryTotal -= ((httpCurrency.name == "CRY") ? module.price : 0);
 			text = text + "\n\n" +
 				LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " <b><color=" + Utilities.GetCurrencyColorHex("CR") + ">"
-				+ ((num != 0) ? ((num > 0 ? "+" : "-") + Mathf.Abs(num).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR") : string.Empty)
+				+ ((crTotal != 0) ? ((crTotal > 0 ? "+" : "-") + Mathf.Abs(crTotal).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR") : string.Empty)
 				+ "</color></b>"
-				+ ((num2 != 0) ? (((num != 0) ? " / " : string.Empty) + "<b><color=" + Utilities.GetCurrencyColorHex("CRY") + ">"
-								   + ((num2 > 0) ? ("+" + Mathf.Abs(num2).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : ("-" + Mathf.Abs(num2).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY"))
+				+ ((cryTotal != 0) ? (((crTotal != 0) ? " / " : string.Empty) + "<b><color=" + Utilities.GetCurrencyColorHex("CRY") + ">"
+								   + ((cryTotal > 0) ? ("+" + Mathf.Abs(cryTotal).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : ("-" + Mathf.Abs(cryTotal).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY"))
 								   + "</color></b>") : string.Empty);
 		}
 		UIGlobalDialogWindow.GlobalDialog(LocalizationManager.GetTermTranslation("buy").ToUpper() + " " + Utilities.ItemNameToLocalizedName(module.name).ToUpper(), text, LocalizationManager.GetTermTranslation("cancel").ToUpper(),

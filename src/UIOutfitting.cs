@@ -446,9 +446,7 @@ public class UIOutfitting : UIWindow
 			+ ((cryPrice > 0) ? (" +" + (cryPrice * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
 			+ "</color></b>";
 
-		string title = buttonText;
-		string text2 = text;
-		UIGlobalDialogWindow.GlobalDialog(title, text2, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("sell").ToUpper(),
+		UIGlobalDialogWindow.GlobalDialog(buttonText, text, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("sell").ToUpper(),
 										  null, delegate
 		{
 			UIGlobalOverlayProcessing.Show(LocalizationManager.GetTermTranslation("hangar-data-processing"), 1f, 0.5f, delegate
@@ -726,7 +724,7 @@ public class UIOutfitting : UIWindow
 				// Only weapons have mount points, indexed by slot id. Subsystems pass null.
 				mountingPoint = HangarShipBuilder.loadedShip.weaponMountingPoints[id];
 			}
-			itemsList.LoadModules(isWeapon ? BackendManager.GetWeaponModules() : BackendManager.GetSubsystemModules(), isWeapon ? "weapon" : "subsystem", (Action)null, mountingPoint);
+			itemsList.LoadModules(isWeapon ? BackendManager.GetWeaponModules() : BackendManager.GetSubsystemModules(), isWeapon ? "weapon" : "subsystem", null, mountingPoint);
 			if (callback != null)
 			{
 				callback();
@@ -844,9 +842,7 @@ public class UIOutfitting : UIWindow
 				+ ((cryPrice > 0) ? (" +" + (cryPrice * (1f - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY") : string.Empty)
 				+ "</color></b>";
 
-			string title = buttonText;
-			string text2 = text;
-			UIGlobalDialogWindow.GlobalDialog(title, text2, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("sell").ToUpper(),
+			UIGlobalDialogWindow.GlobalDialog(buttonText, text, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("sell").ToUpper(),
 											  null, delegate
 			{
 				UIGlobalOverlayProcessing.Show(LocalizationManager.GetTermTranslation("hangar-data-processing"), 1f, 0.5f, delegate
@@ -1118,8 +1114,7 @@ public class UIOutfitting : UIWindow
 		{
 			return;
 		}
-		bool flag = Input.GetKeyDown(KeyCode.Escape);
-		if (flag)
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			OnBack();
 		}

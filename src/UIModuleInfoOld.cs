@@ -147,18 +147,18 @@ public class UIModuleInfoOLD : UIWidget {
                 return;
             }
 
-            String name = Utilities.ItemNameToLocalizedName(moduleInfo.name);
-            String description = Utilities.ItemNameToLocalizedDescription(moduleInfo.name);
+            String localizedName = Utilities.ItemNameToLocalizedName(moduleInfo.name);
+            String localizedDescription = Utilities.ItemNameToLocalizedDescription(moduleInfo.name);
             // Faction is always "federation" and battle rating is always 0 here, whatever the
             // module is.
-            String faction = I2.Loc.LocalizationManager.GetTermTranslation("federation");
-            Int32 battleRating = 0;
+            String factionName = I2.Loc.LocalizationManager.GetTermTranslation("federation");
+            Int32 rating = 0;
             HttpRank rank = BackendManager.GetRank(moduleInfo.rankId);
 
-            SetModuleName(name);
-            SetDescription(description);
-            SetFaction(faction);
-            SetBattleRating(battleRating);
+            SetModuleName(localizedName);
+            SetDescription(localizedDescription);
+            SetFaction(factionName);
+            SetBattleRating(rating);
             // The rank's name is what is shown as the generation.
             SetGeneration(rank.name);
 
@@ -354,14 +354,14 @@ public class UIModuleInfoOLD : UIWidget {
     /// </summary>
     public void OnSell(Hashtable inputParams) {
         String buttonText = I2.Loc.LocalizationManager.GetTermTranslation("sell");
-        String name = Utilities.ItemNameToLocalizedName(m_currentHttpModule.name);
+        String localizedName = Utilities.ItemNameToLocalizedName(m_currentHttpModule.name);
         // The refund shown is the price less the user's sell tax. For example, a price of 1000
         // with sellTax 0.2 shows "(800 CR)".
-        String text = String.Format("{0} {1} ({2} CR)?", buttonText, name, (m_currentHttpModule.price * (1 - UserManager.Instance.userInfo.sellTax)));
+        String text = String.Format("{0} {1} ({2} CR)?", buttonText, localizedName, (m_currentHttpModule.price * (1 - UserManager.Instance.userInfo.sellTax)));
 
         UIMainMenuController.Instance.notification.ShowFullNotification(text, I2.Loc.LocalizationManager.GetTermTranslation("yes"), "true", (Hashtable buttonParams) => {
             UIMainMenuController.Instance.notification.SwitchToProcess(0.5f, I2.Loc.LocalizationManager.GetTermTranslation("hangar-data-processing"), () => {
-                UIMainMenuController.Instance.OnMenuStateChange(1.ToString());
+                UIMainMenuController.Instance.OnMenuStateChange(((int)UIMenuController.MenuState.closed).ToString());
 
                 // The module is taken out of the hangar ship's slot before the sell request is
                 // sent, so the hangar view changes even if the request fails.
@@ -375,7 +375,7 @@ public class UIModuleInfoOLD : UIWidget {
                         UIMainMenuController.Instance.OnUserInfoUpdate(UserManager.Instance.userInfo);
                         UIMainMenuController.Instance.notification.Hide();
 
-                        UIMainMenuController.Instance.OnMenuStateChange(16.ToString());
+                        UIMainMenuController.Instance.OnMenuStateChange(((int)UIMenuController.MenuState.outfitting).ToString());
                     });
                 });
             });
@@ -390,13 +390,13 @@ public class UIModuleInfoOLD : UIWidget {
     /// </summary>
     public void OnBuy(Hashtable inputParams) {
         String buttonText = I2.Loc.LocalizationManager.GetTermTranslation("buy");
-        String name = Utilities.ItemNameToLocalizedName(m_currentHttpModule.name);
-        String text = String.Format("{0} {1} ({2} CR)?", buttonText, name, m_currentHttpModule.price);
+        String localizedName = Utilities.ItemNameToLocalizedName(m_currentHttpModule.name);
+        String text = String.Format("{0} {1} ({2} CR)?", buttonText, localizedName, m_currentHttpModule.price);
 
         UIMainMenuController.Instance.notification.ShowFullNotification(text, I2.Loc.LocalizationManager.GetTermTranslation("yes"), "true", (Hashtable buttonParams) => {
             UIMainMenuController.Instance.notification.SwitchToProcess(0.5f, I2.Loc.LocalizationManager.GetTermTranslation("hangar-data-processing"), () => {
                 UIMainMenuController.Instance.isModuleChanged = false;
-                UIMainMenuController.Instance.OnMenuStateChange(1.ToString());
+                UIMainMenuController.Instance.OnMenuStateChange(((int)UIMenuController.MenuState.closed).ToString());
 
                 UserManager.Instance.BuyModule(m_currentHttpModule._id, m_slotId, () => {
                     BackendManager.FetchFullCharacterData(ApplicationManager.OnError, (inputCharacter) => {
@@ -511,9 +511,9 @@ public class UIModuleInfoOLD : UIWidget {
         }
     }
 
-    public void SetAlphaStrike(Single inputAlfaStrike) {
+    public void SetAlphaStrike(Single inputAlphaStrike) {
         if (alphaStrike != null) {
-            alphaStrike.SetValueText(Math.Round(inputAlfaStrike, 1).ToString());
+            alphaStrike.SetValueText(Math.Round(inputAlphaStrike, 1).ToString());
             alphaStrike.gameObject.SetActive(true);
         }
     }

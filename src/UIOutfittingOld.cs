@@ -224,13 +224,13 @@ public class UIOutfittingOld : UIWindow
 		HttpShip ship = BackendManager.GetShip(shipset.shipId);
 		HttpCurrency shipCurrency = BackendManager.GetCurrency(ship.currencyId);
 
-        string t = LocalizationManager.GetTermTranslation("sell").ToUpper() + " " + Utilities.ItemNameToLocalizedName(ship.name).ToUpper();
-        string m = LocalizationManager.GetTermTranslation("do-you-really-want-to")+" "+ LocalizationManager.GetTermTranslation("sell").ToLower() +" "+ Utilities.ItemNameToLocalizedName(ship.name) + "?";
-        m += "\n" + LocalizationManager.GetTermTranslation("sell-note") + "\n";
-        m += "\n" + LocalizationManager.GetTermTranslation("specification").ToUpper();
+        string title = LocalizationManager.GetTermTranslation("sell").ToUpper() + " " + Utilities.ItemNameToLocalizedName(ship.name).ToUpper();
+        string message = LocalizationManager.GetTermTranslation("do-you-really-want-to")+" "+ LocalizationManager.GetTermTranslation("sell").ToLower() +" "+ Utilities.ItemNameToLocalizedName(ship.name) + "?";
+        message += "\n" + LocalizationManager.GetTermTranslation("sell-note") + "\n";
+        message += "\n" + LocalizationManager.GetTermTranslation("specification").ToUpper();
         // Sell value is price times (1 - sellTax). With price 100000 and sellTax 0.2, it shows +80
         // 000 in the "ru" group format.
-        m += "\n" + Utilities.ItemNameToLocalizedName(ship.name) + " +" + (ship.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
+        message += "\n" + Utilities.ItemNameToLocalizedName(ship.name) + " +" + (ship.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
 
         // shipCurrency is reused per line, so every line shows its own item's currency name.
         for (int i = 0; i < shipset.weapons.Length; i++)
@@ -242,7 +242,7 @@ public class UIOutfittingOld : UIWindow
             HttpModule module = BackendManager.GetModule(shipset.weapons[i]);
             shipCurrency = BackendManager.GetCurrency(module.currencyId);
 
-            m += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name; 
+            message += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name; 
         }
         
         for (int i = 0; i < shipset.subsystems.Length; i++)
@@ -253,16 +253,16 @@ public class UIOutfittingOld : UIWindow
             HttpModule module = BackendManager.GetModule(shipset.subsystems[i]);
             shipCurrency = BackendManager.GetCurrency(module.currencyId);
 
-            m += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
+            message += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
         }
 
         // Each total appears only when it is positive. If both are zero the line reads just "+".
         int crPrice = shipset.CalculateCRPrice();
         int cryPrice = shipset.CalculateCRYPrice();
 
-        m += "\n\n" + LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " +" + (crPrice > 0f ? (crPrice * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR": string.Empty) + (cryPrice > 0f ? " / +" + (cryPrice * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY" : string.Empty);
+        message += "\n\n" + LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " +" + (crPrice > 0f ? (crPrice * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR": string.Empty) + (cryPrice > 0f ? " / +" + (cryPrice * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY" : string.Empty);
 
-        UIGlobalDialogWindow.GlobalDialog(t, m, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("sell").ToUpper(),
+        UIGlobalDialogWindow.GlobalDialog(title, message, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("sell").ToUpper(),
             null,
             () =>
             {
@@ -334,51 +334,51 @@ public class UIOutfittingOld : UIWindow
 	public void BuyShip(HttpShip ship)
 	{
 		HttpCurrency shipCurrency = BackendManager.GetCurrency(ship.currencyId);
-		string m = LocalizationManager.GetTermTranslation("do-you-really-want-to") + " " + LocalizationManager.GetTermTranslation("buy").ToLower() +" "+ Utilities.ItemNameToLocalizedName(ship.nameId) + "?";
+		string message = LocalizationManager.GetTermTranslation("do-you-really-want-to") + " " + LocalizationManager.GetTermTranslation("buy").ToLower() +" "+ Utilities.ItemNameToLocalizedName(ship.nameId) + "?";
 
-        HttpShipset equipedShipSet = UserManager.Instance.GetCurrentShipSet();
-        HttpShip equipedShip = BackendManager.GetShip(equipedShipSet.shipId);
+        HttpShipset equippedShipSet = UserManager.Instance.GetCurrentShipSet();
+        HttpShip equippedShip = BackendManager.GetShip(equippedShipSet.shipId);
 
         bool sellOperationRequire = false;
 
-        if (equipedShip.name != "empty-ship")
+        if (equippedShip.name != "empty-ship")
         {
             sellOperationRequire = true;
 
-            m += "\n" + LocalizationManager.GetTermTranslation("buy-note") + "\n";
-            m += "\n" + LocalizationManager.GetTermTranslation("specification").ToUpper();
+            message += "\n" + LocalizationManager.GetTermTranslation("buy-note") + "\n";
+            message += "\n" + LocalizationManager.GetTermTranslation("specification").ToUpper();
             // This line uses the new ship's currency name for the old ship's refund, and it is
             // labelled as such.
-            m += "\n" + Utilities.ItemNameToLocalizedName(equipedShip.name) + " +" + (equipedShip.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
+            message += "\n" + Utilities.ItemNameToLocalizedName(equippedShip.name) + " +" + (equippedShip.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
 
-            for (int i = 0; i < equipedShipSet.weapons.Length; i++)
+            for (int i = 0; i < equippedShipSet.weapons.Length; i++)
             {
-                if(equipedShipSet.weapons[i] == "57a7129b4c3bbe3c24f539e7")
+                if(equippedShipSet.weapons[i] == "57a7129b4c3bbe3c24f539e7")
                 continue;
 
-                HttpModule module = BackendManager.GetModule(equipedShipSet.weapons[i]);
+                HttpModule module = BackendManager.GetModule(equippedShipSet.weapons[i]);
                 HttpCurrency currency = BackendManager.GetCurrency(module.currencyId);
 
-                m += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currency.name; 
+                message += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currency.name; 
             }
             
-            for (int i = 0; i < equipedShipSet.subsystems.Length; i++)
+            for (int i = 0; i < equippedShipSet.subsystems.Length; i++)
             {
-                if(equipedShipSet.subsystems[i] == "57a712bf4c3bbe3c24f539e8")
+                if(equippedShipSet.subsystems[i] == "57a712bf4c3bbe3c24f539e8")
                 continue;
 
-                HttpModule module = BackendManager.GetModule(equipedShipSet.subsystems[i]);
+                HttpModule module = BackendManager.GetModule(equippedShipSet.subsystems[i]);
                 HttpCurrency currency = BackendManager.GetCurrency(module.currencyId);
 
-                m += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currency.name;
+                message += "\n" + Utilities.ItemNameToLocalizedName(module.name) + " +" + (module.price * (1 - UserManager.Instance.userInfo.sellTax)).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + currency.name;
             }
 
-            m += "\n" + Utilities.ItemNameToLocalizedName(ship.name) + " -" + ship.price.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
+            message += "\n" + Utilities.ItemNameToLocalizedName(ship.name) + " -" + ship.price.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
 
             // Example: old loadout worth 50000 CR with sellTax 0.2 gives +40000. Buying a 70000 CR
             // ship makes additionalCR -30000, shown as "-30 000 CR".
-            float additionalCR = equipedShipSet.CalculateCRPrice() * (1 - UserManager.Instance.userInfo.sellTax);
-            float additionalCRY = equipedShipSet.CalculateCRYPrice() * (1 - UserManager.Instance.userInfo.sellTax);
+            float additionalCR = equippedShipSet.CalculateCRPrice() * (1 - UserManager.Instance.userInfo.sellTax);
+            float additionalCRY = equippedShipSet.CalculateCRYPrice() * (1 - UserManager.Instance.userInfo.sellTax);
 
             // The price counts only against the currency whose name matches. A currency named
             // anything other than "CR" or "CRY" is left out of the net totals.
@@ -387,14 +387,14 @@ public class UIOutfittingOld : UIWindow
 
             // Zero totals are left out. The sign is added here explicitly because Mathf.Abs
             // removes it before formatting.
-            m += "\n\n" + LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " " + (additionalCR != 0f ? (additionalCR > 0f ? "+" : "-") + Mathf.Abs(additionalCR).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR" : string.Empty) + (additionalCRY != 0f ? " / " + (additionalCRY > 0f ? "+" : "-") + Mathf.Abs(additionalCRY).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY" : string.Empty);
+            message += "\n\n" + LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " " + (additionalCR != 0f ? (additionalCR > 0f ? "+" : "-") + Mathf.Abs(additionalCR).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CR" : string.Empty) + (additionalCRY != 0f ? " / " + (additionalCRY > 0f ? "+" : "-") + Mathf.Abs(additionalCRY).ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " CRY" : string.Empty);
         }
         else
         {
-            m += "\n\n" + LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " -" + ship.price.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
+            message += "\n\n" + LocalizationManager.GetTermTranslation("total-cost").ToUpper() + " -" + ship.price.ToString("N0", CultureInfo.CreateSpecificCulture("ru").NumberFormat) + " " + shipCurrency.name;
         }
 
-        UIGlobalDialogWindow.GlobalDialog(LocalizationManager.GetTermTranslation("buy").ToUpper()+" " + Utilities.ItemNameToLocalizedName(ship.name).ToUpper(), m, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("buy").ToUpper(),
+        UIGlobalDialogWindow.GlobalDialog(LocalizationManager.GetTermTranslation("buy").ToUpper()+" " + Utilities.ItemNameToLocalizedName(ship.name).ToUpper(), message, LocalizationManager.GetTermTranslation("cancel").ToUpper(), LocalizationManager.GetTermTranslation("buy").ToUpper(),
 		null, 
 		() =>
         {

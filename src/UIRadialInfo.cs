@@ -31,7 +31,7 @@ public class UIRadialInfo : MonoBehaviour
     /// When set, an increase counts as bad, so positive and negative colours swap.
     /// </summary>
     private bool m_invert;
-    private Coroutine m_currnetAnimation;
+    private Coroutine m_currentAnimation;
 
     public void Start()
     {
@@ -67,8 +67,8 @@ public class UIRadialInfo : MonoBehaviour
         SetMainLabel(mainLabelText);
 
         // An animation from an earlier Compare would write its old target over the new base.
-        if (m_currnetAnimation != null)
-            StopCoroutine(m_currnetAnimation);
+        if (m_currentAnimation != null)
+            StopCoroutine(m_currentAnimation);
 
         m_currentValue = m_baseValue = baseValue;
 
@@ -110,17 +110,17 @@ public class UIRadialInfo : MonoBehaviour
         m_targetValue = compareValue;
         // Relative change: base 50, compare 60 gives 0.2, shown as +20% and a fill of 0.2. A zero
         // base yields 0 to avoid dividing by zero.
-        m_targetPercentValue = m_baseValue == 0 ? 0.0f : (compareValue / (float)m_baseValue) - 1.0f;
+        m_targetPercentValue = m_baseValue == 0 ? 0.0f : (compareValue / m_baseValue) - 1.0f;
 
         radialMarker.gameObject.SetActive(m_targetPercentValue != 0);
         percentValueLabel.gameObject.SetActive(m_targetPercentValue != 0);
 
         // A new comparison replaces any running animation, starting from the values it had
         // reached.
-        if (m_currnetAnimation != null)
-            StopCoroutine(m_currnetAnimation);
+        if (m_currentAnimation != null)
+            StopCoroutine(m_currentAnimation);
 
-        m_currnetAnimation = StartCoroutine(Animate(animationSpeed));
+        m_currentAnimation = StartCoroutine(Animate(animationSpeed));
     }
 
     public void SetDefaultValue()

@@ -6,17 +6,17 @@ public class UIShipsetInfo : UIObject
 
 	public void ResetInfo()
 	{
-		foreach (var work in radialsInfo)
+		foreach (var radial in radialsInfo)
 		{
-			work.SetDefaultValue();
+			radial.SetDefaultValue();
 		}
 	}
 
 	public void Reset()
 	{
-		foreach (var work in radialsInfo)
+		foreach (var radial in radialsInfo)
 		{
-			work.Reset();
+			radial.Reset();
 		}
 	}
 
@@ -52,7 +52,7 @@ public class UIShipsetInfo : UIObject
 		radialsInfo[3].Init(I2.Loc.LocalizationManager.GetTermTranslation("shield-capacity"), baseShipFighter.shieldCapacity);
 
 		// Hull armor
-		radialsInfo[4].Init(I2.Loc.LocalizationManager.GetTermTranslation("hull-armor"), (float)baseShipFighter.hullArmor);
+		radialsInfo[4].Init(I2.Loc.LocalizationManager.GetTermTranslation("hull-armor"), baseShipFighter.hullArmor);
 
 		// Agility
 		radialsInfo[5].Init(I2.Loc.LocalizationManager.GetTermTranslation("agility"), baseShipPhysicalBasedModel.mass == 0 ? 0 : (float)CalculateAgility(baseShipPhysicalBasedModel));
@@ -100,7 +100,7 @@ public class UIShipsetInfo : UIObject
 		radialsInfo[3].Compare(baseShipFighter.shieldCapacity);
 
 		// Hull armor
-		radialsInfo[4].Compare((float)baseShipFighter.hullArmor);
+		radialsInfo[4].Compare(baseShipFighter.hullArmor);
 
 		// Agility
 		radialsInfo[5].Compare(baseShipPhysicalBasedModel.mass == 0 ? 0 : (float)CalculateAgility(baseShipPhysicalBasedModel));

@@ -56,9 +56,7 @@ public class UIShipsList : UIModulesMenu
         // Sorting happens before buttons are indexed, so m_buttons[i] matches ships[i].
         ships.Sort((x, y) =>
         {
-            int result = x.price.CompareTo(y.price);
-
-            return result;
+            return x.price.CompareTo(y.price);
         }); 
 
         m_buttons = new UIModuleActionButton[ships.Count];
@@ -72,16 +70,16 @@ public class UIShipsList : UIModulesMenu
             if (ships[i].name == "empty-ship")
                 continue;
 
-            string moduleName = Utilities.ItemNameToLocalizedName(ships[i].name);
-            int moduleHttpRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
+            string shipName = Utilities.ItemNameToLocalizedName(ships[i].name);
+            int shipRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
 
             Sprite sprite = UISpriteIconCollection.Instance.GetShopSprite(ships[i].name);
 
-            m_buttons[i] = CreateButton(sprite, federtaion, buttonTemplate, moduleName, string.Format("{0}: {1}\n{2}: {3}", 
-                I2.Loc.LocalizationManager.GetTermTranslation("generation"), moduleHttpRank, I2.Loc.LocalizationManager.GetTermTranslation("price"), ships[i].price), ships[i]._id, buttonCallback);
+            m_buttons[i] = CreateButton(sprite, federtaion, buttonTemplate, shipName, string.Format("{0}: {1}\n{2}: {3}", 
+                I2.Loc.LocalizationManager.GetTermTranslation("generation"), shipRank, I2.Loc.LocalizationManager.GetTermTranslation("price"), ships[i].price), ships[i]._id, buttonCallback);
 
             // Locked only when the ship's generation is strictly above the player's.
-            if (rank < moduleHttpRank)
+            if (rank < shipRank)
             {
                 m_buttons[i].LockButton(true);
             }

@@ -46,15 +46,15 @@ public class UIShipsMenu : UIModulesMenu
         GameObject buttonTemplate = ResourceLoader.Instance.Load("ui/ship-action-button", false);
         List<HttpShip> ships = new List<HttpShip>();        
             
-        foreach (var t in UserManager.Instance.userInfo.shipSets)
+        foreach (var shipset in UserManager.Instance.userInfo.shipSets)
         {    
             HttpShip ship = null;
 
             // Empty sets are stored as null so the list stays index-aligned with shipSets, which
             // the "slot" param below relies on.
-            if (BackendManager.GetShip(t.shipId).name != "empty-ship")
+            if (BackendManager.GetShip(shipset.shipId).name != "empty-ship")
             {
-                ship = BackendManager.GetShip(t.shipId);
+                ship = BackendManager.GetShip(shipset.shipId);
             }
 
             ships.Add(ship);
@@ -66,9 +66,9 @@ public class UIShipsMenu : UIModulesMenu
 
         for (int i = 0; i < ships.Count; i++)
         {
-            string moduleName = I2.Loc.LocalizationManager.GetTermTranslation("empty");
+            string shipName = I2.Loc.LocalizationManager.GetTermTranslation("empty");
             Sprite sprite = UISpriteIconCollection.Instance.GetShopSprite("empty-ship");
-            int moduleHttpRank = 0;
+            int shipRank = 0;
 
             // The resale price comes from the shipset even for empty slots, minus sellTax, e.g.
             // 500 at 0.1 shows 450.
@@ -76,20 +76,20 @@ public class UIShipsMenu : UIModulesMenu
 
             if (ships[i] != null)
             {
-                moduleName = Utilities.ItemNameToLocalizedName(ships[i].name);
-                moduleHttpRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
+                shipName = Utilities.ItemNameToLocalizedName(ships[i].name);
+                shipRank = int.Parse(BackendManager.GetRank(ships[i].rankId).name);
 
                 sprite = UISpriteIconCollection.Instance.GetShopSprite(ships[i].name);
             }
 
-            m_buttons[i] = CreateButton(sprite, container, buttonTemplate, moduleName, string.Format("{0}: {1}\n{2}: {3}", I2.Loc.LocalizationManager.GetTermTranslation("generation"), moduleHttpRank, I2.Loc.LocalizationManager.GetTermTranslation("price"),
+            m_buttons[i] = CreateButton(sprite, container, buttonTemplate, shipName, string.Format("{0}: {1}\n{2}: {3}", I2.Loc.LocalizationManager.GetTermTranslation("generation"), shipRank, I2.Loc.LocalizationManager.GetTermTranslation("price"),
                 price * (1f - UserManager.Instance.userInfo.sellTax)), UserManager.Instance.userInfo.shipSets[i]._id.ToString(), buttonCallback);
 
             // The slot index identifies which shipset was pressed.
             m_buttons[i].AddParams("slot", i.ToString());
 
             // Empty slots have rank 0 and so are never locked.
-            if (moduleHttpRank > rank)
+            if (shipRank > rank)
             {
                 m_buttons[i].LockButton(true);
             }

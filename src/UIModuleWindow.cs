@@ -17,12 +17,12 @@ public class UIModuleWindow : UIWindowOld2
     public int currentModuleSlotId { get; private set; }
     public UIModulesWindow.WindowType windowType { get; private set; }
 
-    public void Init(int moduleSlotId, HttpModule moduelInfo, UIModulesWindow.WindowType wType, bool enableSellButton)
+    public void Init(int moduleSlotId, HttpModule moduleInfo, UIModulesWindow.WindowType wType, bool enableSellButton)
     {
-        Debug.LogFormat("{0} {1} - {2}: init window, module name - {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, moduelInfo.name);
+        Debug.LogFormat("{0} {1} - {2}: init window, module name - {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, moduleInfo.name);
 
         currentModuleSlotId = moduleSlotId;
-        currentHttpModule = moduelInfo;
+        currentHttpModule = moduleInfo;
         windowType = wType;
 
         // Buy and sell are exclusive: the flag enables one and disables the other.
@@ -30,9 +30,9 @@ public class UIModuleWindow : UIWindowOld2
         buyButton.EnableButton(!enableSellButton);
 
         StringBuilder stringBuilder = new StringBuilder();
-        stringBuilder.AppendLine(Utilities.ItemNameToLocalizedDescription(moduelInfo.name));
+        stringBuilder.AppendLine(Utilities.ItemNameToLocalizedDescription(moduleInfo.name));
         stringBuilder.AppendLine();
-        stringBuilder.AppendLine(moduelInfo.ToString());
+        stringBuilder.AppendLine(moduleInfo.ToString());
 
         shipDescription.text = stringBuilder.ToString();
     }

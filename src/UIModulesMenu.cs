@@ -100,10 +100,10 @@ public class UIModulesMenu : UIWidget {
         }
     }
 
-    public UIModuleActionButton CreateButton(Sprite icon, Transform parrent, GameObject template, 
+    public UIModuleActionButton CreateButton(Sprite icon, Transform parent, GameObject template, 
         string moduleName, string moduleDescription, string buttonParams, 
         System.Action<UIModuleActionButton.ButtonType, Hashtable> callback) {
-        UIModuleActionButton button = CreateButton(parrent, template, moduleName, moduleDescription, buttonParams, callback);
+        UIModuleActionButton button = CreateButton(parent, template, moduleName, moduleDescription, buttonParams, callback);
 
         button.SetIcon(icon);
 
@@ -114,12 +114,12 @@ public class UIModulesMenu : UIWidget {
     /// SetParent keeps world scale, so local scale is reset to 1. This stops the parent's scale
     /// from carrying into the button.
     /// </summary>
-    public UIModuleActionButton CreateButton(Transform parrent, GameObject template, 
+    public UIModuleActionButton CreateButton(Transform parent, GameObject template, 
         string moduleName, string moduleDescription, string buttonParams,  
         System.Action<UIModuleActionButton.ButtonType, Hashtable> callback) {
 
         UIModuleActionButton uiModuleActionButton = Instantiate(template).GetComponent<UIModuleActionButton>();
-        uiModuleActionButton.transform.SetParent(parrent);
+        uiModuleActionButton.transform.SetParent(parent);
         uiModuleActionButton.transform.localScale = new Vector3(1f, 1f, 1f);
         uiModuleActionButton.SetExtendedCallback(callback);
         uiModuleActionButton.SetParams(buttonParams);

@@ -351,11 +351,11 @@ public class UIShipInfoOld : UIWidget
         }
     }
 
-    public void SetAlphaStrike(float inputAlfaStrike)
+    public void SetAlphaStrike(float inputAlphaStrike)
     {
         if (alphaStrike != null)
         {
-            alphaStrike.text = Math.Round(inputAlfaStrike, 1).ToString();
+            alphaStrike.text = Math.Round(inputAlphaStrike, 1).ToString();
         }
     }
 

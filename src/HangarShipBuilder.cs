@@ -99,13 +99,13 @@ public class HangarShipBuilder: MonoBehaviour
 		ChangeShip(UserManager.Instance.GetCurrentShipSet());
 	}
 
-	private static void DisableLods(GameObject obj) {
-		if (obj == null) {
+	private static void DisableLods(GameObject go) {
+		if (go == null) {
 			return;
 		}
 		// LODs are turned off only in the main menu scene.
 		if (Utilities.IsMainMenu()) {
-			LODGroup lod = obj.GetComponent<LODGroup>();
+			LODGroup lod = go.GetComponent<LODGroup>();
 			if (lod != null) {
 				lod.enabled = false;
 			}

@@ -10,9 +10,9 @@ public class SpaceshipCharacteristicsAnalizer : MonoBehaviour {
 
         // Angular velocity is shown in the object's local axes in radians per second, followed by
         // its magnitude.
-        Vector3 localrotation = transform.InverseTransformDirection(rb.angularVelocity);
+        Vector3 localAngularVelocity = transform.InverseTransformDirection(rb.angularVelocity);
 
-        GUILayout.Label(string.Format("{0} {1} {2}", localrotation.x, localrotation.y, localrotation.z));
+        GUILayout.Label(string.Format("{0} {1} {2}", localAngularVelocity.x, localAngularVelocity.y, localAngularVelocity.z));
         GUILayout.Label(string.Format("{0}", rb.angularVelocity.magnitude));
 	}
 }

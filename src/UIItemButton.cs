@@ -39,7 +39,7 @@ public class UIItemButton : MonoBehaviour {
         // Shows the default sprite until the async load answers; a null result keeps the default.
         SetIcon(collection.GetDefaultSprite());
 
-        var sp = collection.GetShipSpriteAsync(resourceName, (sprite) => {
+        collection.GetShipSpriteAsync(resourceName, (sprite) => {
             if (sprite != null) {
                 SetIcon(sprite);
             }

@@ -89,13 +89,13 @@ public class UIOutfittingWindow : UIWindowOld2
         callback?.Invoke();
     }
 
-    private void AddButton(GameObject loadedObjectTemplate, RectTransform container, Action<string[], UIModulesWindow.WindowType> callback, string inputParams, UIModulesWindow.WindowType wType, int weaponModuleSlotId)
+    private void AddButton(GameObject loadedObjectTemplate, RectTransform container, Action<string[], UIModulesWindow.WindowType> callback, string moduleId, UIModulesWindow.WindowType wType, int slotId)
     {
-        Debug.LogFormat("{0} {1} - {2}: add new button, inputParams - {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, inputParams);
+        Debug.LogFormat("{0} {1} - {2}: add new button, inputParams - {3}", DateTime.Now.ToString("MM/dd/yy H:mm:ss zzz"), GetType().Name, name, moduleId);
 
         UIModuleButton newButton = Instantiate(loadedObjectTemplate).GetComponent<UIModuleButton>();
         // [0] is a module id or an empty marker, and [1] is the slot index as text.
-        newButton.Init(new string[2] { inputParams, weaponModuleSlotId.ToString() }, wType, callback);
+        newButton.Init(new string[2] { moduleId, slotId.ToString() }, wType, callback);
         newButton.transform.SetParent(container);
         newButton.transform.localScale = new Vector3(1f, 1f, 1f);
         // Slot buttons are interactable only when showSellButton is true.

@@ -73,7 +73,7 @@ public class UIShipShortInfo : UIWidget
         }
         Debug.LogError(m_shipInfo.name);
         string shipName = Utilities.ItemNameToLocalizedName(m_shipInfo.name);
-        string shipDescription = Utilities.ItemNameToLocalizedDescription(m_shipInfo.name);
+        string localizedDescription = Utilities.ItemNameToLocalizedDescription(m_shipInfo.name);
         // The faction is always the "federation" term, whatever the ship.
         string factionName = LocalizationManager.GetTermTranslation("federation");
         HttpRank rank = BackendManager.GetRank(m_shipInfo.rankId);
@@ -84,7 +84,7 @@ public class UIShipShortInfo : UIWidget
 
         SetName(shipName);
         SetFaction(factionName);
-        SetDescription(shipDescription);
+        SetDescription(localizedDescription);
         SetBattleRating(GetBattleRating());
         SetGeneration(rank.name);
     }
@@ -154,9 +154,9 @@ public class UIShipShortInfo : UIWidget
         faction.SetValue(inputText);
     }
 
-    public void SetBattleRating(int inputText)
+    public void SetBattleRating(int rating)
     {
-        battleRating.SetValue(inputText.ToString());
+        battleRating.SetValue(rating.ToString());
     }
 
     public void SetGeneration(string inputText)

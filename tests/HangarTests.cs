@@ -78,7 +78,7 @@ public class HangarTests
 	// ------------------------------------------------------------------------------------------------ jobs
 
 	[Test, Order(1)]
-	public void C01_EntryLoadsTheHeaderTheShipAndEveryDataSet()
+	public void EntryLoadsTheHeaderTheShipAndEveryDataSet()
 	{
 		JsonNode character = Character()["character"];
 		Assert.That(Find<UICharacterPanel>("character-panel").nameLabel.text, Is.EqualTo((string)character["name"]));
@@ -116,7 +116,7 @@ public class HangarTests
 	}
 
 	[Test, Order(2)]
-	public void C02_ShipsetsBuyASlotSelectItAndAreRefusedWhenShort()
+	public void ShipsetsBuyASlotSelectItAndAreRefusedWhenShort()
 	{
 		Give(500, 100000);
 		OpenOutfitting();
@@ -145,7 +145,7 @@ public class HangarTests
 	}
 
 	[Test, Order(3)]
-	public void C03_ShipsBrowseCompareBuyReplaceSellAndTheOnlyShipIsKept()
+	public void ShipsBrowseCompareBuyReplaceSellAndTheOnlyShipIsKept()
 	{
 		OpenOutfitting();
 		Type("outfitting SellShip");
@@ -182,7 +182,7 @@ public class HangarTests
 	}
 
 	[Test, Order(4)]
-	public void C04_ModulesBuyAndSellAWeaponAndASubsystem()
+	public void ModulesBuyAndSellAWeaponAndASubsystem()
 	{
 		Give(0, 10000);
 		string laser = BackendManager.GetWeaponModules().First(m => m.name == "laser-cannon")._id;
@@ -229,7 +229,7 @@ public class HangarTests
 	}
 
 	[Test, Order(5)]
-	public void C05_TheViewerOrbitsTheShipAndDraggingTurnsTheCamera()
+	public void TheViewerOrbitsTheShipAndDraggingTurnsTheCamera()
 	{
 		HangarCamera camera = Find<HangarCamera>("hangar-camera");
 		OpenOutfitting();
@@ -248,7 +248,7 @@ public class HangarTests
 	}
 
 	[Test, Order(6)]
-	public void C06_AStorePurchaseIsCreditedOnlyOncePaid()
+	public void AStorePurchaseIsCreditedOnlyOncePaid()
 	{
 		Type("store ShowFromHangar");
 		RunUntil(() => UIStore.Instance.isOpen && Alpha("cry") == 1f, what: "the CRY tab");
@@ -270,7 +270,7 @@ public class HangarTests
 	}
 
 	[Test, Order(7)]
-	public void C07_CRYBuysCRAndKitsAndShortCRYOpensTheCRYTab()
+	public void CRYBuysCRAndKitsAndShortCRYOpensTheCRYTab()
 	{
 		Give(-UserManager.Instance.userInfo.crystallit, 0);
 		Type("store PurchaseCR 100000cr");
@@ -297,7 +297,7 @@ public class HangarTests
 	}
 
 	[Test, Order(8)]
-	public void C08_TheLicenceBadgeShowsTheBoughtLicence()
+	public void TheLicenceBadgeShowsTheBoughtLicence()
 	{
 		Give(250, 0);
 		Type("store License 1day");
@@ -314,7 +314,7 @@ public class HangarTests
 	}
 
 	[Test, Order(9)]
-	public void C09_ProfileWindowAndHeader()
+	public void ProfileWindowAndHeader()
 	{
 		Refresh(false);
 		RunFrames(40);
@@ -338,7 +338,7 @@ public class HangarTests
 	}
 
 	[Test, Order(10)]
-	public void C10_LeaderboardsListThePilotsWithBattles()
+	public void LeaderboardsListThePilotsWithBattles()
 	{
 		PushBattle(true, 4, 1);
 		Refresh(true);
@@ -357,7 +357,7 @@ public class HangarTests
 	}
 
 	[Test, Order(11)]
-	public void C11_TheTransactionsLogListsTheCharactersTransactions()
+	public void TheTransactionsLogListsTheCharactersTransactions()
 	{
 		PlayerPrefs.DeleteKey("transactions-log");
 		Refresh(true);
@@ -372,7 +372,7 @@ public class HangarTests
 	}
 
 	[Test, Order(12)]
-	public void C12_SettingsAreReadFromAndAppliedToThePreferences()
+	public void SettingsAreReadFromAndAppliedToThePreferences()
 	{
 		// A volume saved earlier opens as saved (J7), and opening does not reset it.
 		PlayerPrefs.SetFloat("sfx", 0.3f);
@@ -402,7 +402,7 @@ public class HangarTests
 	}
 
 	[Test, Order(13)]
-	public void C13_ABattlePushOpensThatBattlesResult()
+	public void ABattlePushOpensThatBattlesResult()
 	{
 		string battleId = PushBattle(true, 5, 2);
 		Type("push Received battleId " + battleId);
@@ -415,7 +415,7 @@ public class HangarTests
 	}
 
 	[Test, Order(14)]
-	public void C14_TheAdBonusIsGrantedOnceAndAFailedAdClosesTheOverlay()
+	public void TheAdBonusIsGrantedOnceAndAFailedAdClosesTheOverlay()
 	{
 		string battleId = PushBattle(false, 1, 3);
 		Refresh(true);
@@ -449,7 +449,7 @@ public class HangarTests
 	}
 
 	[Test, Order(15)]
-	public void C15_AnInterstitialPlaysOnAMenuLoadWhenDue()
+	public void AnInterstitialPlaysOnAMenuLoadWhenDue()
 	{
 		PlayerPrefs.DeleteKey("ads-disabled");
 		PlayerPrefs.SetInt(AdsController.MENU_LAUNCH_COUNT, 10);
@@ -464,7 +464,7 @@ public class HangarTests
 	}
 
 	[Test, Order(16)]
-	public void C16_AnErrorReportReachesSupportWithTheLog()
+	public void AnErrorReportReachesSupportWithTheLog()
 	{
 		int mails = StandIns.State()["supportMails"].AsArray().Count;
 		Type("report-error-button Click");
@@ -484,7 +484,7 @@ public class HangarTests
 	}
 
 	[Test, Order(17)]
-	public void C17_SocialLinksRateUsAndTheBanner()
+	public void SocialLinksRateUsAndTheBanner()
 	{
 		Type("social-banner Facebook");
 		Type("settings Instagram");

@@ -117,7 +117,7 @@ public class BattleHostTests
 		Assert.AreEqual("abandoned-mine-base", SceneManager.GetActiveScene().name);
 		Assert.AreEqual(1, ApplicationManager.Instance.rank);
 
-		// At 30% of the time left the matchmaking stand-in closes the battle to new joins (J2).
+		// At 30% of the time left the matchmaking stand-in closes the battle to new joins.
 		RunUntil(() => LevelManager.Instance.timer < 20 * 0.3f - 1f, 100000);
 		RunUntil(Blocked, 20000);
 		Assert.Greater(AIShipFighter.bots.Values.Cast<GameObject>().Sum(bot => bot.GetComponent<SpaceShipFighter>().weapons.Count(w => w != null && w.currentHeating > 0f)), 0, "the bots fire");
@@ -246,7 +246,7 @@ public class BattleHostTests
 		Assert.IsTrue(Info(7).win);
 		Assert.AreEqual(250, Info(8).exp);
 
-		// A death before the round closes two seconds later is not scored, and does not pay or end it again (J4).
+		// A death before the round closes two seconds later is not scored, and does not pay or end it again.
 		Kill(9, 8, 500f);
 		Assert.AreEqual(0, Info(9).kills);
 		Assert.AreEqual((int)((killExp + 250) * 1.3f), Info(7).exp);
@@ -266,7 +266,7 @@ public class BattleHostTests
 		RunFor(9f);
 		Assert.AreSame(killed, AIShipFighter.bots[6]);
 
-		// J3: the bot test reads the "bot-" id, so every bot comes back, whatever its name.
+		// The bot test reads the "bot-" id, so every bot comes back, whatever its name.
 		RunUntil(() => !ReferenceEquals(killed, AIShipFighter.bots[6]), 600);
 		SpaceShipFighter respawned = Bot(6);
 		Assert.IsTrue(respawned.enabled);

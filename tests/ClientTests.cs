@@ -67,7 +67,7 @@ public class ClientTests
 		JsonNode state = StandIns.State();
 		Assert.IsTrue(state["characters"].AsArray().Any(c => (string)c["accessToken"] == BackendManager.auth.accessToken));
 		Assert.GreaterOrEqual((int)state["matchmaking"]["playersOnline"], 1);
-		// The log is kept for the support form (J8).
+		// The log is kept for the support form.
 		StringAssert.Contains("Loading hangar process", Logger.log.ToString(logged, Logger.log.Length - logged));
 	}
 

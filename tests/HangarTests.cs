@@ -86,7 +86,7 @@ public class HangarTests
 		Assert.That(HangarShipBuilder.loadedShip.transform.parent.name, Is.EqualTo("ship-mount"));
 		Assert.That(HangarShipBuilder.loadedHttpShip.shipId, Is.EqualTo(UserManager.Instance.GetCurrentShipSet().shipId));
 
-		// A full refresh raises every data event again, the transactions too (J13).
+		// A full refresh raises every data event again, the transactions too.
 		var seen = new List<string>();
 		Action<HttpCharacter> onCharacter = c => seen.Add("character");
 		Action<HttpBattleStatisticTop> onTop = t => seen.Add("top");
@@ -374,7 +374,7 @@ public class HangarTests
 	[Test, Order(12)]
 	public void SettingsAreReadFromAndAppliedToThePreferences()
 	{
-		// A volume saved earlier opens as saved (J7), and opening does not reset it.
+		// A volume saved earlier opens as saved, and opening does not reset it.
 		PlayerPrefs.SetFloat("sfx", 0.3f);
 		Type("settings ShowSettingsFromHangar");
 		RunFrames(30);
@@ -433,7 +433,7 @@ public class HangarTests
 		Type("pilots-community Hide");
 
 		// An ad that cannot show (another one still playing) calls back with a failure: the error notice closes the
-		// overlay (J6).
+		// overlay.
 		battleId = PushBattle(false, 0, 1);
 		Refresh(true);
 		UIDetailedBattleResult.Instance.Open(UserManager.Instance.userInfo.GetBattle(battleId));
@@ -442,7 +442,7 @@ public class HangarTests
 		Type("battle-result GetBonus");
 		StringAssert.Contains(Term("ads-error"), Answer("OnActionButton"));
 		RunUntil(() => Overlay() == 0f, 300, "the overlay closed");
-		// The bonus is asked for all the same (O70).
+		// The bonus is asked for all the same.
 		RunUntil(() => (bool)Character()["battles"][0]["bonus"] && Overlay() == 0f, 300, "the second bonus");
 		RunFrames(70);
 		Type("battle-result Show 0");

@@ -104,7 +104,7 @@ public class PlayerBattleTests
 	[Test]
 	public void TheRadarLocksAnEnemyAheadPastTheTrainingTargets()
 	{
-		// The scene's training targets are registered space objects that are not fighters (J10).
+		// The scene's training targets are registered space objects that are not fighters.
 		Assert.IsTrue(SpaceObject.spaceObjects.Count > 2);
 		SpaceShipFighter enemy = Enemy(new Vector3(0f, 0f, 600f));
 		RunUntil(() => player.currentTarget == enemy, 300);
@@ -233,7 +233,7 @@ public class PlayerBattleTests
 		ConsoleDevice.Enqueue("hud-repair-kit Use");
 		RunUntil(() => player.currentHullArmor > hull + 100f, 600);
 
-		// Another player's ship on the host gets the manager that applies a kit there too (J12).
+		// Another player's ship on the host gets the manager that applies a kit there too.
 		SpaceShipFighter other = ResourceBuildManager.Instance.BuildFullConstructionSpaceShipFighter(new HttpShipset(LevelManager.Instance.GetClientInfo(NetworkHash128.Parse("player-ship 1")).shipConfig), ResourceBuildManager.BuildType.network);
 		other.objectGroup = 2;
 		other.gameObject.AddComponent<SpaceShipNetworkBehaviour>().owner = other;
@@ -277,7 +277,7 @@ public class PlayerBattleTests
 		SpaceShipFighter respawned = SpaceShipNetworkBehaviour.Local.owner;
 		Assert.AreEqual(respawned.hullArmor, respawned.currentHullArmor);
 		Assert.Less(respawned.transform.position.magnitude, 1f, "at the player's spawn point");
-		// The flown mass is the lightened one (J11).
+		// The flown mass is the lightened one.
 		Assert.IsNotNull(respawned.GetComponentInChildren<HullOptimization>());
 		Assert.AreEqual(respawned.mass, respawned.spaceShipPhysicalBasedModel.rigidBody.mass, 0.001f);
 		Assert.Less(respawned.mass, player.mass);
@@ -286,7 +286,7 @@ public class PlayerBattleTests
 	[Test]
 	public void AtTheMatchEndThePlayerIsTakenBackToTheHangar()
 	{
-		// The host ends the round and goes away, as a battle host quits after it (J5).
+		// The host ends the round and goes away, as a battle host quits after it.
 		LevelManager.Instance.CallRpcCompleteBattle();
 		Assert.IsTrue(LevelManager.battleIsComplete);
 		GameNetworking.Instance.StopServer();

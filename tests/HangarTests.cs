@@ -291,7 +291,7 @@ public class HangarTests
 
 		Type("store ShowConsumables");
 		RunFrames(30);
-		StringAssert.Contains((after["shieldkit"]).ToString(), Find<Text>("shieldkit-count").text);
+		StringAssert.Contains(after["shieldkit"].ToString(), Find<Text>("shieldkit-count").text);
 		Type("store Hide");
 		RunFrames(30);
 	}

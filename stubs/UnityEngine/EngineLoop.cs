@@ -363,7 +363,7 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(c.GetType())[1])
 			{
 				Type type = f.FieldType;
-				if ((object)f.GetValue(c) != null || type.IsAbstract)
+				if (f.GetValue(c) != null || type.IsAbstract)
 					continue;
 				Object value = null;
 				if (type != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(type))

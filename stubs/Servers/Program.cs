@@ -238,7 +238,7 @@ static class Backend
 
 	// The key the client's HttpAuth.UpdateVerifyToken gives VerifyRequest (src/BackendModels.cs).
 	const string VERIFY_KEY = "AAAAB3NzaC1yc2EAAAADAQABAAABAQDJWUksRVzAV/jFnIo8iCIPZdSsto7pSvB1exONLwSdVRTbBMo/85Ql8ckUoX9zgtMCZ+wX8YoPi/Qidd6RdBGB8dZUq7yThi8iq0qhMYpycs661etpOYLUXHKF0X8fvvNKU+IhEWsM0rNy+Lz6R8H7lNeIb93TLBsKynOMpfEgLIHLCG0zbIR7buMSK8/VaiMY6Gwo97YFPQX8VaFSu6Ol4pAl08RAbZCYKchwyko5u5WsccFUBvpAfJoX9eubzWuhnTf2MlFzawlnJLNs+/JFAS95AdY1jEW8jRAfKlOD3G7I0TTu3aV71FwQZxihHf+vLcgT/5bsBLXucPaZs0Df";
-	// Ids the game's code hard-codes (ref data.md §10).
+	// Ids the game's code hard-codes.
 	const string EMPTY_SHIP = "57bd489b595141bc305cf5a7", EMPTY_WEAPON = "57a7129b4c3bbe3c24f539e7", EMPTY_SUBSYSTEM = "57a712bf4c3bbe3c24f539e8";
 	const double SELL_TAX = 0.3;
 	const int SHIP_SLOT_MAX = 5, START_CREDITS = 200000;

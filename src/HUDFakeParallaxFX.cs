@@ -33,7 +33,7 @@ public class HUDFakeParallaxFX : NoiseFX
         // hudDynamicValues must be at least as long as hudDynamicObjects, or the indexer throws.
         for (int i = 0; i < hudDynamicObjects.Length; i++)
         {
-            hudDynamicObjects[i].localPosition = Vector3.Lerp(hudDynamicObjects[i].localPosition, shift * hudDynamicValues[i], smooth * Time.deltaTime); ;
+            hudDynamicObjects[i].localPosition = Vector3.Lerp(hudDynamicObjects[i].localPosition, shift * hudDynamicValues[i], smooth * Time.deltaTime);
         }
     }
 }

@@ -190,7 +190,7 @@ public class UIDetailedBattleResult : UIWindow {
         if (success == false) {
 
             UIGlobalDialogWindow.GlobalNotify(LocalizationManager.GetTermTranslation("error").ToUpper(), LocalizationManager.GetTermTranslation("ads-error"), LocalizationManager.GetTermTranslation("ok").ToUpper(), () => {
-                UIGlobalOverlayProcessing.Show(0, null);;
+                UIGlobalOverlayProcessing.Show(0, null);
             });
         }
     }
